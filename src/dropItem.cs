@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class dropItem {
+	public int id;
+	public string name;
+	public int price;
+	public int imageNumber;
+
+	public dropItem(){
+	}
+} 
