@@ -40,6 +40,8 @@ public class GM : MonoBehaviour
 	public static bool tapMode;
 	public static string tempDebug;
 
+	public enum ERR_TYPE { UPDATE, MAINTENANCE }
+
 	public static string SERVER_SELECT = "http://games.example/blockQuestEndless/select/data/";
 	public static int MAXLEVEL = 99;
 	public static float MAXEXP = 100f;

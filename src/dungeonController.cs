@@ -746,6 +746,7 @@ case 88:
 				activeEvents [activeEvents.Count - 1].eventObj.GetComponent<raftMachine>().initialize(x,y,monparam.option[3],monparam.option[4],monparam.option[5],0,0,rotate,true);
 			break;
 			case 49:
+			{
 				monparam.eventObj=Instantiate (Resources.Load ("event/stairsUP"), new Vector3 (x * 1.6f, 0, y * 1.6f * -1), Quaternion.Euler (0, rotate * 90, 0)) as GameObject;
 				monparam.xy = x + y * map.xsize;
 				GameObject touchMap=GameObject.Find ("mapMeshGroup/mp"+monparam.xy);
@@ -761,6 +762,7 @@ case 88:
 				map.pitfall [monparam.xy] = false;
 				map.walkable [monparam.xy] = true;
 				break;
+			}
 			case 51://隕石
 				monparam.active=false;
 				if(monparam.option[3]!=0){

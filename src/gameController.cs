@@ -5172,7 +5172,7 @@ IEnumerator saveResultAction()
     }
     
     System.Collections.IEnumerator tempRequest
-        = GM.request.POSTnoRetryAndResponce<result>(
+        = GM.request.POSTnoRetryAndResponce(
             GM.SAVE_RESULT_DATA,
             GM.resultData);
     

@@ -29,7 +29,7 @@ public class identifierData  {
 
   public void setIdentifier() {
     string identifierStrage = "identifier";
-    if( GM.DEVELOP_FLG ) {
+    if( GM.DEBUG ) {
       identifierStrage = "identifierDev";
     }
     Crypt.AES aes 	 = new Crypt.AES();

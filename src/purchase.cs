@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class purchase : MonoBehaviour {
+
+	public void showPurchaseGold () { }
+	public void clickPurchase (int id, string productId) { }
+}
