@@ -231,7 +231,7 @@ public static class LeanTween
 	// ---- the frame loop ----
 	static LTDescr Add (GameObject target, float time, Action init, Action<float> apply)
 	{
-		if (runner == null) {
+		if (runner == null || runner.gameObject == null) {
 			// first use, or the world the old runner lived in is gone (with its tweens)
 			foreach (LTDescr old in tweens) old.alive = false;
 			tweens.Clear();

@@ -95,7 +95,8 @@ namespace MsgPack
 				r.Skip();
 				return null;
 			}
-			object o = t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : RuntimeHelpers.GetUninitializedObject(t);
+			// no constructor runs (some read the game's state): the fields come from the data
+			object o = RuntimeHelpers.GetUninitializedObject(t);
 			Dictionary<string, FieldInfo> fields = Fields(t);
 			int count = r.ReadMapHeader();
 			for (int i = 0; i < count; i++) {

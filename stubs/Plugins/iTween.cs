@@ -134,7 +134,7 @@ public static class iTween
 	// ---- the frame loop ----
 	static Tween Make (GameObject target, string type, Hashtable args)
 	{
-		if (runner == null) {
+		if (runner == null || runner.gameObject == null) {
 			// first use, or the world the old runner lived in is gone (with its tweens)
 			foreach (Tween old in tweens) old.alive = false;
 			tweens.Clear();

@@ -25,6 +25,7 @@ namespace UnityEngine
 		internal static readonly List<InvokeCall> invokes = new List<InvokeCall> ();
 		static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>> ();
 		static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]> ();
+		static readonly Dictionary<string, string> prefabTags = new Dictionary<string, string> ();
 		internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object> ();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo> ();
 		internal static int frame;
@@ -62,6 +63,7 @@ namespace UnityEngine
 			destroys.Clear ();
 			resources.Clear ();
 			prefabs.Clear ();
+			prefabTags.Clear ();
 			Errors.Clear ();
 			frame = 0;
 			QuitRequested = false;
@@ -79,12 +81,15 @@ namespace UnityEngine
 		/// The class a prefab carries that the code can't name (Resources.Load(path) then holds it).
 		public static void RegisterPrefab (string path, params Type[] components) { prefabs [path] = components; }
 
+		/// The tag the prefabs under that path ("event/", "event/box") carry; the longest path given wins.
+		public static void TagPrefabs (string pathPrefix, string tag) { prefabTags [pathPrefix] = tag; }
+
 		/// A scene object at that path ("frontCanvas/blackScreen"), made as a placeholder where missing.
 		public static GameObject SceneObject (string path)
 		{
 			string[] parts = path.Split ('/');
-			GameObject root = objects.FirstOrDefault (g => !g.destroyed && !g.asset && g.transform.parentRaw == null && g.name == parts [0]);
-			if (root == null) root = new GameObject (parts [0]);
+			GameObject root = objects.FirstOrDefault (g => !g.destroyed && !g.asset && ReferenceEquals (g.transform.parentRaw, null) && g.name == parts [0]);
+			if (ReferenceEquals (root, null)) root = new GameObject (parts [0]);
 			root.placeholder = true;
 			root.onDemand = false;
 			Transform t = root.transform;
@@ -99,7 +104,7 @@ namespace UnityEngine
 
 		static bool Runs (MonoBehaviour mb)
 		{
-			return !mb.destroyed && mb.enabled && mb.go != null && mb.go.activeInHierarchy;
+			return !mb.destroyed && mb.enabled && !ReferenceEquals (mb.go, null) && mb.go.activeInHierarchy;
 		}
 
 		internal static void Added (Component c)
@@ -141,15 +146,17 @@ namespace UnityEngine
 		{
 			MethodInfo m = FindMethod (mb.GetType (), name, false);
 			if (m == null || m.GetParameters ().Length != 0) return;
-			Invoke (m, mb, null);
+			// a Start that returns IEnumerator runs as a coroutine
+			if (Invoke (m, mb, null) is IEnumerator routine) StartCoroutine (mb, routine, name);
 		}
 
-		static void Invoke (MethodInfo m, object target, object[] args)
+		static object Invoke (MethodInfo m, object target, object[] args)
 		{
 			try {
-				m.Invoke (target, args);
+				return m.Invoke (target, args);
 			} catch (TargetInvocationException e) {
 				Error (e.InnerException ?? e);
+				return null;
 			}
 		}
 
@@ -165,7 +172,7 @@ namespace UnityEngine
 			if (methods.TryGetValue (key, out MethodInfo found)) return found;
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			MethodInfo best = null;
-			for (Type t = type; t != null && best == null; t = t.BaseType) {
+			for (Type t = type; !ReferenceEquals (t, null) && best == null; t = t.BaseType) {
 				var named = t.GetMethods (flags).Where (m => m.Name == name && m.GetParameters ().Length <= 1).ToList ();
 				best = named.FirstOrDefault (m => m.GetParameters ().Length == (withArgument ? 1 : 0)) ?? named.FirstOrDefault ();
 			}
@@ -216,7 +223,7 @@ namespace UnityEngine
 				string[] parts = name.TrimStart ('/').Split (new[] { '/' }, 2);
 				foreach (var g in Scene ().Where (g => g.name == parts [0]).OrderBy (g => g.Alive ? 0 : 1)) {
 					Transform t = g.transform.Find (parts [1]);
-					if (t != null && t.go.activeInHierarchy) return t.go;
+					if (!ReferenceEquals (t, null) && t.go.activeInHierarchy) return t.go;
 				}
 				return null;
 			}
@@ -233,7 +240,7 @@ namespace UnityEngine
 		internal static void Wire (Component c)
 		{
 			GameObject owner = c.go;
-			for (Type t = c.GetType (); t != null && t.Assembly != typeof (Engine).Assembly; t = t.BaseType) {
+			for (Type t = c.GetType (); !ReferenceEquals (t, null) && t.Assembly != typeof (Engine).Assembly; t = t.BaseType) {
 				foreach (var f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					if (!Serialized (f) || f.IsDefined (typeof (HideInInspector))) continue;
 					Type ft = f.FieldType;
@@ -261,9 +268,9 @@ namespace UnityEngine
 					.FirstOrDefault (x => type.IsInstanceOfType (x) && !x.destroyed);
 			}
 			GameObject target = owner.transform.children.Select (x => x.go).FirstOrDefault (g => g.name == name && !g.destroyed);
-			if (target == null && !owner.InAsset)
+			if (ReferenceEquals (target, null) && !owner.InAsset)
 				target = objects.FirstOrDefault (g => g.name == name && !g.destroyed && !g.InAsset);
-			if (target == null) {
+			if (ReferenceEquals (target, null)) {
 				target = new GameObject (name) { placeholder = true };
 				target.transform.SetParent (owner.transform, false);
 			}
@@ -289,6 +296,8 @@ namespace UnityEngine
 			Object made;
 			if (type == typeof (GameObject)) {
 				var g = new GameObject (name) { placeholder = true, asset = true };
+				string prefix = prefabTags.Keys.Where (path.StartsWith).OrderByDescending (k => k.Length).FirstOrDefault ();
+				if (prefix != null) g.tag = prefabTags [prefix];
 				if (prefabs.TryGetValue (path, out Type[] cs))
 					foreach (var ct in cs) g.AddComponent (ct);
 				made = g;
@@ -307,7 +316,7 @@ namespace UnityEngine
 		internal static Object Clone (Object original, Vector3? position, Quaternion? rotation)
 		{
 			GameObject src = original as GameObject ?? (original as Component)?.go;
-			if (src == null) {
+			if (ReferenceEquals (src, null)) {
 				Object copy = original.ShallowCopy ();
 				copy.name = original.name + "(Clone)";
 				return copy;
@@ -342,7 +351,7 @@ namespace UnityEngine
 			dt.localRotation = st.localRotation;
 			dt.localScale = st.localScale;
 			if (st is RectTransform sr && dt is RectTransform dr) dr.sizeDelta = sr.sizeDelta;
-			if (parent != null) {
+			if (!ReferenceEquals (parent, null)) {
 				dt.parentRaw = parent;
 				parent.children.Add (dt);
 			}
@@ -407,7 +416,7 @@ namespace UnityEngine
 					t.go.destroyed = true;
 					objects.Remove (t.go);
 				}
-				if (g.transform.parentRaw != null) g.transform.parentRaw.children.Remove (g.transform);
+				if (!ReferenceEquals (g.transform.parentRaw, null)) g.transform.parentRaw.children.Remove (g.transform);
 			} else if (obj is Transform) {
 				Debug.LogError ("Destroying the transform component is not allowed.");
 			} else if (obj is Component c) {
@@ -421,7 +430,7 @@ namespace UnityEngine
 		static void DestroyComponent (Component c)
 		{
 			if (c is MonoBehaviour mb) {
-				if (mb.awoken && mb.enabled && mb.go != null && mb.go.activeInHierarchy) Call (mb, "OnDisable");
+				if (mb.awoken && mb.enabled && !ReferenceEquals (mb.go, null) && mb.go.activeInHierarchy) Call (mb, "OnDisable");
 				if (mb.awoken) Call (mb, "OnDestroy");
 				StopCoroutines (mb, co => true);
 				invokes.RemoveAll (i => i.owner == mb);
@@ -435,7 +444,7 @@ namespace UnityEngine
 		internal static Coroutine StartCoroutine (MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
 			if (routine == null) return null;
-			if (owner.go != null && !owner.go.activeInHierarchy) {
+			if (!ReferenceEquals (owner.go, null) && !owner.go.activeInHierarchy) {
 				Debug.LogError ("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
@@ -534,7 +543,7 @@ namespace UnityEngine
 					invokes.Remove (call);
 					continue;
 				}
-				if (call.owner.go != null && !call.owner.go.activeInHierarchy) continue;
+				if (!ReferenceEquals (call.owner.go, null) && !call.owner.go.activeInHierarchy) continue;
 				if (call.repeat > 0) call.due += call.repeat;
 				else invokes.Remove (call);
 				MethodInfo m = FindMethod (call.owner.GetType (), call.method, false);

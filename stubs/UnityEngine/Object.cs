@@ -74,9 +74,9 @@ namespace UnityEngine
 		public bool activeInHierarchy {
 			get {
 				if (destroyed) return false;
-				for (Transform t = transform; t != null; t = t.parentRaw) {
+				for (Transform t = transform; !ReferenceEquals (t, null); t = t.parentRaw) {
 					if (!t.go.activeFlag) return false;
-					if (t.parentRaw == null && t.go.asset) return false;
+					if (ReferenceEquals (t.parentRaw, null) && t.go.asset) return false;
 				}
 				return true;
 			}
@@ -112,7 +112,7 @@ namespace UnityEngine
 		public Component GetComponent (string type)
 		{
 			Type t = Engine.FindType (type);
-			return t == null ? null : GetComponent (t);
+			return ReferenceEquals (t, null) ? null : GetComponent (t);
 		}
 		public T[] GetComponents<T> () { return components.Where (c => c is T && !c.destroyed).Cast<T> ().ToArray (); }
 		public T GetComponentInChildren<T> () { return transform.FirstInChildren<T> (); }
@@ -138,15 +138,15 @@ namespace UnityEngine
 		internal override bool Alive {
 			get {
 				if (destroyed) return false;
-				if (go == null) return true;
+				if (ReferenceEquals (go, null)) return true;
 				return this is Transform ? go.Alive : !go.destroyed;
 			}
 		}
 
 		public GameObject gameObject { get { return go; } }
-		public Transform transform { get { return go == null ? null : go.transform; } }
+		public Transform transform { get { return ReferenceEquals (go, null) ? null : go.transform; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public override string name { get { return go == null ? base.name : go.name; } set { if (go == null) base.name = value; else go.name = value; } }
+		public override string name { get { return ReferenceEquals (go, null) ? base.name : go.name; } set { if (ReferenceEquals (go, null)) base.name = value; else go.name = value; } }
 		public bool CompareTag (string t) { return go.CompareTag (t); }
 
 		public T GetComponent<T> () { return go.GetComponent<T> (); }
@@ -172,11 +172,11 @@ namespace UnityEngine
 			set {
 				if (enabledFlag == value) return;
 				enabledFlag = value;
-				if (this is MonoBehaviour mb && go != null && go.activeInHierarchy && mb.awoken)
+				if (this is MonoBehaviour mb && !ReferenceEquals (go, null) && go.activeInHierarchy && mb.awoken)
 					Engine.Call (mb, value ? "OnEnable" : "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled { get { return enabledFlag && go != null && go.activeInHierarchy; } }
+		public bool isActiveAndEnabled { get { return enabledFlag && !ReferenceEquals (go, null) && go.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -221,15 +221,15 @@ namespace UnityEngine
 		public Quaternion localRotation { get { return lrot; } set { lrot = value; } }
 		public Vector3 localScale { get { return lscale; } set { lscale = value; } }
 		public Vector3 localEulerAngles { get { return lrot.eulerAngles; } set { lrot = Quaternion.Euler (value); } }
-		public Vector3 lossyScale { get { return parentRaw == null ? lscale : Vector3.Scale (parentRaw.lossyScale, lscale); } }
+		public Vector3 lossyScale { get { return ReferenceEquals (parentRaw, null) ? lscale : Vector3.Scale (parentRaw.lossyScale, lscale); } }
 
 		public Vector3 position {
-			get { return parentRaw == null ? lpos : parentRaw.TransformPoint (lpos); }
-			set { lpos = parentRaw == null ? value : parentRaw.InverseTransformPoint (value); }
+			get { return ReferenceEquals (parentRaw, null) ? lpos : parentRaw.TransformPoint (lpos); }
+			set { lpos = ReferenceEquals (parentRaw, null) ? value : parentRaw.InverseTransformPoint (value); }
 		}
 		public Quaternion rotation {
-			get { return parentRaw == null ? lrot : parentRaw.rotation * lrot; }
-			set { lrot = parentRaw == null ? value : Quaternion.Inverse (parentRaw.rotation) * value; }
+			get { return ReferenceEquals (parentRaw, null) ? lrot : parentRaw.rotation * lrot; }
+			set { lrot = ReferenceEquals (parentRaw, null) ? value : Quaternion.Inverse (parentRaw.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler (value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -262,9 +262,9 @@ namespace UnityEngine
 			Vector3 wp = position;
 			Quaternion wr = rotation;
 			Engine.ChangeActivity (go, () => {
-				if (parentRaw != null) parentRaw.children.Remove (this);
+				if (!ReferenceEquals (parentRaw, null)) parentRaw.children.Remove (this);
 				parentRaw = p;
-				if (p != null) p.children.Add (this);
+				if (!ReferenceEquals (p, null)) p.children.Add (this);
 			});
 			if (worldPositionStays) {
 				position = wp;
@@ -272,10 +272,10 @@ namespace UnityEngine
 			}
 		}
 		public void DetachChildren () { foreach (var c in children.ToArray ()) c.SetParent (null); }
-		public Transform root { get { Transform t = this; while (t.parentRaw != null) t = t.parentRaw; return t; } }
+		public Transform root { get { Transform t = this; while (!ReferenceEquals (t.parentRaw, null)) t = t.parentRaw; return t; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild (int index) { return children [index]; }
-		public bool IsChildOf (Transform p) { for (Transform t = this; t != null; t = t.parentRaw) if (t == p) return true; return false; }
+		public bool IsChildOf (Transform p) { for (Transform t = this; !ReferenceEquals (t, null); t = t.parentRaw) if (t == p) return true; return false; }
 		public IEnumerator GetEnumerator () { return children.ToArray ().GetEnumerator (); }
 
 		public Transform Find (string path)
@@ -284,7 +284,7 @@ namespace UnityEngine
 			foreach (string part in path.Split ('/')) {
 				if (part.Length == 0) continue;
 				Transform next = t.Child (part);
-				if (next == null) return null;
+				if (ReferenceEquals (next, null)) return null;
 				t = next;
 			}
 			return t;
@@ -298,9 +298,9 @@ namespace UnityEngine
 			foreach (var c in children) {
 				if (c.go.destroyed || c.go.name != name) continue;
 				if (c.go.Alive) return c;
-				if (empty == null) empty = c;
+				if (ReferenceEquals (empty, null)) empty = c;
 			}
-			if (empty != null) return empty;
+			if (!ReferenceEquals (empty, null)) return empty;
 			if (!go.placeholder || go.destroyed) return null;
 			var made = new GameObject (name) { placeholder = true, onDemand = true };
 			made.transform.SetParent (this, false);
@@ -318,7 +318,7 @@ namespace UnityEngine
 			foreach (var t in Subtree ()) {
 				if (!t.go.activeInHierarchy && t != this) continue;
 				var c = t.go.components.FirstOrDefault (x => x is T && !x.destroyed);
-				if (c != null) return (T)(object)c;
+				if (!ReferenceEquals (c, null)) return (T)(object)c;
 			}
 			return go.placeholder ? go.GetComponent<T> () : default (T);
 		}
@@ -329,9 +329,9 @@ namespace UnityEngine
 		}
 		internal T FirstInParent<T> ()
 		{
-			for (Transform t = this; t != null; t = t.parentRaw) {
+			for (Transform t = this; !ReferenceEquals (t, null); t = t.parentRaw) {
 				var c = t.go.components.FirstOrDefault (x => x is T && !x.destroyed);
-				if (c != null) return (T)(object)c;
+				if (!ReferenceEquals (c, null)) return (T)(object)c;
 			}
 			return default (T);
 		}
