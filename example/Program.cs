@@ -21,6 +21,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -28,74 +29,86 @@ public static class Program
 {
 	public static void Main ()
 	{
-		string server = Environment.GetEnvironmentVariable ("GAME_SERVER");
 		string save = Environment.GetEnvironmentVariable ("GAME_SAVE") ?? "save";
-		GameServer started = null;
-		if (string.IsNullOrEmpty (server)) {
-			started = GameServer.Start (int.Parse (Environment.GetEnvironmentVariable ("GAME_SERVER_PORT") ?? "0"),
-				Environment.GetEnvironmentVariable ("GAME_DATA") ?? "data",
-				Environment.GetEnvironmentVariable ("GAME_SERVER_STATE") ?? Path.Combine (save, "server"));
-			server = "127.0.0.1:" + started.Port;
-		}
-		WebRequest.DefaultWebProxy = new WebProxy ("http://" + server);
 		string log = Environment.GetEnvironmentVariable ("GAME_LOG");
 		if (!string.IsNullOrEmpty (log)) Engine.Log = new StreamWriter (log) { AutoFlush = true };
-		Engine.DataPath = Path.GetFullPath (save);
-
-		Scene.Build ();
+		GameServer started = Boot (save, Environment.GetEnvironmentVariable ("GAME_SERVER"),
+			Environment.GetEnvironmentVariable ("GAME_DATA") ?? "data",
+			Environment.GetEnvironmentVariable ("GAME_SERVER_STATE") ?? Path.Combine (save, "server"),
+			int.Parse (Environment.GetEnvironmentVariable ("GAME_SERVER_PORT") ?? "0"));
 		Run (300);
 		Console.WriteLine ("ready");
 		string line;
-		while (!Engine.QuitRequested && (line = Console.ReadLine ()) != null) {
-			string[] w = line.Trim ().Split (' ', StringSplitOptions.RemoveEmptyEntries);
-			if (w.Length == 0) continue;
-			try {
-				switch (w [0]) {
-				case "key":
-					Engine.PressKey (w [1]);
-					Run (15);
-					break;
-				case "touch":
-					Engine.Touch (Enum.Parse<TouchPhase> (w [1]), float.Parse (w [2]), float.Parse (w [3]));
-					Run (1);
-					break;
-				case "click":
-					Find (w [1]).GetComponent<Button> ().onClick.Invoke ();
-					Run (15);
-					break;
-				case "call":
-					GameObject target = Find (w [1]);
-					if (w.Length > 3) target.SendMessage (w [2], int.TryParse (w [3], out int n) ? n : (object)w [3]);
-					else target.SendMessage (w [2]);
-					Run (15);
-					break;
-				case "frames":
-					Run (int.Parse (w [1]));
-					break;
-				case "show":
-					Show (Find (w [1]).transform, "");
-					break;
-				case "quit":
-					Engine.QuitRequested = true;
-					break;
-				default:
-					Console.WriteLine ("? key NAME | touch PHASE X Y | click PATH | call OBJECT METHOD [ARG] | frames N | show PATH | quit");
-					break;
-				}
-			} catch (Exception e) {
-				Console.WriteLine ("! " + e.Message);
-			}
-		}
+		while (!Engine.QuitRequested && (line = Console.ReadLine ()) != null) Console.Write (Do (line));
 		started?.Dispose ();
 	}
 
-	static void Run (int frames)
+	/// Starts the stand-in server (unless server names one), makes it the game's proxy and builds the scene.
+	public static GameServer Boot (string save, string server, string data, string serverState, int port)
+	{
+		GameServer started = null;
+		if (string.IsNullOrEmpty (server)) {
+			started = GameServer.Start (port, data, serverState);
+			server = "127.0.0.1:" + started.Port;
+		}
+		WebRequest.DefaultWebProxy = new WebProxy ("http://" + server);
+		Engine.DataPath = Path.GetFullPath (save);
+		Scene.Build ();
+		return started;
+	}
+
+	/// One typed command; returns what it prints.
+	public static string Do (string line)
+	{
+		string[] w = line.Trim ().Split (' ', StringSplitOptions.RemoveEmptyEntries);
+		if (w.Length == 0) return "";
+		var output = new StringBuilder ();
+		try {
+			switch (w [0]) {
+			case "key":
+				Engine.PressKey (w [1]);
+				Run (15);
+				break;
+			case "touch":
+				Engine.Touch (Enum.Parse<TouchPhase> (w [1]), float.Parse (w [2]), float.Parse (w [3]));
+				Run (1);
+				break;
+			case "click":
+				Find (w [1]).GetComponent<Button> ().onClick.Invoke ();
+				Run (15);
+				break;
+			case "call":
+				GameObject target = Find (w [1]);
+				if (w.Length > 3) target.SendMessage (w [2], int.TryParse (w [3], out int n) ? n : (object)w [3]);
+				else target.SendMessage (w [2]);
+				Run (15);
+				break;
+			case "frames":
+				Run (int.Parse (w [1]));
+				break;
+			case "show":
+				Show (Find (w [1]).transform, "", output);
+				break;
+			case "quit":
+				Engine.QuitRequested = true;
+				break;
+			default:
+				output.AppendLine ("? key NAME | touch PHASE X Y | click PATH | call OBJECT METHOD [ARG] | frames N | show PATH | quit");
+				break;
+			}
+		} catch (Exception e) {
+			output.AppendLine ("! " + e.Message);
+		}
+		return output.ToString ();
+	}
+
+	public static void Run (int frames)
 	{
 		for (int i = 0; i < frames && !Engine.QuitRequested; i++) Engine.Step ();
 	}
 
-	// a path from a root object; inactive objects on the way are found too
-	static GameObject Find (string path)
+	/// A path from an active object found by name; inactive objects below it are found too.
+	public static GameObject Find (string path)
 	{
 		string[] p = path.Split ('/', 2);
 		GameObject root = GameObject.Find (p [0]);
@@ -104,16 +117,16 @@ public static class Program
 		return t.gameObject;
 	}
 
-	static void Show (Transform t, string indent)
+	static void Show (Transform t, string indent, StringBuilder output)
 	{
 		GameObject g = t.gameObject;
 		if (g == null) return;
 		Text text = g.GetComponents<Text> ().FirstOrDefault ();
 		InputField input = g.GetComponents<InputField> ().FirstOrDefault ();
-		Console.WriteLine (indent + g.name + (g.activeSelf ? "" : " (off)")
+		output.AppendLine (indent + g.name + (g.activeSelf ? "" : " (off)")
 			+ (text != null && text.text != "" ? ": " + text.text : "")
 			+ (input != null ? " [" + input.text + "]" : "")
 			+ (g.GetComponents<Button> ().Length > 0 ? " (button)" : ""));
-		foreach (Transform child in t) Show (child, indent + "  ");
+		foreach (Transform child in t) Show (child, indent + "  ", output);
 	}
 }

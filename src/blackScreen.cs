@@ -2,7 +2,8 @@
  * The black panel on frontCanvas that fades in between maps and out when a map starts. nowBlack is
  * true once the screen is fully black. A map that finished loading before the screen turned black
  * waits with makeMapStop set (dungeonController.preMakeMap); the end of the fade starts its makeMap.
- * hide(time, delay) is the map's opening: when the screen is clear the hero gets control.
+ * hide(time, delay) ends the map's opening: when the screen is clear the game is unpaused and the
+ * hero gets control.
  */
 using UnityEngine;
 using System.Collections;
@@ -38,7 +39,9 @@ public class blackScreen : MonoBehaviour {
 		LeanTween.value(gameObject, getCanvasGroup().alpha, 0f, time).setIgnoreTimeScale(true).setDelay(delay).setOnUpdate((float val)=>{
 			setAlpha(val);
 		}).setOnComplete(()=>{
-			GameObject.Find("gameController").GetComponent<gameController>().playerScript.startPlayer();
+			gameController GC = GameObject.Find("gameController").GetComponent<gameController>();
+			GC.pause = false;
+			GC.playerScript.startPlayer();
 		});
 	}
 

@@ -99,6 +99,7 @@ public class main : MonoBehaviour {
 	// ------------------------------------ town ----
 
 	public void startDungeonOK () {
+		GC.nowPlaying = true;
 		nowButtonPressed = false;
 		BottomBannerShow(true);
 		setStatus();
