@@ -13,10 +13,28 @@ public static class Scene
 		Engine.RegisterPrefab ("boss/boss0", typeof (boss0Controller));
 		Engine.RegisterPrefab ("boss/boss1", typeof (boss1Controller));
 		Engine.RegisterPrefab ("boss/boss4", typeof (boss4Controller));
+		// the menus' row buttons, reached only by SendMessage ("initialize")
+		Engine.RegisterPrefab ("UIparts/goods", typeof (shopItem));
+		Engine.RegisterPrefab ("UIparts/goodsAD", typeof (shopItem));
+		Engine.RegisterPrefab ("UIparts/goodsItem", typeof (shopItem));
+		Engine.RegisterPrefab ("UIparts/capaItem", typeof (capaItem));
+		Engine.RegisterPrefab ("UIparts/itembox", typeof (inventoryItems));
+		Engine.RegisterPrefab ("UIparts/LibQuest", typeof (questItem));
+		Engine.RegisterPrefab ("UIparts/LibMonsterItem", typeof (monsterLibItem));
+		Engine.RegisterPrefab ("UIparts/treasureItem", typeof (treasureItemObj));
+		// the map gimmicks reached only by SendMessage: sinking floors, the needle trap's needle, the lever (an arrow target)
+		Engine.RegisterPrefab ("event/fallFloor0", typeof (fallFloor));
+		Engine.RegisterPrefab ("event/needletrap0/needle", typeof (needletrap));
+		Engine.RegisterPrefab ("event/lever0", typeof (arrowTarget));
+		// the coins that fly to the gold counter, reached only by SendMessage ("initialize")
+		Engine.RegisterPrefab ("effects2D/goldChip", typeof (drainAnime));
+		// the hero's arrow and bomb, reached only by SendMessage ("initialize")
+		Engine.RegisterPrefab ("effects/arrow", typeof (itemArrow));
+		Engine.RegisterPrefab ("effects/bomball", typeof (itemBomball));
 		string[] tags = {
 			"mapchips/", "mapchips", "monsters/", "monster", "NPC/", "monster", "boss/", "boss", "effects/", "effects",
 			"magic/", "effects", "event/", "event", "treasure/", "event", "itemObj/", "event", "campaign/", "event",
-			"event/box", "box", "event/raft", "raft", "event/switch", "switch", "event/brokenwall", "brokable",
+			"event/box", "box", "event/lever", "switch", "event/raft", "raft", "event/switch", "switch", "event/brokenwall", "brokable",
 			"event/barrel", "brokable", "event/fallFloor", "floor", "event/bloodarea", "blood", "effects/bomball", "bomb" };
 		for (int i = 0; i < tags.Length; i += 2) Engine.TagPrefabs (tags [i], tags [i + 1]);
 
@@ -26,10 +44,12 @@ public static class Scene
 		foreach (var panel in new[] { "menuPanel", "update", "dungeonSelect", "banner", "errDialog" })
 			Engine.SceneObject ("frontCanvas/" + panel).SetActive (false);
 		Add<goldcounter> ("frontCanvas/menuPanel/status/gold", true);
-		Add<config> ("frontCanvas/config", false);
+		Engine.SceneObject ("frontCanvas/config").SetActive (false);	// its bars first: config's touchBar, bgmBar and seBar are they
 		Add<config_bar> ("frontCanvas/config/configGroup/pnl/flick/touchBar", true).barKind = 0;
 		Add<config_bar> ("frontCanvas/config/configGroup/pnl/BGM/bgmBar", true).barKind = 1;
 		Add<config_bar> ("frontCanvas/config/configGroup/pnl/SE/seBar", true).barKind = 2;
+		Add<config> ("frontCanvas/config", false);
+		Engine.SceneObject ("frontCanvas/config/migratecodeview").SetActive (false);
 		Add<itemShop> ("frontCanvas/itemShop", false);
 		Add<questBoard> ("frontCanvas/questboard", false);
 		Add<library> ("frontCanvas/library", false);
@@ -46,11 +66,14 @@ public static class Scene
 		Engine.SceneObject ("frontCanvas/maploadingPanel").SetActive (false);
 
 		// the game canvas: the HUD and the in-game panels
-		GameObject hud = Engine.SceneObject ("gameCanvas/HUD");
+		Engine.SceneObject ("gameCanvas").AddComponent<Canvas> ();
+		Engine.SceneObject ("gameCanvas/screen/damagePanel");
+		Engine.SceneObject ("gameCanvas/HUD");
 		foreach (var text in new[] { "panel_score", "panel_gold", "bloodtx", "keynumber", "panel_hp", "panel_blood" })
 			Add<Text> ("gameCanvas/HUD/" + text, true);
 		foreach (var panel in new[] { "gameOverPanel", "clearPanel", "capturePanel", "pausePanel", "dyingView" })
 			Engine.SceneObject ("gameCanvas/" + panel).SetActive (false);
+		Add<retryReward> ("gameCanvas/gameOverPanel/retryReward", true);
 		Add<bossHpBar> ("gameCanvas/bosshpBar", false);
 		Add<magicIron> ("gameCanvas/magicIron", true);
 		Add<magicFloat> ("gameCanvas/magicFloat", true);
@@ -63,7 +86,16 @@ public static class Scene
 		gm.DEBUG_MODE = false;
 		gm.VERSION_NUM = 1;
 		main.AddComponent<wwwWrapper> ();
-		main.AddComponent<savedata> ();
+		// a new player's data: the first user data the server is sent
+		savedata data = main.AddComponent<savedata> ();
+		data.gold = 100;
+		data.maxConsumeItem = new int[] { 10, 10, 10, 10, 10, 0 };
+		data.itemArrow = 5;
+		data.itemBom = 2;
+		data.itemPotion = 2;
+		data.itemBloodPotion = 1;
+		data.itemBox = 1;
+		data.potalStone = 1;
 		main.AddComponent<gamePadChecker> ();
 		main.AddComponent<main> ();
 		main.SetActive (true);
@@ -76,6 +108,7 @@ public static class Scene
 		controller.questBoard = front.transform.Find ("questboard").gameObject;
 
 		GameObject player = Engine.SceneObject ("playerGroup/playerController");
+		player.tag = "Player";	// what the traps, blasts and arrows take for the hero
 		player.AddComponent<playerController> ();
 		Add<cameraTarget> ("cameraTarget", true);
 		GameObject cam = Engine.SceneObject ("Main Camera");

@@ -46,7 +46,7 @@ public class fireball : MonoBehaviour
 	{
 		Debug.Log (other);
 		if (other.gameObject.CompareTag ("monster")) {
-			other.SendMessage ("attackedFromPlayer", attackPoint * 1.5f);
+			other.SendMessage ("attackedFromPlayer", (int)(attackPoint * 1.5f));
 			destroyMe ();
 		} else if (other.gameObject.CompareTag ("boss")) {
 			other.transform.root.FindChild ("bs").gameObject.GetComponent<bossController> ().attackedFromPlayer ((int)(attackPoint * 1.5f));

@@ -2905,7 +2905,7 @@ public class gameController : MonoBehaviour
                 itemArrow, player.transform.position,
                 Quaternion.identity) as GameObject;
             arrow.SendMessage("initialize", (int)playerScript.direction);
-            arrow.SendMessage("setPlayerAttackPoint", attackPoint * 2f);
+            arrow.SendMessage("setPlayerAttackPoint", attackPoint * 2);
             GM.MyData.itemArrow--;
             setItemsText();
             playSE(9);
@@ -5013,6 +5013,7 @@ static int[] dropY = new int[]
 		mainConttoller.mainDialog.view((bool success) =>
 		                                         { if (success){ 
 										  	if (GM.MyData.gold >=50){
+										  		GM.MyData.gold -= 50;
 										  		switch (drink)
 										          {
 										              case 0:

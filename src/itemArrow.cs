@@ -64,7 +64,7 @@ public class itemArrow : MonoBehaviour {
 	void OnTriggerEnter(Collider other) 
 	{
 		if( other.gameObject.CompareTag("monster") && !isMonsters){
-			other.SendMessage("attackedFromPlayerArrow",damage);
+			other.SendMessage("attackedFromPlayerArrow",(float)damage);
 			endArrow();
 		}else if (other.gameObject.CompareTag("boss")) {
             other.transform.root.transform.FindChild("bs").gameObject.GetComponent<bossController>().attackedFromPlayerArrow(damage);

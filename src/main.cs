@@ -83,7 +83,8 @@ public class main : MonoBehaviour {
 		if (PlayerPrefs.HasKey("TEMPGAME")) {
 			GC.loadTempData();
 		}
-		if (GC.dungeonStates != 1) {
+		// a resumed run is on a generated floor (1) or a boss floor (4); nothing loaded (-1) means the town
+		if (GC.dungeonStates == -1) {
 			enterTown();
 		}
 	}
@@ -215,12 +216,18 @@ public class main : MonoBehaviour {
 		foreach (List<dungeonList> maps in dungeonLists.Values) {
 			dungeonList dl = getMap(maps, id);
 			if (dl != null) {
-				leaveTown();
-				GC.superDimensionName = dl.name;
-				GC.startDungeon(dl, -99);
+				StartCoroutine(enterDungeonNext(dl));
 				return;
 			}
 		}
+	}
+
+	// the town is left in the next frame, once the event that sent the player here has ended
+	IEnumerator enterDungeonNext (dungeonList dl) {
+		yield return null;
+		leaveTown();
+		GC.superDimensionName = dl.name;
+		GC.startDungeon(dl, -99);
 	}
 
 	void leaveTown () {
@@ -244,6 +251,11 @@ public class main : MonoBehaviour {
 	}
 
 	public void enterBoosFloor (int bossFloor) {
+		StartCoroutine(enterBoosFloorNext(bossFloor));
+	}
+
+	IEnumerator enterBoosFloorNext (int bossFloor) {
+		yield return null;
 		leaveTown();
 		GC.floorLevel = GM.bossFloor[bossFloor] - 1;
 		bossFloorStart(bossFloor);
@@ -259,6 +271,7 @@ public class main : MonoBehaviour {
 	}
 
 	public void makeTutrialDungeon () {
+		leaveTown();
 		GC.startDungeon(getMap(systemMaps, TUTRIAL_ID), -4);
 	}
 

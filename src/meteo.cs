@@ -45,7 +45,7 @@ public class meteo : MonoBehaviour {
 			case 1:
 					GameObject prefab = (GameObject)Resources.Load ("effects/bommeteo2");
 					GameObject hako = Instantiate (prefab, transform.position, Quaternion.identity) as GameObject;
-					hako.GetComponent<itemBomMeteo> ().initializeMeteo (damage);
+					hako.GetComponent<itemBomMeteo2> ().initializeMeteo (damage);
 					break;
 			case 2:
 					GameObject prefab2 = (GameObject)Resources.Load("effects/bommeteo");

@@ -350,7 +350,7 @@ public class questBoard : MonoBehaviour {
 	}
 
 	private void  clickGetQuest ( int id){
-		if( GM.MyData.countNonComplete() <= GM.MAXQUEST){
+		if( GM.MyData.countNonComplete() < GM.MAXQUEST){
 			mainRef.mainDialog.view(delegate(bool success) {	
 				if( success){	
 					GC.playSE(3);

@@ -10,7 +10,8 @@ public sealed class Game : IDisposable
 	public readonly GameServer Server;
 	public readonly string Save;
 
-	public Game (string save = null, Action<GameServer> configure = null)
+	/// save and serverState: the device's and the server's folders, kept for a later start (default: fresh ones).
+	public Game (string save = null, Action<GameServer> configure = null, string serverState = null)
 	{
 		Engine.Reset ();
 		Engine.Log = TextWriter.Null;
@@ -20,7 +21,7 @@ public sealed class Game : IDisposable
 		GM.resultData = null;
 		GM.message = null;
 		Save = save ?? Directory.CreateTempSubdirectory ().FullName;
-		Server = GameServer.Start (0, DataFolder, null);
+		Server = GameServer.Start (0, DataFolder, serverState);
 		configure?.Invoke (Server);
 		Program.Boot (Save, "127.0.0.1:" + Server.Port, DataFolder, null, 0);
 	}

@@ -30,6 +30,8 @@ public class GameServer : IDisposable
 	public bool DevelopFlg = true;
 	public bool MaintenanceFlg = false;
 	public string Host = "game.server";
+	// The purchase check answers unpaid. Only a test sets this, to answer the check in the server's place.
+	public Func<purchaseClass, purchaseClass> PurchaseCheckByTest;
 
 	public int Port { get; private set; }
 	public ServerState State { get; private set; }
@@ -239,6 +241,10 @@ public class GameServer : IDisposable
 			case "Users/purchase": {
 				purchaseClass purchase = packer.Unpack<purchaseClass>(posted);
 				Check(purchase.identifier, purchase.APITOKEN);
+				if (PurchaseCheckByTest != null) {
+					answer = PurchaseCheckByTest(purchase);
+					break;
+				}
 				purchase.status = false;
 				purchase.gold = 0;
 				answer = purchase;

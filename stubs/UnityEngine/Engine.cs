@@ -35,6 +35,8 @@ namespace UnityEngine
 		/// Runs one frame: Start, Update, Invoke, coroutines, LateUpdate, then the destroys due.
 		public static void Step ()
 		{
+			// what the host's input destroyed goes at the end of the frame that input belongs to, before the next
+			RunDestroys ();
 			frame++;
 			Time.Advance (FrameTime);
 			Input.NextFrame ();
@@ -78,7 +80,8 @@ namespace UnityEngine
 		/// A touch (and the mouse) at x, y in the next frame.
 		public static void Touch (TouchPhase phase, float x, float y) { Input.SetTouch (phase, new Vector2 (x, y)); }
 
-		/// The class a prefab carries that the code can't name (Resources.Load(path) then holds it).
+		/// The class a prefab carries that the code can't name (Resources.Load(path) then holds it); a path below the
+		/// prefab's ("event/needletrap0/needle") puts it on that child.
 		public static void RegisterPrefab (string path, params Type[] components) { prefabs [path] = components; }
 
 		/// The tag the prefabs under that path ("event/", "event/box") carry; the longest path given wins.
@@ -300,6 +303,12 @@ namespace UnityEngine
 				if (prefix != null) g.tag = prefabTags [prefix];
 				if (prefabs.TryGetValue (path, out Type[] cs))
 					foreach (var ct in cs) g.AddComponent (ct);
+				// a class registered for a child of the prefab ("event/needletrap0/needle") is on that child
+				foreach (var child in prefabs.Where (p => p.Key.StartsWith (path + "/"))) {
+					Transform t = g.transform;
+					foreach (string part in child.Key.Substring (path.Length + 1).Split ('/')) t = t.Child (part);
+					foreach (var ct in child.Value) t.go.AddComponent (ct);
+				}
 				made = g;
 			} else if (typeof (Component).IsAssignableFrom (type)) {
 				made = ((GameObject)Load (path, typeof (GameObject))).GetComponent (type);
