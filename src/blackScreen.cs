@@ -2,8 +2,8 @@
  * The black panel on frontCanvas that fades in between maps and out when a map starts. nowBlack is
  * true once the screen is fully black. A map that finished loading before the screen turned black
  * waits with makeMapStop set (dungeonController.preMakeMap); the end of the fade starts its makeMap.
- * hide(time, delay) ends the map's opening: when the screen is clear the game is unpaused and the
- * hero gets control.
+ * hide(time, delay) ends the map's opening: when the screen is clear the game is unpaused, the
+ * monsters start and the hero gets control.
  */
 using UnityEngine;
 using System.Collections;
@@ -41,6 +41,7 @@ public class blackScreen : MonoBehaviour {
 		}).setOnComplete(()=>{
 			gameController GC = GameObject.Find("gameController").GetComponent<gameController>();
 			GC.pause = false;
+			GC.stopMonster = false;
 			GC.playerScript.startPlayer();
 		});
 	}

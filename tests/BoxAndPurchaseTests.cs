@@ -12,8 +12,10 @@ public class BoxAndPurchaseTests
 		foreach (string k in new[] { "up", "up", "up", "up", "right", "right", "right", "right", "right", "up" }) g.Do ("key " + k);
 		Assert.True (g.RunUntil (() => g.GC.dungeonStates == 3 && g.GC.dialogueON));	// the cellar's opening message
 		g.Do ("frames 15");
-		g.Do ("key Fire1");
-		Assert.True (g.RunUntil (() => !g.GC.pause && !g.Player.nowMoving));
+		Engine.PressKey ("Fire1");
+		Assert.True (g.RunUntil (() => !g.GC.stopMonster));	// the opening ends
+		g.GC.stopMonster = true;	// the slime beside the box held still there, out of the box's way
+		Assert.True (g.RunUntil (() => g.GC.nowPlaying && !g.GC.dialogueON && !g.Player.nowMoving));
 		foreach (string k in new[] { "down", "down", "down", "right", "right", "down", "down", "down" }) Walk (g, k);
 		Assert.Equal ((3, 7), (g.Player.x, g.Player.y));
 	}

@@ -164,6 +164,7 @@ public class DungeonEndTests
 			Assert.True (Floor.WalkTo (g, Floor.Cells (g, 85).Single (), () => g.GC.getItem.Count == 2));
 			Assert.True (g.RunUntil (() => Floor.Text ("gameCanvas/HUD/backpacknum") == "2", 60));
 			// the portal stone takes the hero out: the clear panel, then the treasure screen
+			g.GC.stopMonster = true;	// monsters held still: a hit would cancel the portal stone
 			g.Do ("call gameController potalStoneClick");
 			Assert.True (g.RunUntil (() => g.GC.clearPanel.activeSelf));
 			Assert.Contains ("2</color>ITEMS", Text (g.GC.clearPanel, "backblack/gold"));

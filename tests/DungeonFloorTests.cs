@@ -83,7 +83,7 @@ public class DungeonFloorTests
 			Assert.Equal (4, g.GC.dungeonStates);
 			Assert.Equal ("B20", Floor.Text ("gameCanvas/HUD/floor"));
 			bossController boss = Floor.D (g).bosstemp.GetComponent<bossController> ();
-			int bossCell = boss.x + boss.y * Floor.D (g).map.xsize, door = Floor.Cells (g, 9).Single ();
+			int door = Floor.Cells (g, 9).Single ();
 			Assert.True (g.GC.bosshpBar.activeSelf);
 			Assert.True (boss.Hibernation);
 			Assert.False (Floor.D (g).map.walkable [door]);
@@ -92,6 +92,7 @@ public class DungeonFloorTests
 			Assert.Equal (8, g.GC.nowPlayBGM);
 			int score = g.GC.score;
 			KillBoss (g);
+			int bossCell = boss.x + boss.y * Floor.D (g).map.xsize;	// where it fell: awake, it walks
 			g.Do ("frames 15");
 			Assert.Equal (0f, g.GC.bosshpBar.GetComponent<bossHpBar> ().hpBar.transform.localScale.x);
 			Assert.Equal (score + 5000, g.GC.score);

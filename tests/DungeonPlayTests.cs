@@ -88,11 +88,12 @@ public class DungeonPlayTests
 		return g.GC.score - score;
 	}
 
-	static int Cell (Game g, int action)
+	/// The first cell with an event of that action, among the events numbered above after.
+	static int Cell (Game g, int action, int after = 0)
 	{
 		dungeonController dc = g.GC.newdungeon;
 		for (int xy = 0; xy < dc.map.events.Length; xy++)
-			if (dc.map.events [xy] != 0 && dc.eventTableData [dc.map.events [xy] - 1].eventActions [0].action == action) return xy;
+			if (dc.map.events [xy] > after && dc.eventTableData [dc.map.events [xy] - 1].eventActions [0].action == action) return xy;
 		return -1;
 	}
 
@@ -123,6 +124,7 @@ public class DungeonPlayTests
 	{
 		using (var g = new Game ()) {
 			EnterDepths (g);
+			UnityEngine.Random.InitState (1);	// a slime leaves gold by chance (one in two): dice under which some do
 			int known = g.GC.newdungeon.eventTableData.Count, kills = 0, coins = 0;
 			for (; Slimes (g).Count > 0; kills++) {
 				monsterController mon = Slimes (g).First (m => Toward (g, m.x, m.y, true) != -1);
@@ -130,8 +132,8 @@ public class DungeonPlayTests
 				Assert.True (mon.hp <= 0);
 				Assert.Equal (g.GC.score.ToString ("D8"), Hud ("panel_score"));
 				// the gold it dropped beside it
-				int drop = Cell (g, 999);
-				if (drop != -1 && g.GC.newdungeon.map.events [drop] > known) {
+				int drop = Cell (g, 999, known);
+				if (drop != -1) {
 					int gold = GM.MyData.gold, n = g.GC.newdungeon.eventTableData [g.GC.newdungeon.map.events [drop] - 1].eventActions [0].option [0];
 					Assert.True (WalkTo (g, drop));
 					g.Do ("frames 30");
@@ -147,6 +149,32 @@ public class DungeonPlayTests
 			Assert.Equal ("2", Hud ("bloodBar/level"));
 			Assert.Equal (104, g.GC.playerStatus.maxhp);
 			Assert.Equal (12, g.GC.attackPoint);
+			Assert.Empty (Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void ASlimeWandersAndStrikesTheHeroBesideIt ()
+	{
+		using (var g = new Game ()) {
+			EnterDepths (g);
+			g.GC.playerStatus.speed = 0;	// no dodging
+			mapData m = g.GC.newdungeon.map;
+			monsterController mon = Slimes (g).First (s => Toward (g, s.x, s.y, true) != -1);
+			// away from the hero it wanders: a step onto a free cell beside it
+			(int x, int y) = (mon.x, mon.y);
+			Assert.True (g.RunUntil (() => (mon.x, mon.y) != (x, y), 300));
+			Assert.Equal (1, Mathf.Abs (mon.x - x) + Mathf.Abs (mon.y - y));
+			Assert.True (m.walkable [mon.x + mon.y * m.xsize]);
+			Assert.Equal (-1, m.monsterXY [x + y * m.xsize]);
+			// beside the hero it strikes: the hp goes down by the number shown
+			int hp = g.GC.playerStatus.hp;
+			for (int i = 0; i < 60 && g.GC.playerStatus.hp == hp; i++) {
+				if (Mathf.Abs (mon.x - g.Player.x) + Mathf.Abs (mon.y - g.Player.y) > 1) Step (g, Toward (g, mon.x, mon.y));
+				else g.RunUntil (() => g.GC.playerStatus.hp < hp, 15);
+			}
+			Assert.True (g.GC.playerStatus.hp < hp);
+			Assert.Contains ((hp - g.GC.playerStatus.hp).ToString (), Numbers (g));
 			Assert.Empty (Engine.Errors);
 		}
 	}

@@ -93,6 +93,7 @@ public class GimmickTests
 	{
 		using (var g = new Game ()) {
 			EnterCellar (g);
+			g.GC.stopMonster = true;	// monsters held still: a hit on the way would leave too little hp for the fall
 			Assert.True (Floor.WalkTo (g, At (2, 11), () => There (g, 2, 11)));
 			g.Do ("key left");	// the warp pad, to (1,15)
 			Assert.True (g.RunUntil (() => There (g, 1, 15), 300));

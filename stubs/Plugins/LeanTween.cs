@@ -1,6 +1,7 @@
 // Stands in for the LeanTween tweening plug-in: LeanTween, LTDescr and LeanTweenType, only the members the game calls.
 // Tweens run over frames on a hidden runner object, set their values, call onUpdate each frame and onComplete at the end.
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -330,24 +331,21 @@ public static class LeanTween
 		                   a.z * wa + b.z * wb + c.z * wc + d.z * wd);
 	}
 
-	static Color GetColor (GameObject go)
+	// the colour of a UI graphic, else of the renderer's material (shared with iTween)
+	internal static Color GetColor (GameObject go)
 	{
-		Renderer ren = go.GetComponent<Renderer>();
-		if (ren != null) return ren.material.color;
-		Graphic g = go.GetComponent<Graphic>();
+		Graphic g = go.GetComponents<Graphic>().FirstOrDefault();
 		if (g != null) return g.color;
-		return Color.white;
+		Renderer ren = go.GetComponent<Renderer>();
+		return ren != null ? ren.material.color : Color.white;
 	}
 
-	static void SetColor (GameObject go, Color c)
+	internal static void SetColor (GameObject go, Color c)
 	{
-		Renderer ren = go.GetComponent<Renderer>();
-		if (ren != null) {
-			ren.material.color = c;
-			return;
-		}
-		Graphic g = go.GetComponent<Graphic>();
+		Graphic g = go.GetComponents<Graphic>().FirstOrDefault();
+		Renderer ren = g != null ? null : go.GetComponent<Renderer>();
 		if (g != null) g.color = c;
+		else if (ren != null) ren.material.color = c;
 	}
 }
 

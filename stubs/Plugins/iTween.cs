@@ -119,8 +119,8 @@ public static class iTween
 	{
 		Tween tw = Make(target, "color", Hash("color", color, "time", time));
 		Color from = Color.white;
-		tw.init = () => from = GetColor(target);
-		tw.apply = r => SetColor(target, Lerp(from, color, r));
+		tw.init = () => from = LeanTween.GetColor(target);
+		tw.apply = r => LeanTween.SetColor(target, Lerp(from, color, r));
 	}
 
 	// Stops the tweens on this object without their callbacks.
@@ -319,26 +319,6 @@ public static class iTween
 			0.5f * ((-a.x + 3f * b.x - 3f * c.x + d.x) * u3 + (2f * a.x - 5f * b.x + 4f * c.x - d.x) * u2 + (-a.x + c.x) * u + 2f * b.x),
 			0.5f * ((-a.y + 3f * b.y - 3f * c.y + d.y) * u3 + (2f * a.y - 5f * b.y + 4f * c.y - d.y) * u2 + (-a.y + c.y) * u + 2f * b.y),
 			0.5f * ((-a.z + 3f * b.z - 3f * c.z + d.z) * u3 + (2f * a.z - 5f * b.z + 4f * c.z - d.z) * u2 + (-a.z + c.z) * u + 2f * b.z));
-	}
-
-	static Color GetColor (GameObject go)
-	{
-		Renderer ren = go.GetComponent<Renderer>();
-		if (ren != null) return ren.material.color;
-		Graphic g = go.GetComponent<Graphic>();
-		if (g != null) return g.color;
-		return Color.white;
-	}
-
-	static void SetColor (GameObject go, Color c)
-	{
-		Renderer ren = go.GetComponent<Renderer>();
-		if (ren != null) {
-			ren.material.color = c;
-			return;
-		}
-		Graphic g = go.GetComponent<Graphic>();
-		if (g != null) g.color = c;
 	}
 }
 

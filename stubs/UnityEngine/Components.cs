@@ -68,23 +68,17 @@ namespace UnityEngine
 		}
 	}
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
 
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 	}
 	public class BoxCollider : Collider { }
-	public class SphereCollider : Collider { }
-	public class CapsuleCollider : Collider { }
-	public class MeshCollider : Collider { }
 
 	public class Camera : Behaviour
 	{
 		public bool orthographic;
 		public float orthographicSize = 5;
-		public float fieldOfView = 60;
 		public static Camera main {
 			get {
 				GameObject g = GameObject.FindWithTag ("MainCamera");
@@ -120,7 +114,6 @@ namespace UnityEngine
 		public void Pause () { isPlaying = false; }
 		public void Stop () { isPlaying = false; }
 		public void PlayOneShot (AudioClip c) { }
-		public void PlayOneShot (AudioClip c, float volumeScale) { }
 	}
 
 	public class ParticleSystem : Component
@@ -132,7 +125,6 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		public bool IsName (string name) { return false; }
 	}
 
 	/// Keeps the parameters set and the state asked for.
@@ -145,14 +137,7 @@ namespace UnityEngine
 
 		public void SetBool (string name, bool value) { parameters [name] = value; }
 		public bool GetBool (string name) { return parameters.TryGetValue (name, out object v) && v is bool b && b; }
-		public void SetInteger (string name, int value) { parameters [name] = value; }
-		public int GetInteger (string name) { return parameters.TryGetValue (name, out object v) && v is int i ? i : 0; }
-		public void SetFloat (string name, float value) { parameters [name] = value; }
-		public float GetFloat (string name) { return parameters.TryGetValue (name, out object v) && v is float f ? f : 0; }
-		public void SetTrigger (string name) { parameters [name] = true; }
-		public void Play (string stateName) { state = stateName; playing = true; }
 		[Obsolete] public void Stop () { playing = false; }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo (int layerIndex) { return new AnimatorStateInfo (); }
 	}
 
 	public class Canvas : Behaviour

@@ -380,7 +380,7 @@ namespace UnityEngine
 			for (Type t = src.GetType (); t != typeof (MonoBehaviour) && t != typeof (Behaviour) && t != typeof (Component); t = t.BaseType) {
 				bool engine = t.Assembly == typeof (Engine).Assembly;
 				foreach (var f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsInitOnly || !(engine ? f.IsPublic : Serialized (f))) continue;
+					if (f.IsInitOnly || !(engine ? f.IsPublic || f.FieldType.IsValueType || f.FieldType == typeof (string) : Serialized (f))) continue;
 					object v = f.GetValue (src);
 					Type ft = f.FieldType;
 					if (v is Object o) {

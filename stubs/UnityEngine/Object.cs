@@ -127,7 +127,6 @@ namespace UnityEngine
 
 		public static GameObject Find (string name) { return Engine.Find (name); }
 		public static GameObject FindWithTag (string tag) { return Engine.FindWithTag (tag).FirstOrDefault (); }
-		public static GameObject FindGameObjectWithTag (string tag) { return FindWithTag (tag); }
 		public static GameObject[] FindGameObjectsWithTag (string tag) { return Engine.FindWithTag (tag).ToArray (); }
 	}
 
@@ -176,7 +175,6 @@ namespace UnityEngine
 					Engine.Call (mb, value ? "OnEnable" : "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled { get { return enabledFlag && !ReferenceEquals (go, null) && go.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -204,9 +202,7 @@ namespace UnityEngine
 		public void InvokeRepeating (string methodName, float time, float repeatRate) { Engine.Invoke (this, methodName, time, repeatRate); }
 		public void CancelInvoke () { Engine.invokes.RemoveAll (i => i.owner == this); }
 		public void CancelInvoke (string methodName) { Engine.invokes.RemoveAll (i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking (string methodName) { return Engine.invokes.Any (i => i.owner == this && i.method == methodName); }
 
-		public static void print (object message) { Debug.Log (message); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -233,8 +229,6 @@ namespace UnityEngine
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler (value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint (Vector3 p) { return position + rotation * Vector3.Scale (lossyScale, p); }
 		public Vector3 InverseTransformPoint (Vector3 p)
@@ -245,8 +239,6 @@ namespace UnityEngine
 		public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS (position, rotation, lossyScale); } }
 
 		public void Rotate (Vector3 eulers) { lrot = lrot * Quaternion.Euler (eulers); }
-		public void Rotate (float x, float y, float z) { Rotate (new Vector3 (x, y, z)); }
-		public void Translate (Vector3 v) { position = position + rotation * v; }
 		public void LookAt (Transform target) { LookAt (target.position); }
 		public void LookAt (Vector3 target)
 		{
@@ -271,11 +263,9 @@ namespace UnityEngine
 				rotation = wr;
 			}
 		}
-		public void DetachChildren () { foreach (var c in children.ToArray ()) c.SetParent (null); }
 		public Transform root { get { Transform t = this; while (!ReferenceEquals (t.parentRaw, null)) t = t.parentRaw; return t; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild (int index) { return children [index]; }
-		public bool IsChildOf (Transform p) { for (Transform t = this; !ReferenceEquals (t, null); t = t.parentRaw) if (t == p) return true; return false; }
 		public IEnumerator GetEnumerator () { return children.ToArray ().GetEnumerator (); }
 
 		public Transform Find (string path)

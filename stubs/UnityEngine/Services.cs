@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static int frameCount { get { return Engine.frame; } }
 		public static float timeScale { get { return scale; } set { scale = value; } }
 
 		internal static void Advance (float dt)
@@ -37,7 +36,6 @@ namespace UnityEngine
 	{
 		public TouchPhase phase { get; set; }
 		public Vector2 position { get; set; }
-		public int fingerId { get; set; }
 	}
 
 	public static class Input
@@ -48,7 +46,6 @@ namespace UnityEngine
 
 		public static bool GetKey (string name) { return down.Contains (name); }
 		public static bool GetKeyDown (string name) { return down.Contains (name); }
-		public static bool GetKeyUp (string name) { return up.Contains (name); }
 		public static bool GetButton (string name) { return down.Contains (name); }
 		public static bool GetButtonDown (string name) { return down.Contains (name); }
 		public static bool GetButtonUp (string name) { return up.Contains (name); }
@@ -83,8 +80,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log (object message) { Engine.Log.WriteLine (message); }
-		public static void Log (object message, Object context) { Log (message); }
-		public static void LogWarning (object message) { Engine.Log.WriteLine ("Warning: " + message); }
 		public static void LogError (object message) { Engine.Log.WriteLine ("Error: " + message); }
 		public static void LogException (Exception e) { Engine.Error (e); }
 	}
@@ -118,7 +113,6 @@ namespace UnityEngine
 
 		public static bool HasKey (string key) { return Values.ContainsKey (key); }
 		public static void DeleteKey (string key) { if (Values.Remove (key)) Save (); }
-		public static void DeleteAll () { Values.Clear (); Save (); }
 		public static void SetInt (string key, int value) { Set (key, "i" + value); }
 		public static void SetFloat (string key, float value) { Set (key, "f" + value.ToString ("R", System.Globalization.CultureInfo.InvariantCulture)); }
 		public static void SetString (string key, string value) { Set (key, "s" + value); }
@@ -144,7 +138,6 @@ namespace UnityEngine
 		public static string persistentDataPath { get { return Engine.DataPath; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-		public static bool isEditor { get { return false; } }
 		public static void Quit () { Engine.QuitRequested = true; Debug.Log ("Application.Quit"); }
 		public static void OpenURL (string url) { Debug.Log ("Application.OpenURL " + url); }
 		public static void CaptureScreenshot (string filename)
@@ -191,7 +184,6 @@ namespace UnityEngine
 	{
 		public static Object Load (string path) { return Engine.Load (path, null); }
 		public static Object Load (string path, Type systemTypeInstance) { return Engine.Load (path, systemTypeInstance); }
-		public static T Load<T> (string path) where T : Object { return (T)Engine.Load (path, typeof (T)); }
 		public static Object GetBuiltinResource (Type type, string path) { return Engine.Load (path, type); }
 		public static void UnloadUnusedAssets () { }
 	}
@@ -200,7 +192,6 @@ namespace UnityEngine
 	{
 		public Collider collider { get; set; }
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Vector3 point { get; set; }
 	}
 
 	public static class Physics
@@ -234,7 +225,6 @@ namespace UnityEngine
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>> ();
 		public void AddField (string fieldName, string value) { fields.Add (new KeyValuePair<string, string> (fieldName, value)); }
 		public void AddField (string fieldName, int i) { AddField (fieldName, i.ToString ()); }
-		public byte[] data { get { return Encoding.UTF8.GetBytes (string.Join ("&", fields.Select (f => WebUtility.UrlEncode (f.Key) + "=" + WebUtility.UrlEncode (f.Value)))); } }
 	}
 
 	/// Real HTTP, through the same proxy setting as the game's HttpWebRequest (WebRequest.DefaultWebProxy).

@@ -11,8 +11,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> listeners = new List<UnityAction> ();
 		public void AddListener (UnityAction call) { listeners.Add (call); }
-		public void RemoveListener (UnityAction call) { listeners.Remove (call); }
-		public void RemoveAllListeners () { listeners.Clear (); }
 		public void Invoke () { foreach (var l in listeners.ToArray ()) l (); }
 	}
 }
@@ -28,9 +26,9 @@ namespace UnityEngine.UI
 
 	public class Text : Graphic
 	{
-		public string text = "";
+		string value = "";
+		public string text { get { return value; } set { this.value = value ?? ""; } }
 		public Font font;
-		public int fontSize = 14;
 	}
 
 	public class Image : Graphic
@@ -72,7 +70,6 @@ namespace UnityEngine.EventSystems
 	public class PointerEventData
 	{
 		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
 	}
 	public interface IBeginDragHandler { void OnBeginDrag (PointerEventData eventData); }
 	public interface IDragHandler { void OnDrag (PointerEventData eventData); }
