@@ -52,6 +52,22 @@ public class StartTests
 	}
 
 	[Fact]
+	public void TheDungeonMenuListsTheGroupsTheirDungeonsAndEntersOne ()
+	{
+		using (var g = new Game ()) {
+			Assert.True (g.InTown ());
+			g.Do ("call main clickDungeonMenu");
+			Assert.Contains ("name: Dungeons", g.Do ("show frontCanvas/dungeonSelect"));
+			g.Do ("click frontCanvas/dungeonSelect/Mask/GridGroup/dungeonGroup(Clone)");
+			Assert.Contains ("name: Old Cellar", g.Do ("show frontCanvas/dungeonSelect"));
+			g.Do ("click frontCanvas/dungeonSelect/Mask/GridGroup/dungeonList(Clone)");
+			Assert.True (g.RunUntil (() => g.GC.dungeonStates == 3 && g.GC.newdungeon.active));
+			Assert.Equal (1001, g.GC.newdungeon.dungeonData.id);
+			Assert.False (GameObject.Find ("frontCanvas").transform.Find ("menuPanel").gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
 	public void MaintenanceShowsTheUpdatePanel ()
 	{
 		using (var g = new Game (configure: s => s.MaintenanceFlg = true)) {
