@@ -9,7 +9,8 @@ public static class Scene
 {
 	public static void Build ()
 	{
-		// prefabs: the classes they carry that the code can't name, and their tags
+		// prefabs: the classes they carry that the code finds only as a base class (the bosses) or reaches only by
+		// SendMessage, and their tags
 		Engine.RegisterPrefab ("boss/boss0", typeof (boss0Controller));
 		Engine.RegisterPrefab ("boss/boss1", typeof (boss1Controller));
 		Engine.RegisterPrefab ("boss/boss4", typeof (boss4Controller));
