@@ -16,7 +16,7 @@
 //   call OBJECT METHOD [ARG]   what a button wired in the scene would call, through SendMessage
 //   frames N              run N frames (1/30 s each)
 //   show PATH             print that object's subtree: names, texts, inactive ones marked
-//   quit
+//   quit                  the app closes (it is paused, then quits)
 using System;
 using System.IO;
 using System.Linq;
@@ -90,7 +90,7 @@ public static class Program
 				Show (Find (w [1]).transform, "", output);
 				break;
 			case "quit":
-				Engine.QuitRequested = true;
+				Engine.Quit ();
 				break;
 			default:
 				output.AppendLine ("? key NAME | touch PHASE X Y | click PATH | call OBJECT METHOD [ARG] | frames N | show PATH | quit");

@@ -97,7 +97,7 @@ public class inventory : MonoBehaviour {
 		statusPanel.transform.FindChild ("sttx1").GetComponent<Text> ().text = equip_deffence.ToString ();
 		statusPanel.transform.FindChild ("sttx2").GetComponent<Text> ().text = (101 + equip_hp + GM.MyData.drinkingParam[2]).ToString ();		
 		statusPanel.transform.FindChild ("sttx3").GetComponent<Text> ().text = equip_critical.ToString ();
-		statusPanel.transform.FindChild ("sttx4").GetComponent<Text> ().text = (GM.MyData.drinkingParam[0] * 10 + GM.MAXBLOODTIME * 10 + GM.MyData.extendBlood * 10 + GM.MyData.drinkingParam[0] * 10).ToString ();
+		statusPanel.transform.FindChild ("sttx4").GetComponent<Text> ().text = (GM.MyData.drinkingParam[0] * 10 + GM.MAXBLOODTIME * 10 + GM.MyData.extendBlood * 10).ToString ();
 		setStatusDif ();
 	}
 

@@ -12,6 +12,7 @@ public class itemShop : MonoBehaviour
 	{
 		if (Input.GetButtonUp ("Fire2")) {
 			closeItemshop ();
+			return;
 		}
 		//アドジェムタイマー
 		if (shopKind == 0) {

@@ -122,7 +122,9 @@ public class main : MonoBehaviour {
 		status.FindChild("potal").GetComponent<Text>().text = GM.MyData.potalStone.ToString();
 	}
 
+	// the bar's drink lasts one run
 	public void backFromGame () {
+		GM.MyData.drinkingParam = new int[6];
 		GM.MyData.save();
 		enterTown();
 	}

@@ -427,7 +427,14 @@ public class savedata : MonoBehaviour
 
     private void Start() { }
 
-    private void OnApplicationPause(bool pauseStatus) { }
+    private void OnApplicationPause(bool pauseStatus)
+    {
+        if (pauseStatus)
+        {
+            save();
+            GameObject.Find("gameController").GetComponent<gameController>().saveTempData();
+        }
+    }
 
     private IEnumerator setPushToken()
     {

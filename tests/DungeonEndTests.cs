@@ -243,6 +243,26 @@ public class DungeonEndTests
 		}
 	}
 
+	[Fact]
+	public void AFloorClosedMidRunResumesAtTheNextStart ()
+	{
+		string save = Directory.CreateTempSubdirectory ().FullName, server = Directory.CreateTempSubdirectory ().FullName;
+		float blood;
+		using (var g = new Game (save, serverState: server)) {
+			Floor.EnterDepths (g);
+			g.Do ("frames 60");
+			blood = g.GC.dungeonTime;
+			g.Do ("quit");
+		}
+		using (var g = new Game (save, serverState: server)) {
+			Assert.True (Floor.Ready (g, 0));
+			Assert.Equal (1, g.GC.dungeonStates);
+			Assert.Equal ("B1", Floor.Text ("gameCanvas/HUD/floor"));
+			Assert.InRange (g.GC.dungeonTime, blood - 5, blood);
+			Assert.Empty (Engine.Errors);
+		}
+	}
+
 	// ---- the rules: the retry's price, the lost gold ----
 
 	[Fact]

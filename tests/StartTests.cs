@@ -48,6 +48,9 @@ public class StartTests
 			Assert.Equal (items + 1, GM.MyData.items.Count);
 			Assert.InRange (GM.MyData.items.Last ().kind, 20, 22);
 			Assert.True (GM.MyData.AdTime [0] > 0);
+			g.Do ("key Fire2");	// the shop closes, and its video timer stops with it
+			Assert.False (GameObject.Find ("frontCanvas").transform.Find ("itemShop").gameObject.activeSelf);
+			Assert.Empty (Engine.Errors);
 		}
 	}
 

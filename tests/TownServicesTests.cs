@@ -62,6 +62,25 @@ public class TownServicesTests
 		}
 	}
 
+	[Fact]
+	public void TheDrinkShowsInTheInventoryLastsOneRunAndTheBarServesAgain ()
+	{
+		using (var g = new Game ()) {
+			WalkToTheBar (g);
+			g.Do ("key Fire1");
+			g.Do ("key Fire1");
+			g.Do ("call frontCanvas/inventory showInventory_box");
+			string shown = Text ("frontCanvas/inventory/statusPanel/sttx4").text;
+			g.Do ("call frontCanvas/inventory closeInventory");
+			DieOnB1 (g);
+			Assert.Equal ((g.GC.dungeonTimeMax * 10).ToString (), shown);	// the run's blood cap
+			LeaveDyingMessage (g);
+			Assert.All (GM.MyData.drinkingParam, p => Assert.Equal (0, p));
+			Assert.True (Floor.WalkTo (g, Floor.Cells (g, 75, 0).Single (), Floor.DialogOpen));
+			Assert.Contains ("Drink it? (50G)", Text ("frontCanvas/dialog/waku/comment").text);
+		}
+	}
+
 	// ---- settings ----
 
 	static void Drag (string bar, float x)
@@ -200,9 +219,7 @@ public class TownServicesTests
 	// enters B1 through the gate and gives up there (pause, quit): the game-over panel
 	static void DieOnB1 (Game g)
 	{
-		WalkToTheGate (g);
-		g.Do ("key Fire1");
-		Assert.True (g.RunUntil (() => g.GC.dungeonStates == 1 && g.GC.nowPlaying && !g.Player.nowMoving));
+		Floor.EnterDepths (g);
 		g.Do ("call gameController pauseClick");
 		g.Do ("call gameController pauseQuitClick");
 		g.Do ("key Fire1");

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -92,6 +93,22 @@ public class TownShopTests
 			Assert.Equal (GM.message [5], Buy (g, "goods4"));
 			g.Do ("key Fire2");
 			Assert.Equal ("10/10", Text ("frontCanvas/menuPanel/status/arrow"));
+		}
+	}
+
+	[Fact]
+	public void APurchaseIsKeptWhenTheAppIsClosed ()
+	{
+		string save = Directory.CreateTempSubdirectory ().FullName, server = Directory.CreateTempSubdirectory ().FullName;
+		using (var g = new Game (save, serverState: server)) {
+			Assert.True (g.InTown ());
+			Walk (g, "up up up up up up left up up up left left up");
+			Assert.Equal (GM.message [15], Buy (g, "goods2"));
+			g.Do ("quit");
+		}
+		using (var g = new Game (save, serverState: server)) {
+			Assert.True (g.InTown ());
+			Assert.Equal ((85, 6), (GM.MyData.gold, GM.MyData.itemArrow));
 		}
 	}
 

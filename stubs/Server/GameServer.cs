@@ -210,8 +210,9 @@ public class GameServer : IDisposable
 				if (string.IsNullOrEmpty(id.identifier) || !State.Users.ContainsKey(id.identifier)) {
 					id.identifier = ServerState.RandomText(32, "0123456789abcdef");
 					State.Users[id.identifier] = new ServerUser { Token = ServerState.RandomText(40, "0123456789abcdefghijklmnopqrstuvwxyz") };
-					State.Save(nameof(State.Users));
 				}
+				State.Users[id.identifier].PushToken = id.pushToken;
+				State.Save(nameof(State.Users));
 				id.APITOKEN = State.Users[id.identifier].Token;
 				answer = id;
 				break;

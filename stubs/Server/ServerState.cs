@@ -13,6 +13,7 @@ public class ServerUser
 	public string Token;       // the raw APITOKEN issued to this identifier
 	public byte[] Data;        // the packed savedata last stored by Users/saveData
 	public string Name;        // its userName, for the rankings
+	public string PushToken;   // the push registration sent with the token request
 }
 
 public class ServerResult

@@ -74,6 +74,19 @@ namespace UnityEngine
 			PlayerPrefs.Reload ();
 		}
 
+		/// The app closes, as a phone sends it to the background and ends it: OnApplicationPause(true), then
+		/// OnApplicationQuit, to the running behaviours; the host's loop then ends.
+		public static void Quit ()
+		{
+			foreach (var mb in behaviours.ToArray ()) {
+				MethodInfo m = FindMethod (mb.GetType (), "OnApplicationPause", true);
+				if (Runs (mb) && m != null && m.GetParameters ().Length == 1) Invoke (m, mb, new object[] { true });
+			}
+			foreach (var mb in behaviours.ToArray ())
+				if (Runs (mb)) Call (mb, "OnApplicationQuit");
+			QuitRequested = true;
+		}
+
 		/// A key or button ("up", "space", "Fire1", ...) pressed in the next frame and released in the one after.
 		public static void PressKey (string name) { Input.Press (name); }
 
