@@ -275,6 +275,66 @@ public class main : MonoBehaviour {
 		GC.startDungeon(getMap(systemMaps, TUTRIAL_ID), -4);
 	}
 
+	// ------------------------------------ heroes ----
+
+	// a row per job (its name, description and model); the rows are built once, the job list does not change
+	public void showHeroSelect () {
+		GC.playSE(1);
+		GameObject panel = frontCanvas.transform.FindChild("heroSelect").gameObject;
+		panel.SetActive(true);
+		Transform grid = panel.transform.FindChild("Mask/GridGroup");
+		if (grid.childCount == 0) {
+			foreach (jobLibrary job in jobs) {
+				GameObject row = Instantiate((GameObject)Resources.Load("UIparts/heroList"), new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+				row.transform.SetParent(grid);
+				row.name = "hero" + job.objectID;
+				row.transform.FindChild("description").GetComponent<Text>().text = job.description;
+				GameObject model = Instantiate((GameObject)Resources.Load("players/player" + job.objectID), new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+				model.transform.SetParent(row.transform);
+				model.AddComponent<heroSelect>();
+				int id = job.objectID;
+				row.GetComponent<Button>().onClick.AddListener(() => { clickHero(id); });
+			}
+		}
+		setHeroSelect(true);
+	}
+
+	// the current hero's name is marked and its model spins while the panel is open (sw); the others face front
+	void setHeroSelect (bool sw) {
+		Transform grid = frontCanvas.transform.FindChild("heroSelect/Mask/GridGroup");
+		foreach (jobLibrary job in jobs) {
+			Transform row = grid.FindChild("hero" + job.objectID);
+			bool current = job.objectID == nowHero.id;
+			row.FindChild("name").GetComponent<Text>().text = current ? "<color=yellow>" + job.name + "</color>" : job.name;
+			heroSelect model = row.GetComponentInChildren<heroSelect>();
+			model.setActiveSW(sw);
+			if (current) {
+				model.changeCurrentHero(true);
+			} else {
+				model.setCurrentHero(false);
+			}
+		}
+	}
+
+	// an owned hero becomes the current one (saved) and the town's hero takes its model; one not owned is refused
+	public void clickHero (int id) {
+		GC.playSE(1);
+		if (!GM.MyData.isOwnedHero(id)) {
+			mainMessage.view(GM.message[256]);
+			return;
+		}
+		nowHero = GM.MyData.setCurrentHero(id);
+		GM.MyData.save();
+		GC.playerScript.changeChara();
+		setHeroSelect(true);
+	}
+
+	public void closeHeroSelect () {
+		GC.playSE(1);
+		setHeroSelect(false);
+		frontCanvas.transform.FindChild("heroSelect").gameObject.SetActive(false);
+	}
+
 	// ------------------------------------ ads ----
 
 	public void showReward (string place) {

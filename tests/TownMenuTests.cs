@@ -1,10 +1,11 @@
 using System.IO;
 using System.Linq;
+using MsgPack;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// the town's menus: inventory, quest board and report, library, and the hero the game starts with
+// the town's menus: inventory, quest board and report, library, the hero the game starts with and the hero panel
 public class TownMenuTests
 {
 	static string Text (string path) { return TownShopTests.Text (path); }
@@ -339,6 +340,44 @@ public class TownMenuTests
 			Assert.Equal (2, GameObject.Find ("main").GetComponent<main> ().nowHero.id);
 			Assert.Equal (new[] { 1, 2 }, GM.MyData.myHeros.Select (h => h.id));
 			Assert.Equal ("player2(Clone)", g.Player.player.name);
+		}
+	}
+
+	static heroSelect Model (int hero) { return Program.Find ("frontCanvas/heroSelect/Mask/GridGroup/hero" + hero).GetComponentsInChildren<heroSelect> (true).Single (); }
+
+	[Fact]
+	public void TheHeroPanelMakesAnOwnedHeroCurrentAndRefusesOneNotOwned ()
+	{
+		using (var g = new Game ()) {
+			Assert.True (g.InTown ());
+			main m = GameObject.Find ("main").GetComponent<main> ();
+			GameObject hero = g.Player.player;
+			g.Do ("call main showHeroSelect");
+			Assert.Equal ("<color=yellow>Adventurer</color>", Text ("frontCanvas/heroSelect/Mask/GridGroup/hero1/name"));
+			Assert.Equal ("Ranger", Text ("frontCanvas/heroSelect/Mask/GridGroup/hero2/name"));
+			Assert.True (Model (1).selected && Model (1).activesw);
+
+			g.Do ("click frontCanvas/heroSelect/Mask/GridGroup/hero2");
+			Assert.Equal (GM.message [256], Text ("frontCanvas/messageView/waku/comment"));
+			Assert.Equal (1, m.nowHero.id);
+			Assert.Equal (1, GM.MyData.selectedHero);
+			Assert.Same (hero, g.Player.player);
+			g.Do ("call frontCanvas/messageView clickMe");
+
+			GM.MyData.addHero (2);
+			g.Do ("click frontCanvas/heroSelect/Mask/GridGroup/hero2");
+			Assert.Equal (2, m.nowHero.id);
+			Assert.Equal ("player2(Clone)", g.Player.player.name);
+			Assert.True (hero == null);
+			Assert.Equal (2, new ObjectPacker ().Unpack<savedata> (g.Server.State.Users [GM.MyData.identifier].Data).selectedHero);
+			Assert.Equal ("<color=yellow>Ranger</color>", Text ("frontCanvas/heroSelect/Mask/GridGroup/hero2/name"));
+			Assert.True (Model (2).selected);
+			Assert.False (Model (1).selected);
+
+			g.Do ("call main closeHeroSelect");
+			Assert.False (Panel ("heroSelect").activeSelf);
+			Assert.False (Model (2).activesw);
+			Assert.Empty (Engine.Errors);
 		}
 	}
 }
