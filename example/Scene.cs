@@ -27,6 +27,8 @@ public static class Scene
 		Engine.RegisterPrefab ("event/fallFloor0", typeof (fallFloor));
 		Engine.RegisterPrefab ("event/needletrap0/needle", typeof (needletrap));
 		Engine.RegisterPrefab ("event/lever0", typeof (arrowTarget));
+		// the "!" over a monster that wakes, reached only by SendMessage ("initialize")
+		Engine.RegisterPrefab ("UIparts/exclamation", typeof (worldspaceUI));
 		// the coins that fly to the gold counter, reached only by SendMessage ("initialize")
 		Engine.RegisterPrefab ("effects2D/goldChip", typeof (drainAnime));
 		// the hero's arrow and bomb, reached only by SendMessage ("initialize")
@@ -51,6 +53,7 @@ public static class Scene
 		Add<config_bar> ("frontCanvas/config/configGroup/pnl/SE/seBar", true).barKind = 2;
 		Add<config> ("frontCanvas/config", false);
 		Engine.SceneObject ("frontCanvas/config/migratecodeview").SetActive (false);
+		Engine.SceneObject ("frontCanvas/config/configGroup/pnl/base4/InputField").AddComponent<InputField> ();	// the transfer code's
 		Add<itemShop> ("frontCanvas/itemShop", false);
 		Add<questBoard> ("frontCanvas/questboard", false);
 		Add<library> ("frontCanvas/library", false);

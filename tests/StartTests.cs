@@ -63,6 +63,9 @@ public class StartTests
 			Assert.Contains ("name: Dungeons", g.Do ("show frontCanvas/dungeonSelect"));
 			g.Do ("click frontCanvas/dungeonSelect/Mask/GridGroup/dungeonGroup(Clone)");
 			Assert.Contains ("name: Old Cellar", g.Do ("show frontCanvas/dungeonSelect"));
+			g.Do ("click frontCanvas/dungeonSelect/Mask/GridGroup/dungeonList(Clone)#2");	// the vault is not open yet
+			Assert.Equal (GM.message [250], TownShopTests.Text ("frontCanvas/messageView/waku/comment"));
+			g.Do ("call frontCanvas/messageView clickMe");
 			g.Do ("click frontCanvas/dungeonSelect/Mask/GridGroup/dungeonList(Clone)");
 			Assert.True (g.RunUntil (() => g.GC.dungeonStates == 3 && g.GC.newdungeon.active));
 			Assert.Equal (1001, g.GC.newdungeon.dungeonData.id);

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -83,15 +82,7 @@ public class TownServicesTests
 
 	// ---- settings ----
 
-	static void Drag (string bar, float x)
-	{
-		config_bar b = Obj ("frontCanvas/config/configGroup/pnl/" + bar).GetComponent<config_bar> ();
-		var pointer = new PointerEventData ();
-		b.OnBeginDrag (pointer);
-		Engine.Touch (TouchPhase.Moved, x, 0);
-		b.OnDrag (pointer);
-		b.OnEndDrag (pointer);
-	}
+	static void Drag (Game g, string bar, float dx) { g.Do ("drag frontCanvas/config/configGroup/pnl/" + bar + " " + dx); }
 
 	[Fact]
 	public void SettingsAreKeptAndAppliedAtTheNextStart ()
@@ -105,15 +96,15 @@ public class TownServicesTests
 			Assert.True (GM.ScreenWidth > GM.ScreenHeight);	// landscape at once, through main.setOrien
 			Assert.True (Shown ("frontCanvas/config/configGroup/pnl/landscape/on"));
 			Assert.True (Shown ("frontCanvas/config/configGroup/pnl/tapmode/off"));
-			Drag ("BGM/bgmBar", 138);
-			Drag ("SE/seBar", -138);
-			Drag ("flick/touchBar", 0);
+			Drag (g, "BGM/bgmBar", 138);	// from the middle, where 0.5 stands
+			Drag (g, "SE/seBar", -138);
+			Drag (g, "flick/touchBar", -900);
 			g.Do ("call frontCanvas/config clickCloseConfig");
 			Assert.False (Shown ("frontCanvas/config"));
 			Assert.Equal (0, PlayerPrefs.GetInt ("shadow"));
 			Assert.Equal (0.75f, PlayerPrefs.GetFloat ("bgmVolume"));
 			Assert.Equal (0.25f, PlayerPrefs.GetFloat ("seVolume"));
-			Assert.Equal (30f, PlayerPrefs.GetFloat ("touchDistance"));
+			Assert.Equal (60f, PlayerPrefs.GetFloat ("touchDistance"));
 			Assert.Equal (1, PlayerPrefs.GetInt ("Landscape"));
 
 			GM.shadow = GM.sound = GM.tapMode = true;	// what a new process starts with
@@ -128,7 +119,7 @@ public class TownServicesTests
 				Assert.True (again.Player.VirtualPad.activeSelf);
 				Assert.Equal (0.75f, again.GC.audioSourceBGM.volume);
 				Assert.Equal (0.25f, again.GC.audioSource.volume);
-				Assert.Equal (30f, GM.touchDistance);
+				Assert.Equal (60f, GM.touchDistance);
 				Assert.True (GM.ScreenWidth > GM.ScreenHeight);
 				again.Do ("call frontCanvas/config clickConfig");	// the knobs stand where they were left
 				Assert.Equal (138f, Obj ("frontCanvas/config/configGroup/pnl/BGM/bgmBar").GetComponent<RectTransform> ().anchoredPosition.x);
@@ -144,8 +135,8 @@ public class TownServicesTests
 		using (var g = new Game ()) {
 			Assert.True (g.InTown ());
 			g.Do ("call frontCanvas/config clickConfig");
-			Drag ("BGM/bgmBar", 900);
-			Drag ("flick/touchBar", -900);
+			Drag (g, "BGM/bgmBar", 900);
+			Drag (g, "flick/touchBar", -900);
 			Assert.Equal (1f, GM.bgmVolume);
 			Assert.Equal (60f, GM.touchDistance);	// left is the longest swipe
 			g.Do ("call frontCanvas/config clickReset");
@@ -158,7 +149,7 @@ public class TownServicesTests
 	static void TypeTransferKey (Game g, string key)
 	{
 		g.Do ("call frontCanvas/config clickConfig");
-		Text ("frontCanvas/config/configGroup/pnl/base4/InputField/Text").text = key;
+		g.Do ("type frontCanvas/config/configGroup/pnl/base4/InputField " + key);
 		g.Do ("call frontCanvas/config clickRetrive");
 	}
 
