@@ -10,10 +10,10 @@ public static class Scene
 	public static void Build ()
 	{
 		// prefabs: the classes they carry that the code finds only as a base class (the bosses) or reaches only by
-		// SendMessage, and their tags
-		Engine.RegisterPrefab ("boss/boss0", typeof (boss0Controller));
-		Engine.RegisterPrefab ("boss/boss1", typeof (boss1Controller));
-		Engine.RegisterPrefab ("boss/boss4", typeof (boss4Controller));
+		// SendMessage or the engine's contacts, and their tags and layers
+		Engine.RegisterPrefab ("boss/boss0", typeof (boss0Controller), typeof (bossColider));
+		Engine.RegisterPrefab ("boss/boss1", typeof (boss1Controller), typeof (bossColider));
+		Engine.RegisterPrefab ("boss/boss4", typeof (boss4Controller), typeof (bossColider));
 		// the menus' row buttons, reached only by SendMessage ("initialize")
 		Engine.RegisterPrefab ("UIparts/goods", typeof (shopItem));
 		Engine.RegisterPrefab ("UIparts/goodsAD", typeof (shopItem));
@@ -32,12 +32,17 @@ public static class Scene
 		// the hero's arrow and bomb, reached only by SendMessage ("initialize")
 		Engine.RegisterPrefab ("effects/arrow", typeof (itemArrow));
 		Engine.RegisterPrefab ("effects/bomball", typeof (itemBomball));
+		// the hero's fire frame: its flames (a particle system) and its script, which ends it after 3 s
+		Engine.RegisterPrefab ("effects/fireframe", typeof (fireframe), typeof (ParticleSystem));
 		string[] tags = {
 			"mapchips/", "mapchips", "monsters/", "monster", "NPC/", "monster", "boss/", "boss", "effects/", "effects",
 			"magic/", "effects", "event/", "event", "treasure/", "event", "itemObj/", "event", "campaign/", "event",
 			"event/box", "box", "event/lever", "switch", "event/raft", "raft", "event/switch", "switch", "event/brokenwall", "brokable",
 			"event/barrel", "brokable", "event/fallFloor", "floor", "event/bloodarea", "blood", "effects/bomball", "bomb" };
 		for (int i = 0; i < tags.Length; i += 2) Engine.TagPrefabs (tags [i], tags [i + 1]);
+		// what the hero's step looks for with a ray: a boss to bump, a raft to board
+		Engine.LayerPrefabs ("boss/", "BossRaft");
+		Engine.LayerPrefabs ("event/raft", "BossRaft");
 
 		// the front canvas: menus, dialogs and panels (closed until opened)
 		GameObject front = Engine.SceneObject ("frontCanvas");

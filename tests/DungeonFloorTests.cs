@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -10,17 +11,33 @@ public class DungeonFloorTests
 {
 	static string ClearText (Game g, string path) { return g.GC.clearPanel.transform.Find (path).GetComponent<Text> ().text; }
 
-	/// Shoots the HUD's arrows at the boss until it dies; each arrow's hit is raised as the engine's physics would.
+	/// Walks after the boss (a step into it is a bump) until done holds.
+	static bool Chase (Game g, bossController boss, Func<bool> done)
+	{
+		for (int i = 0; i < 300; i++)
+			if (Floor.WalkTo (g, boss.x + boss.y * Floor.D (g).map.xsize, done, 1)) return true;
+		return false;
+	}
+
+	/// The hero stands beside the boss, facing it, and can act.
+	static bool Beside (Game g, bossController boss)
+	{
+		return Floor.Facing (g) == boss.x + boss.y * Floor.D (g).map.xsize && !g.Player.nowMoving && !g.Player.attack;
+	}
+
+	/// Shoots the HUD's arrows at the boss from beside it until it dies; the arrows do some of it.
 	static void KillBoss (Game g)
 	{
 		bossController boss = Floor.D (g).bosstemp.GetComponent<bossController> ();
-		var shot = new HashSet<GameObject> ();
+		int byArrows = 0;
 		for (int i = 0; i < 10 && boss.hp > 0; i++) {
+			Assert.True (Chase (g, boss, () => Beside (g, boss) || boss.hp <= 0));
+			int hp = boss.hp;
 			g.Do ("call gameController itemArrowClick");
-			foreach (GameObject arrow in GameObject.FindGameObjectsWithTag ("effects"))
-				if (arrow.GetComponents<itemArrow> ().Length > 0 && shot.Add (arrow)) arrow.SendMessage ("OnTriggerEnter", boss.GetComponent<Collider> ());
+			byArrows += hp - boss.hp;
 		}
 		Assert.Equal (0, boss.hp);
+		Assert.True (byArrows > 0);
 	}
 
 	/// A floor with the side dungeon's portal (action 89).
@@ -105,6 +122,31 @@ public class DungeonFloorTests
 			Assert.True (Floor.WalkTo (g, Floor.Cells (g, 49).Single (), () => g.GC.floorLevel == 20));
 			Assert.True (Floor.Ready (g, 20));
 			Assert.Equal ((1, "B21"), (g.GC.dungeonStates, Floor.Text ("gameCanvas/HUD/floor")));
+			Assert.Empty (Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void TheBossTakesABumpAndABombAndStrikesBack ()
+	{
+		using (var g = new Game ()) {
+			Floor.EnterDepths (g, 20, 99);
+			bossController boss = Floor.D (g).bosstemp.GetComponent<bossController> ();
+			Transform bar = g.GC.bosshpBar.GetComponent<bossHpBar> ().hpBar.transform;
+			int hp = g.GC.playerStatus.hp;
+			// woken on the way, it rolls over the hero; a step into it is a bump
+			Assert.True (Chase (g, boss, () => boss.hp < 800));
+			Assert.True (g.GC.playerStatus.hp < hp);
+			// a bomb dropped beside it blasts it; the hero steps back out of reach
+			Assert.True (Chase (g, boss, () => Beside (g, boss)));
+			hp = boss.hp;
+			g.Do ("call gameController itemBomClick");
+			string away = new[] { "down", "left", "up", "right" } [(int)g.Player.direction / 90];
+			g.Do ("key " + away);
+			g.Do ("key " + away);
+			Assert.True (g.RunUntil (() => boss.hp < hp, 90));
+			g.Do ("frames 15");
+			Assert.True (bar.localScale.x < 1f);
 			Assert.Empty (Engine.Errors);
 		}
 	}

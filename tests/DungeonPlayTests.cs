@@ -99,6 +99,27 @@ public class DungeonPlayTests
 
 	static bool WalkTo (Game g, int xy) { return WalkTo (g, xy % g.GC.newdungeon.map.xsize, xy / g.GC.newdungeon.map.xsize); }
 
+	/// Holds the monsters still and stands the hero n cells off the monster on its side d (0 up, 1 down, 2 left, 3 right).
+	static void Beside (Game g, monsterController mon, int d, int n = 1)
+	{
+		g.GC.stopMonster = true;
+		Assert.True (WalkTo (g, mon.x + n * DX [d], mon.y + n * DY [d]));
+	}
+
+	/// Stands beside the monster facing it: two cells off, on a side with room free cells, then a step toward it.
+	/// Returns that side.
+	static int Face (Game g, monsterController mon, int room = 2)
+	{
+		mapData m = g.GC.newdungeon.map;
+		int d = Enumerable.Range (0, 4).First (k => Enumerable.Range (1, room).All (i => {
+			int n = mon.x + i * DX [k] + (mon.y + i * DY [k]) * m.xsize;
+			return m.walkable [n] && m.monsterXY [n] == -1 && m.events [n] == 0;
+		}));
+		Beside (g, mon, d, 2);
+		Step (g, d ^ 1);
+		return d;
+	}
+
 	static List<monsterController> Slimes (Game g) { return g.GC.newdungeon.monster.Where (m => m.monsterLib != null && m.monsterLib.name == "Slime" && m.hp > 0).ToList (); }
 
 	static string Hud (string name) { return GameObject.Find ("gameCanvas").transform.Find ("HUD/" + name).GetComponent<Text> ().text; }
@@ -236,20 +257,24 @@ public class DungeonPlayTests
 				new[] { 0, 1, 2, 3 }, new[] { 0, 3, 2, 1 }, new[] { 0, 1, 2, 3, 0, 1, 2, 3 }, new[] { 0, 3, 2, 1, 0, 3, 2, 1 } };
 			int[] costs = { 5, 50, 20, 50, 50, 30, 50, 100, 150 };
 			for (int s = 0; s < names.Length; s++) {
+				// the fireball flies and the fire frame burns the way of the last stroke (down, up): from above and below
+				// a slime; the meteors fall around the hero
+				int aim = System.Array.IndexOf (new[] { "fire", "fireframe", "meteo" }, names [s]);
+				if (aim >= 0) Beside (g, slimes [aim], aim);
 				g.GC.dungeonTime = g.GC.dungeonTimeMax;	// a full bar for each
 				if (names [s] == "cure") g.GC.playerStatus.hp = 30;
 				Draw (g, strokes [s]);
 				Assert.InRange (g.GC.dungeonTimeMax - g.GC.dungeonTime, costs [s], costs [s] + 1f);
 				switch (names [s]) {
 				case "fire":	// the fireball flies into the slime
-					GameObject.Find ("fireball(Clone)").SendMessage ("OnTriggerEnter", slimes [0].GetComponent<Collider> ());
+					g.Do ("frames 5");
 					Assert.Equal (20 - (int)(g.GC.attackPoint * 1.5f), slimes [0].hp);
 					break;
 				case "cure":
 					Assert.Equal (80, g.GC.playerStatus.hp);
 					break;
-				case "fireframe":	// its flames reach a slime
-					slimes [1].SendMessage ("OnParticleCollision", GameObject.Find ("fireframe"));
+				case "fireframe":	// its flames reach the slime
+					g.Do ("frames 5");
 					Assert.Equal (20 - g.GC.attackPoint, slimes [1].hp);
 					break;
 				case "iron":
@@ -264,10 +289,8 @@ public class DungeonPlayTests
 				case "invisible":
 					Assert.True (g.GC.magicInvisible.nowOn);
 					break;
-				case "meteo":	// a meteor's blast on another slime
-					Assert.True (g.RunUntil (() => GameObject.Find ("bommeteo2(Clone)") != null, 120));
-					GameObject.Find ("bommeteo2(Clone)").SendMessage ("OnTriggerEnter", slimes [2].GetComponent<Collider> ());
-					Assert.True (slimes [2].hp <= 0);
+				case "meteo":	// the meteors' blasts around the hero reach the slime
+					Assert.True (g.RunUntil (() => slimes [2].hp <= 0, 150));
 					break;
 				case "warp":	// to the goal of the floor
 					Idle (g);
@@ -294,19 +317,22 @@ public class DungeonPlayTests
 			mapData m = g.GC.newdungeon.map;
 			List<monsterController> slimes = Slimes (g);
 			// an arrow flies the way the hero faces, into a slime: twice the attack
+			Face (g, slimes [0]);
 			g.Do ("call gameController itemArrowClick");
 			Assert.Equal ("0", Count (g.GC.itemPanel_arrowTx));
-			GameObject.Find ("arrow(Clone)").SendMessage ("OnTriggerEnter", slimes [0].GetComponent<Collider> ());
 			Assert.InRange (slimes [0].hp, 20 - g.GC.attackPoint * 2, 20 - g.GC.attackPoint * 2 + 1);
-			// a bomb lies on the hero's tile (none can step there) and blasts after 2 s
-			int xy = g.Player.x + g.Player.y * m.xsize;
+			// a bomb lies on the hero's tile (none can step there) and blasts after 2 s, on the slime beside it, not on
+			// the hero two steps off
+			int away = Face (g, slimes [1], 4), xy = g.Player.x + g.Player.y * m.xsize, hp = g.GC.playerStatus.hp;
 			g.Do ("call gameController itemBomClick");
 			Assert.Equal ("0", Count (g.GC.itemPanel_bomTx));
 			Assert.False (m.walkable [xy]);
-			Assert.True (g.RunUntil (() => GameObject.Find ("bom(Clone)") != null, 90));
-			GameObject.Find ("bom(Clone)").transform.Find ("bom_fbx").SendMessage ("OnTriggerEnter", slimes [1].GetComponent<Collider> ());
+			Step (g, away);
+			Step (g, away);
+			Assert.True (g.RunUntil (() => m.walkable [xy], 90));
+			g.Do ("frames 5");
 			Assert.True (slimes [1].hp <= 0);
-			Assert.True (m.walkable [xy]);
+			Assert.Equal (hp, g.GC.playerStatus.hp);
 			// a potion gives 50 hp back, a blood potion 50 blood
 			g.GC.playerStatus.hp = 20;
 			g.Do ("call gameController itemPotionClick");

@@ -33,6 +33,13 @@ static class Floor
 	/// The dialog is up and takes an answer (its opening has ended and stopped the time).
 	public static bool DialogOpen () { return Front ("dialog").activeSelf && Time.timeScale == 0f; }
 
+	/// The cell the hero faces.
+	public static int Facing (Game g)
+	{
+		int d = (int)g.Player.direction;
+		return g.Player.x + (d == 90 ? 1 : d == 270 ? -1 : 0) + (g.Player.y + (d == 180 ? 1 : d == 0 ? -1 : 0)) * D (g).map.xsize;
+	}
+
 	/// Walks by arrow keys toward the cell (onto it, or into it when it can't be entered) until done holds.
 	/// Dialogs and tutorial panels on the way are closed with Fire1; no key is pressed while an event holds the game;
 	/// stairs and portals are stepped round.

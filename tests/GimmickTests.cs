@@ -62,10 +62,9 @@ public class GimmickTests
 			Assert.False (Floor.D (g).map.pitfall [At (5, 13)]);
 			Assert.True (Floor.D (g).leverSwitch [0].eventObj.transform.Find ("lever").GetComponent<Animator> ().GetBool ("onswitch"));
 			Assert.True (Floor.WalkTo (g, At (5, 14), () => There (g, 5, 14)));	// over the bridge
-			// an arrow that hits the lever pulls it back
+			// an arrow shot at the lever, from back over the bridge and a step left, pulls it back
+			Assert.True (Floor.WalkTo (g, At (4, 12), () => There (g, 4, 12)));
 			g.Do ("call gameController itemArrowClick");
-			GameObject lever = Floor.D (g).leverSwitch [0].eventObj;
-			GameObject.FindGameObjectsWithTag ("effects").Single (a => a.GetComponents<itemArrow> ().Length > 0).SendMessage ("OnTriggerEnter", lever.GetComponent<Collider> ());
 			Assert.False (Floor.D (g).leverSwitch [0].active);
 			g.Do ("frames 30");
 			Assert.False (Walkable (g, At (5, 13)));
@@ -95,6 +94,7 @@ public class GimmickTests
 			EnterCellar (g);
 			g.GC.stopMonster = true;	// monsters held still: a hit on the way would leave too little hp for the fall
 			Assert.True (Floor.WalkTo (g, At (2, 11), () => There (g, 2, 11)));
+			g.Do ("call gameController itemPotionClick");	// for the needle trap's stab on the way
 			g.Do ("key left");	// the warp pad, to (1,15)
 			Assert.True (g.RunUntil (() => There (g, 1, 15), 300));
 			Assert.True (Floor.WalkTo (g, At (4, 15), () => There (g, 4, 15)));
@@ -110,37 +110,46 @@ public class GimmickTests
 	}
 
 	[Fact]
-	public void TheNeedleTrapStabsTheHeroOnceAStroke ()
+	public void TheNeedleTrapStabsTheHeroWhoStepsOnItOnceAStroke ()
 	{
 		using (var g = new Game ()) {
 			EnterCellar (g);
-			Assert.True (Floor.WalkTo (g, At (6, 11), () => There (g, 6, 11)));
-			GameObject needle = GameObject.Find ("needletrap0(Clone)").transform.Find ("needle").gameObject;
+			Assert.True (Floor.WalkTo (g, At (7, 11), () => There (g, 7, 11)));
 			int hp = g.GC.playerStatus.hp;
-			// the engine raises the needle's hit on the hero
-			needle.SendMessage ("OnTriggerEnter", g.Player.GetComponent<Collider> ());
+			g.Do ("key left");	// onto the trap
 			Assert.Equal (hp - 10, g.GC.playerStatus.hp);
-			needle.SendMessage ("OnTriggerEnter", g.Player.GetComponent<Collider> ());
+			g.Do ("key left");	// off and back on within the stroke
+			g.Do ("key right");
 			Assert.Equal (hp - 10, g.GC.playerStatus.hp);
-			Assert.True (g.RunUntil (() => needle.GetComponent<Animator> ().GetBool ("up"), 90));
-			Assert.True (g.RunUntil (() => !needle.GetComponent<Animator> ().GetBool ("up"), 90));
+			Animator needle = GameObject.Find ("needletrap0(Clone)").transform.Find ("needle").GetComponent<Animator> ();
+			Assert.True (g.RunUntil (() => needle.GetBool ("up"), 90));
+			Assert.True (g.RunUntil (() => !needle.GetBool ("up"), 90));
 			g.Do ("frames 15");
-			needle.SendMessage ("OnTriggerEnter", g.Player.GetComponent<Collider> ());
+			g.Do ("key left");
+			g.Do ("key right");
 			Assert.Equal (hp - 20, g.GC.playerStatus.hp);
 			Assert.Empty (Engine.Errors);
 		}
 	}
 
 	[Fact]
-	public void TheRaftSailsTheWaterAndTurnsAtItsEnd ()
+	public void TheHeroBoardsTheRaftAndRidesItAcrossTheWater ()
 	{
 		using (var g = new Game ()) {
 			EnterCellar (g);
 			raft boat = GameObject.FindGameObjectsWithTag ("raft").Single ().GetComponent<raft> ();
-			float x0 = boat.transform.position.x;
-			g.Do ("frames 60");
-			Assert.True (boat.transform.position.x < x0);	// west, as it was set going
-			Assert.True (g.RunUntil (() => boat.transform.position.x > x0, 1200));	// turned at the far wall, and back
+			Assert.True (Floor.WalkTo (g, At (4, 12), () => There (g, 4, 12)));
+			int hp = g.GC.playerStatus.hp;
+			// a step down onto the water as it passes boards it
+			Assert.True (g.RunUntil (() => Mathf.Abs (boat.transform.position.x - 4 * 1.6f) < 0.2f, 900));
+			g.Do ("key down");
+			Assert.Equal ((4, 13), (g.Player.x, g.Player.y));
+			// the hero sails with it to the east wall, where it turns, and back, then steps off onto the far shore
+			Assert.True (g.RunUntil (() => g.Player.x == 11, 900));
+			Assert.True (g.RunUntil (() => g.Player.x == 7, 900));
+			g.Do ("key down");
+			Assert.True (g.RunUntil (() => There (g, 7, 14)));
+			Assert.Equal (hp, g.GC.playerStatus.hp);
 			Assert.Empty (Engine.Errors);
 		}
 	}

@@ -118,7 +118,7 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
+		public bool isPlaying { get; private set; } = true;	// plays on awake, as Unity's default
 		public void Play () { isPlaying = true; }
 		public void Stop () { isPlaying = false; }
 	}

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the host's entry (Engine) and the player loop behind it: frames, lifecycle calls,
 // coroutines, Invoke, SendMessage, Instantiate/Destroy and the placeholders that stand for the missing scene and prefabs.
-// It renders nothing and simulates no physics.
+// It renders nothing; its plain physics (contacts and rays on one rule for colliders) is in Physics.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,13 +26,14 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>> ();
 		static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]> ();
 		static readonly Dictionary<string, string> prefabTags = new Dictionary<string, string> ();
+		static readonly Dictionary<string, int> prefabLayers = new Dictionary<string, int> ();
 		internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object> ();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo> ();
 		internal static int frame;
 
 		// ---- the host's entry ----
 
-		/// Runs one frame: Start, Update, Invoke, coroutines, LateUpdate, then the destroys due.
+		/// Runs one frame: Start, Update, Invoke, coroutines, LateUpdate, the destroys due, then the contacts begun.
 		public static void Step ()
 		{
 			// what the host's input destroyed goes at the end of the frame that input belongs to, before the next
@@ -52,6 +53,7 @@ namespace UnityEngine
 			foreach (var mb in behaviours.ToArray ())
 				if (mb.started && Runs (mb)) Call (mb, "LateUpdate");
 			RunDestroys ();
+			Physics.Step ();
 		}
 
 		/// Empties the scene and every queue, and sets time back to zero.
@@ -66,6 +68,8 @@ namespace UnityEngine
 			resources.Clear ();
 			prefabs.Clear ();
 			prefabTags.Clear ();
+			prefabLayers.Clear ();
+			Physics.Reset ();
 			Errors.Clear ();
 			frame = 0;
 			QuitRequested = false;
@@ -86,6 +90,9 @@ namespace UnityEngine
 
 		/// The tag the prefabs under that path ("event/", "event/box") carry; the longest path given wins.
 		public static void TagPrefabs (string pathPrefix, string tag) { prefabTags [pathPrefix] = tag; }
+
+		/// The layer ("BossRaft") the prefabs under that path are on; the longest path given wins.
+		public static void LayerPrefabs (string pathPrefix, string layer) { prefabLayers [pathPrefix] = LayerMask.NameToLayer (layer); }
 
 		/// A scene object at that path ("frontCanvas/blackScreen"), made as a placeholder where missing.
 		public static GameObject SceneObject (string path)
@@ -115,6 +122,7 @@ namespace UnityEngine
 			var mb = c as MonoBehaviour;
 			if (mb == null) return;
 			behaviours.Add (mb);
+			Physics.Give (mb);
 			if (c.go.activeInHierarchy) {
 				mb.awoken = true;
 				Call (mb, "Awake");
@@ -299,8 +307,9 @@ namespace UnityEngine
 			Object made;
 			if (type == typeof (GameObject)) {
 				var g = new GameObject (name) { placeholder = true, asset = true };
-				string prefix = prefabTags.Keys.Where (path.StartsWith).OrderByDescending (k => k.Length).FirstOrDefault ();
+				string prefix = Longest (prefabTags.Keys, path), layer = Longest (prefabLayers.Keys, path);
 				if (prefix != null) g.tag = prefabTags [prefix];
+				if (layer != null) g.layer = prefabLayers [layer];
 				if (prefabs.TryGetValue (path, out Type[] cs))
 					foreach (var ct in cs) g.AddComponent (ct);
 				// a class registered for a child of the prefab ("event/needletrap0/needle") is on that child
@@ -318,6 +327,11 @@ namespace UnityEngine
 			}
 			resources [key] = made;
 			return made;
+		}
+
+		static string Longest (IEnumerable<string> prefixes, string path)
+		{
+			return prefixes.Where (path.StartsWith).OrderByDescending (k => k.Length).FirstOrDefault ();
 		}
 
 		// ---- Instantiate ----

@@ -188,38 +188,6 @@ namespace UnityEngine
 		public static void UnloadUnusedAssets () { }
 	}
 
-	public struct RaycastHit
-	{
-		public Collider collider { get; set; }
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
-	}
-
-	public static class Physics
-	{
-		// there is no physics: a ray hits nothing
-		public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-		{
-			hitInfo = new RaycastHit ();
-			return false;
-		}
-		public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
-		{
-			return Raycast (origin, direction, out hitInfo, maxDistance);
-		}
-	}
-
-	public static class LayerMask
-	{
-		static readonly List<string> layers = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "BossRaft" };
-		public static int NameToLayer (string name) { return layers.IndexOf (name); }
-		public static int GetMask (params string[] names)
-		{
-			int mask = 0;
-			foreach (var n in names) if (NameToLayer (n) >= 0) mask |= 1 << NameToLayer (n);
-			return mask;
-		}
-	}
-
 	public class WWWForm
 	{
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>> ();
