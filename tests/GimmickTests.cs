@@ -49,6 +49,21 @@ public class GimmickTests
 	}
 
 	[Fact]
+	public void ABombBreaksTheBreakableWallOpen ()
+	{
+		using (var g = new Game ()) {
+			EnterCellar (g);
+			Assert.False (Walkable (g, At (5, 1)));
+			Assert.True (Floor.WalkTo (g, At (4, 1), () => There (g, 4, 1)));
+			g.Do ("call gameController itemBomClick");
+			Assert.True (Floor.WalkTo (g, At (2, 1), () => There (g, 2, 1)));	// out of the blast
+			Assert.True (g.RunUntil (() => Walkable (g, At (5, 1)), 60));
+			Assert.True (Floor.WalkTo (g, At (6, 1), () => There (g, 6, 1)));	// through
+			Assert.Empty (Engine.Errors);
+		}
+	}
+
+	[Fact]
 	public void TheLeverRaisesTheBridgeOverTheWaterAndLowersItAgain ()
 	{
 		using (var g = new Game ()) {
