@@ -321,6 +321,7 @@ public class DungeonPlayTests
 			g.Do ("call gameController itemArrowClick");
 			Assert.Equal ("0", Count (g.GC.itemPanel_arrowTx));
 			Assert.InRange (slimes [0].hp, 20 - g.GC.attackPoint * 2, 20 - g.GC.attackPoint * 2 + 1);
+			Assert.Contains ((20 - slimes [0].hp).ToString (), Numbers (g));
 			// a bomb lies on the hero's tile (none can step there) and blasts after 2 s, on the slime beside it, not on
 			// the hero two steps off
 			int away = Face (g, slimes [1], 4), xy = g.Player.x + g.Player.y * m.xsize, hp = g.GC.playerStatus.hp;
