@@ -36,6 +36,9 @@ public static class Scene
 		Engine.RegisterPrefab ("effects/bomball", typeof (itemBomball));
 		// the hero's fire frame: its flames (a particle system) and its script, which ends it after 3 s
 		Engine.RegisterPrefab ("effects/fireframe", typeof (fireframe), typeof (ParticleSystem));
+		// the walls' map chips (partsTable's chips that are neither walkable nor a pit) are solid: shots stop at them
+		foreach (int wall in new[] { 3, 4, 6, 9, 14, 16, 19, 20, 23, 29, 30, 32, 33 })
+			Engine.RegisterPrefab ("mapchips/m" + wall, typeof (BoxCollider));
 		string[] tags = {
 			"mapchips/", "mapchips", "monsters/", "monster", "NPC/", "monster", "boss/", "boss", "effects/", "effects",
 			"magic/", "effects", "event/", "event", "treasure/", "event", "itemObj/", "event", "campaign/", "event",

@@ -68,6 +68,8 @@ public class GimmickTests
 	{
 		using (var g = new Game ()) {
 			EnterCellar (g);
+			g.Do ("call gameController itemArrowClick");	// down from the start: it stops at the wall below
+			Assert.True (g.RunUntil (() => GameObject.Find ("arrow(Clone)") == null, 90));
 			Assert.False (Walkable (g, At (5, 13)));
 			Assert.True (Floor.D (g).map.pitfall [At (5, 13)]);
 			Assert.True (Floor.WalkTo (g, At (3, 11), () => There (g, 3, 11)));

@@ -2,7 +2,8 @@
 //
 // The rule: an object has a collider when it carries a script of the game (a MonoBehaviour of src/, the
 // Assembly-CSharp): the hero, monsters, bosses, gimmicks, traps, items and shots. It gets a BoxCollider with its
-// first script; walls, floors and other props carry no script and have none. The collider is a column over the
+// first script; floors and other props carry no script and have none, but for a prefab that carries a collider of its
+// own (the start gives one to the walls' map chips, so that shots stop at walls). The collider is a column over the
 // object's position, 1 unit square (Unity's default box) times the object's x and z scale, of any height: the game is
 // played on one floor of 1.6-unit cells, so things on different cells stay 0.6 apart and never touch, and a shot, a
 // blast or a boss drawn higher up still meets what is on its cell. Inactive and destroyed objects and disabled
