@@ -20,9 +20,9 @@
 //   map                   the 3D world as text: the floor's cells, the hero, monsters and what stands on the floor
 //   type PATH TEXT        TEXT (the rest of the line) typed into the InputField at PATH
 //   drag PATH DX          a finger drags the control at PATH by DX screen units
+//   quit                  the app closes (it is paused, then quits)
 // A PATH names objects from a root: "a/b/c"; NAME#N is the N-th (from 1) of children so named; in double quotes
 // it may hold spaces ("Main Camera").
-//   quit                  the app closes (it is paused, then quits)
 using System;
 using System.IO;
 using System.Linq;
