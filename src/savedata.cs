@@ -432,7 +432,12 @@ public class savedata : MonoBehaviour
         if (pauseStatus)
         {
             save();
-            GameObject.Find("gameController").GetComponent<gameController>().saveTempData();
+            gameController gc = GameObject.Find("gameController").GetComponent<gameController>();
+            // a run is kept only while it is under way: not on its clear panel or its finds' screen
+            if (!gc.clearPanel.activeSelf && GameObject.Find("frontCanvas/backpackTreasure") == null)
+            {
+                gc.saveTempData();
+            }
         }
     }
 

@@ -263,6 +263,22 @@ public class DungeonEndTests
 		}
 	}
 
+	[Fact]
+	public void ARunClearedBeforeClosingIsNotResumed ()
+	{
+		string save = Directory.CreateTempSubdirectory ().FullName, server = Directory.CreateTempSubdirectory ().FullName;
+		using (var g = new Game (save, serverState: server)) {
+			Floor.EnterDepths (g);
+			g.GC.stopMonster = true;	// monsters held still: a hit would cancel the portal stone
+			g.Do ("call gameController potalStoneClick");
+			Assert.True (g.RunUntil (() => g.GC.clearPanel.activeSelf));
+			g.Do ("quit");
+		}
+		using (var g = new Game (save, serverState: server)) {
+			Assert.True (g.InTown ());
+		}
+	}
+
 	// ---- the rules: the retry's price, the lost gold ----
 
 	[Fact]
