@@ -24,6 +24,7 @@ public class main : MonoBehaviour {
 	public bool nowButtonPressed;
 	public bool interstitialOK;
 	public string dungeonName;
+	private bool nowPlayingTmp;
 
 	// ids of the system maps (map list of group GM.SYSTEM_MAP_GROUP_ID); side dungeons are TOWN_ID+3 and up
 	private const int TOWN_ID = 900;
@@ -284,6 +285,8 @@ public class main : MonoBehaviour {
 		GC.playSE(1);
 		GameObject panel = frontCanvas.transform.FindChild("heroSelect").gameObject;
 		panel.SetActive(true);
+		nowPlayingTmp = GC.nowPlaying;
+		GC.nowPlaying = false;
 		Transform grid = panel.transform.FindChild("Mask/GridGroup");
 		if (grid.childCount == 0) {
 			foreach (jobLibrary job in jobs) {
@@ -328,6 +331,8 @@ public class main : MonoBehaviour {
 		nowHero = GM.MyData.setCurrentHero(id);
 		GM.MyData.save();
 		GC.playerScript.changeChara();
+		GC.playerScript.setArm();
+		GC.playerScript.setShield();
 		setHeroSelect(true);
 	}
 
@@ -335,6 +340,7 @@ public class main : MonoBehaviour {
 		GC.playSE(1);
 		setHeroSelect(false);
 		frontCanvas.transform.FindChild("heroSelect").gameObject.SetActive(false);
+		GC.nowPlaying = nowPlayingTmp;
 	}
 
 	// ------------------------------------ ads ----

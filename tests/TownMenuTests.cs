@@ -356,6 +356,9 @@ public class TownMenuTests
 			Assert.Equal ("<color=yellow>Adventurer</color>", Text ("frontCanvas/heroSelect/Mask/GridGroup/hero1/name"));
 			Assert.Equal ("Ranger", Text ("frontCanvas/heroSelect/Mask/GridGroup/hero2/name"));
 			Assert.True (Model (1).selected && Model (1).activesw);
+			int y = g.Player.y;
+			g.Do ("key up");
+			Assert.Equal (y, g.Player.y);	// play stops while the panel is open
 
 			g.Do ("click frontCanvas/heroSelect/Mask/GridGroup/hero2");
 			Assert.Equal (GM.message [256], Text ("frontCanvas/messageView/waku/comment"));
@@ -368,6 +371,8 @@ public class TownMenuTests
 			g.Do ("click frontCanvas/heroSelect/Mask/GridGroup/hero2");
 			Assert.Equal (2, m.nowHero.id);
 			Assert.Equal ("player2(Clone)", g.Player.player.name);
+			Assert.NotNull (g.Player.player.transform.Find ("arm"));
+			Assert.NotNull (g.Player.player.transform.Find ("body/leftarm"));
 			Assert.True (hero == null);
 			Assert.Equal (2, new ObjectPacker ().Unpack<savedata> (g.Server.State.Users [GM.MyData.identifier].Data).selectedHero);
 			Assert.Equal ("<color=yellow>Ranger</color>", Text ("frontCanvas/heroSelect/Mask/GridGroup/hero2/name"));
@@ -377,6 +382,8 @@ public class TownMenuTests
 			g.Do ("call main closeHeroSelect");
 			Assert.False (Panel ("heroSelect").activeSelf);
 			Assert.False (Model (2).activesw);
+			g.Do ("key up");
+			Assert.Equal (y - 1, g.Player.y);
 			Assert.Empty (Engine.Errors);
 		}
 	}
