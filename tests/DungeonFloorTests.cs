@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -122,6 +123,25 @@ public class DungeonFloorTests
 			Assert.True (Floor.WalkTo (g, Floor.Cells (g, 49).Single (), () => g.GC.floorLevel == 20));
 			Assert.True (Floor.Ready (g, 20));
 			Assert.Equal ((1, "B21"), (g.GC.dungeonStates, Floor.Text ("gameCanvas/HUD/floor")));
+			Assert.Empty (Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void AHallResumedWithItsGuardianBeatenHasNoGuardian ()
+	{
+		string save = Directory.CreateTempSubdirectory ().FullName, server = Directory.CreateTempSubdirectory ().FullName;
+		using (var g = new Game (save, serverState: server)) {
+			Floor.EnterDepths (g, 20, 99);
+			KillBoss (g);
+			g.Do ("quit");
+		}
+		using (var g = new Game (save, serverState: server)) {
+			Assert.True (Floor.Ready (g, 19));
+			Assert.Equal (4, g.GC.dungeonStates);
+			int wake = Floor.Cells (g, 104) [0];	// a cell of the line that wakes the guardian
+			Assert.True (Floor.WalkTo (g, wake, () => g.Player.x + g.Player.y * Floor.D (g).map.xsize == wake));
+			g.Do ("frames 15");
 			Assert.Empty (Engine.Errors);
 		}
 	}

@@ -324,12 +324,12 @@ namespace UnityEngine
 				if (prefix != null) g.tag = prefabTags [prefix];
 				if (layer != null) g.layer = prefabLayers [layer];
 				if (prefabs.TryGetValue (path, out Type[] cs))
-					foreach (var ct in cs) g.AddComponent (ct);
+					foreach (var ct in cs) g.Add (ct, true);
 				// a class registered for a child of the prefab ("event/needletrap0/needle") is on that child
 				foreach (var child in prefabs.Where (p => p.Key.StartsWith (path + "/"))) {
 					Transform t = g.transform;
 					foreach (string part in child.Key.Substring (path.Length + 1).Split ('/')) t = t.Child (part);
-					foreach (var ct in child.Value) t.go.AddComponent (ct);
+					foreach (var ct in child.Value) t.go.Add (ct, true);
 				}
 				made = g;
 			} else if (typeof (Component).IsAssignableFrom (type)) {

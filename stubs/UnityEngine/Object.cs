@@ -89,13 +89,16 @@ namespace UnityEngine
 		}
 
 		public T AddComponent<T> () where T : Component { return (T)AddComponent (typeof (T)); }
-		public Component AddComponent (Type type)
+		public Component AddComponent (Type type) { return Add (type, Engine.frame == 0); }
+		// wire: its fields are filled as the scene would have them, for the scene as built before the first frame, a
+		// prefab's registered classes and a component a placeholder is asked for; not for the game's AddComponent in play
+		internal Component Add (Type type, bool wire)
 		{
 			if (typeof (Transform).IsAssignableFrom (type)) return transform;
 			var c = (Component)Activator.CreateInstance (type);
 			c.go = this;
 			components.Add (c);
-			if (placeholder) Engine.Wire (c);
+			if (placeholder && wire) Engine.Wire (c);
 			Engine.Added (c);
 			return c;
 		}
@@ -106,7 +109,7 @@ namespace UnityEngine
 			foreach (var c in components)
 				if (type.IsInstanceOfType (c) && !c.destroyed) return c;
 			if (placeholder && !destroyed && !type.IsAbstract && !type.IsInterface && typeof (Component).IsAssignableFrom (type))
-				return AddComponent (type);
+				return Add (type, true);
 			return null;
 		}
 		public Component GetComponent (string type)
