@@ -58,7 +58,12 @@ public class GimmickTests
 			g.Do ("call gameController itemBomClick");
 			Assert.True (Floor.WalkTo (g, At (2, 1), () => There (g, 2, 1)));	// out of the blast
 			Assert.True (g.RunUntil (() => Walkable (g, At (5, 1)), 60));
+			g.Do ("frames 60");	// the blast dies down
+			Assert.True (Floor.WalkTo (g, At (3, 1), () => There (g, 3, 1)));	// facing right along row 1
+			g.Do ("call gameController itemArrowClick");
+			Assert.True (GameObject.Find ("arrow(Clone)").transform.position.x > 6 * 1.6f);	// past the broken wall
 			Assert.True (Floor.WalkTo (g, At (6, 1), () => There (g, 6, 1)));	// through
+			Assert.Equal (3, g.GC.dungeonStates);	// still in the cellar
 			Assert.Empty (Engine.Errors);
 		}
 	}
