@@ -366,7 +366,7 @@ public class DungeonPlayTests
 	// ---- job 4: treasure and pickups, level up (in the first test), the blood timer ----
 
 	[Fact]
-	public void TheKeyOpensTheKeyDoorToAChestOfGoldAndABookForTheBackpack ()
+	public void TheKeyOpensTheKeyDoorToAChestOfGoldAndABookThatTheWayOutHandsOver ()
 	{
 		using (var g = new Game ()) {
 			EnterCellar (g);
@@ -389,6 +389,13 @@ public class DungeonPlayTests
 			g.Do ("frames 30");
 			Assert.Equal ("1", Hud ("backpacknum"));
 			Assert.Equal (10, g.GC.getItem.Single ().kind);
+			// the way out: a portal, the clear panel, then the town offers the book
+			Assert.True (WalkTo (g, 11, 1));
+			Assert.True (g.RunUntil (() => g.GC.dialogueON));
+			g.Do ("call frontCanvas/dialog clickOK");
+			Assert.True (g.RunUntil (() => g.GC.clearPanel.activeSelf));
+			g.Do ("call gameController clickReturnTown");
+			Assert.Equal (g.GC.getItem [0].getName (), Floor.Text ("frontCanvas/backpackTreasure/Mask/GridGroup/itembox0/name"));
 			Assert.Empty (Engine.Errors);
 		}
 	}
