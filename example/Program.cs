@@ -174,9 +174,11 @@ public static class Program
 		if (g == null) return;
 		Text text = g.GetComponents<Text> ().FirstOrDefault ();
 		InputField input = g.GetComponents<InputField> ().FirstOrDefault ();
+		Camera cam = g.GetComponents<Camera> ().FirstOrDefault ();
 		output.AppendLine (indent + g.name + (g.activeSelf ? "" : " (off)")
 			+ (text != null && text.text != "" ? ": " + text.text : "")
 			+ (input != null ? " [" + input.text + "]" : "")
+			+ (cam != null ? "  camera height " + t.position.y.ToString ("0.#") + " zoom " + cam.orthographicSize.ToString ("0.#") : "")
 			+ (g.GetComponents<Button> ().Length > 0 ? " (button)" : "")
 			+ (g.GetComponents<Selectable> ().Any (b => !b.interactable) ? " (disabled)" : ""));
 		foreach (Transform child in t) Show (child, indent + "  ", output);
