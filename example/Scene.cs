@@ -90,6 +90,8 @@ public static class Scene
 		Add<magicIron> ("gameCanvas/magicIron", true);
 		Add<magicFloat> ("gameCanvas/magicFloat", true);
 		Add<magicInvisible> ("gameCanvas/magicInvisible", true);
+		foreach (var button in new[] { "down", "left", "up", "right" })	// the virtual pad's buttons, which the game colours
+			Add<Image> ("gameCanvas/virtualPad/" + button, true);
 
 		// main: the game's boot and town controller, with the objects GM.request and GM.MyData are
 		GameObject main = Engine.SceneObject ("main");
@@ -121,7 +123,7 @@ public static class Scene
 
 		GameObject player = Engine.SceneObject ("playerGroup/playerController");
 		player.tag = "Player";	// what the traps, blasts and arrows take for the hero
-		player.AddComponent<playerController> ();
+		player.AddComponent<playerController> ().VirtualPad = GameObject.Find ("gameCanvas/virtualPad");
 		Add<cameraTarget> ("cameraTarget", true);
 		GameObject cam = Engine.SceneObject ("Main Camera");
 		cam.tag = "MainCamera";
