@@ -56,11 +56,12 @@ public static class World
 		Put (cells, m, legend, new Vector3 (hero.x * 1.6f, 0, -hero.y * 1.6f), '@', "hero");
 		for (int y = 0; y < m.ysize; y++) output.AppendLine (new string (cells, y * m.xsize, m.xsize));
 		output.AppendLine (string.Join ("  ", legend.Where (l => cells.Contains (l.Key)).Select (l => l.Key + " " + l.Value)));
-		string floor = gc.HUD.transform.Find ("floor").GetComponent<Text> ().text;
+		bool hud = gc.HUD.activeInHierarchy;	// off in town: the screen shows no floor and no blood
+		string floor = hud ? gc.HUD.transform.Find ("floor").GetComponent<Text> ().text : "";
 		output.AppendLine ((floor == "" ? d.dungeonData.name : floor) + "  hero " + hero.x + "," + hero.y
 			+ " facing " + Facing [((Mathf.RoundToInt (hero.direction / 90f) % 4) + 4) % 4]
 			+ "  HP " + gc.playerStatus.hp + "/" + gc.playerStatus.maxhp
-			+ "  blood " + gc.HUD.transform.Find ("bloodtx").GetComponent<Text> ().text);
+			+ (hud ? "  blood " + gc.HUD.transform.Find ("bloodtx").GetComponent<Text> ().text : ""));
 	}
 
 	static void Put (char[] cells, mapData m, SortedDictionary<char, string> legend, Vector3 at, char c, string what)
