@@ -16,7 +16,7 @@
 //   click PATH            a Button's onClick ("frontCanvas/dungeonSelect/Mask/GridGroup/dungeonGroup(Clone)")
 //   call OBJECT METHOD [ARG]   what a button wired in the scene would call, through SendMessage
 //   frames N              run N frames (1/30 s each)
-//   show PATH             print that object's subtree: names, texts, inactive ones marked
+//   show PATH             print that object's subtree: names, texts, inactive ones marked, a camera's height and zoom
 //   map                   the 3D world as text: the floor's cells, the hero, monsters and what stands on the floor
 //   type PATH TEXT        TEXT (the rest of the line) typed into the InputField at PATH
 //   drag PATH DX          a finger drags the control at PATH by DX screen units
