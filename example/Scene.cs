@@ -74,6 +74,12 @@ public static class Scene
 		Add<dialog> ("frontCanvas/dialog", false);
 		Add<messageView> ("frontCanvas/messageView", false);
 		Add<dialog_review> ("frontCanvas/reviewDialog", false);
+		Engine.SceneObject ("frontCanvas/inventory/dialoguePanel").SetActive (false);	// the item window, opened by an item
+		// the buttons that the game shows and hides by name
+		foreach (var button in new[] { "inventory/dialoguePanel/eq/equip", "inventory/dialoguePanel/eq/equipoff",
+			"inventory/dialoguePanel/eq/lockBtn1", "inventory/dialoguePanel/eq/lockBtn2", "ending/skip",
+			"config/migratecodeview/waku/mail", "dialog/waku/OK", "dialog/waku/CANCEL", "viewButton" })
+			Add<Button> ("frontCanvas/" + button, true);
 		Add<loading> ("frontCanvas/maploadingPanel/icon", true);
 		Engine.SceneObject ("frontCanvas/maploadingPanel").SetActive (false);
 
@@ -86,6 +92,10 @@ public static class Scene
 		foreach (var panel in new[] { "gameOverPanel", "clearPanel", "capturePanel", "pausePanel", "dyingView" })
 			Engine.SceneObject ("gameCanvas/" + panel).SetActive (false);
 		Add<retryReward> ("gameCanvas/gameOverPanel/retryReward", true);
+		foreach (var button in new[] { "gameOverPanel/QuitButton", "gameOverPanel/shareButton", "gameOverPanel/retrygold",
+			"capturePanel/shareButton", "capturePanel/closeButton", "pausePanel/resumeButton", "pausePanel/QuitButton",
+			"pausePanel/configButton" })
+			Add<Button> ("gameCanvas/" + button, true);
 		Add<bossHpBar> ("gameCanvas/bosshpBar", false);
 		Add<magicIron> ("gameCanvas/magicIron", true);
 		Add<magicFloat> ("gameCanvas/magicFloat", true);

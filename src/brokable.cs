@@ -40,6 +40,7 @@ public class brokable : MonoBehaviour
 
     public void initialize(int xy, int item, int itemnum)
     {
+        GC = GameObject.Find("gameController").GetComponent<gameController>();
         broken = false;
         this.xy = xy;
         this.item = item;

@@ -49,6 +49,18 @@ public class GimmickTests
 	}
 
 	[Fact]
+	public void AWallWhoseRollGivesGoldIsBuiltAndTheCellarStarts ()
+	{
+		using (var g = new Game ()) {
+			Assert.True (g.InTown ());
+			UnityEngine.Random.InitState (20);	// the breakable wall (item 0) rolls gold as it is built
+			EnterCellar (g);
+			Assert.False (Walkable (g, At (5, 1)));
+			Assert.Empty (Engine.Errors);
+		}
+	}
+
+	[Fact]
 	public void ABombBreaksTheBreakableWallOpen ()
 	{
 		using (var g = new Game ()) {
