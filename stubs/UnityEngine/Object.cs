@@ -46,7 +46,7 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component> ();
 		internal bool activeFlag = true;
 		internal bool placeholder;	// stands for scene or prefab content: Find makes what is missing, GetComponent adds
-		internal bool onDemand;		// made by a Find that found nothing: equal to null until it holds something
+		internal bool onDemand;		// made by a Find that found nothing: equal to null until it holds something or is shown or hidden
 		internal bool asset;		// a Resources asset, not part of the scene
 		string tagName = "Untagged";
 		public int layer;
@@ -84,6 +84,7 @@ namespace UnityEngine
 		[Obsolete] public bool active { get { return activeSelf; } set { SetActive (value); } }
 		public void SetActive (bool value)
 		{
+			onDemand = false;
 			if (activeFlag == value) return;
 			Engine.ChangeActivity (this, () => activeFlag = value);
 		}
