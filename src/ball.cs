@@ -136,8 +136,8 @@ public class ball : MonoBehaviour {
 	
 	//玉ころがしの動作終わり
 	void endMove(){
-		if(!GC.pause){
 		active = false;
+		if(!GC.pause){
 		checkNext();
 		}
 	}

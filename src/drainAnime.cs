@@ -46,10 +46,10 @@ public class drainAnime : MonoBehaviour {
 
         localPos = Vector2.zero;
         // The world point goes to screen space via the main camera, then into the canvas
-        // rectangle's local coordinates.
+        // rectangle's local coordinates, and from there back to the world position the element takes.
         RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRectTrans, screenPos, uiCamera, out localPos);
         
-        this.transform.position = new Vector3(localPos.x, localPos.y+yoff, 1);
+        this.transform.position = parentRectTrans.TransformPoint(new Vector3(localPos.x, localPos.y+yoff, 1));
     }
 
 

@@ -31,7 +31,7 @@ public class dungeonController : MonoBehaviour {
 	public bool	dungeonClear;		// クフリアしたかどうか
 
 	public int[]	checkX				={ 0, 0, 0, -1, 1, -1, -1,  1, 1 };
-	public int[]	checkY				={ 0, 1,-1,  0, 0, -1,  1, -1,-1 };
+	public int[]	checkY				={ 0, 1,-1,  0, 0, -1,  1, -1, 1 };
 	public float	OrthographicSize;	// カメラの視野を小さくする処理のため
 
 	public int clearSetConfigID;	//クリアしたことを判定するlocalFlag
@@ -363,7 +363,7 @@ public class dungeonController : MonoBehaviour {
 						int newY=GM.MyData.getConfig (1,y);
 						int tempnum;
 						/*	プレイヤー配置	 */
-						for (tempnum = 0; GetComponent<dungeonController>().map.events [newX + checkX [tempnum] + ((newY + checkY [tempnum]) * map.xsize)] != 0 && tempnum < 9; tempnum++) {
+						for (tempnum = 0; GetComponent<dungeonController>().map.events [newX + checkX [tempnum] + ((newY + checkY [tempnum]) * map.xsize)] != 0 && tempnum < 8; tempnum++) {
 						}
 
 						playerScript.initPosition  (newX + checkX [tempnum], newY + checkY [tempnum]);
@@ -403,8 +403,8 @@ public class dungeonController : MonoBehaviour {
 						if(monparam.message[0]==""){
 							monparam.message[0]=GM.message [9];
 						}
-						map.pitfall [monparam.xy] = false;
-						map.walkable [monparam.xy] = true;
+						map.pitfall [x + y * map.xsize] = false;
+						map.walkable [x + y * map.xsize] = true;
 					}else{
 						monparam.eventObj = Instantiate ((GameObject)Resources.Load ("event/messageObj" + monparam.option [5]), new Vector3 (x * 1.6f, 0, y * 1.6f * -1), Quaternion.Euler (0, rotate * 90, 0)) as GameObject;
 

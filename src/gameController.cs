@@ -2773,7 +2773,7 @@ public class gameController : MonoBehaviour
     //ゲーム終了処理
     public void stopGameCouroutines()
     {
-        for (int i = 0; i < 100; i++)
+        for (int i = 0; i < coroutines.Length; i++)
         {
             if (coroutines[i] != null)
             {
@@ -4974,7 +4974,7 @@ static int[] dropX = new int[]
 };
 static int[] dropY = new int[]
 {
-    0, -1, 1, 0, 1, 0, -1, -1, 1, 1, -2, 2, 0, 0, -2, -2, 2, 2, -1, 1, 1, 1, 2, -2, 2, 2
+    0, -1, 1, 0, 0, -1, -1, 1, 1, -2, 2, 0, 0, -2, -2, 2, 2, -1, 1, -1, 1, -2, -2, 2, 2
 };
 
 	private int checkDropXY(int x, int y)
@@ -5142,6 +5142,7 @@ IEnumerator saveResult(int result_type)
         floorRecored);
 
     // ここで送信
+    tempRequest = saveResultAction();
     yield return StartCoroutine(tempRequest);
     
     // エラー処理

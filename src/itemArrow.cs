@@ -63,6 +63,7 @@ public class itemArrow : MonoBehaviour {
 
 	void OnTriggerEnter(Collider other) 
 	{
+		if(!active)return;
 		if( other.gameObject.CompareTag("monster") && !isMonsters){
 			other.SendMessage("attackedFromPlayerArrow",(float)damage);
 			endArrow();

@@ -22,7 +22,7 @@ public class levelUP : MonoBehaviour {
 		public void setPosition(Vector3 tgt,string tx,float upto)
 		{
 			this.GetComponent<Text>().text=tx;
-			gameObject.GetComponent<RectTransform>().anchoredPosition=new Vector2(tgt.x,tgt.y);
+			gameObject.GetComponent<RectTransform>().anchoredPosition=localPos=new Vector2(tgt.x,tgt.y);
 			LeanTween.move(gameObject.GetComponent<RectTransform>(), new Vector3(localPos.x, localPos.y+upto,0.0f),1.0f).setEase(LeanTweenType.linear).setOnComplete( () =>{ endAnime( ); }  );
 
 		}

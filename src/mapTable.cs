@@ -15,6 +15,7 @@ public class mapTable  {
 	    System.Array.Resize( ref this.chip     , n+1 );
 	    System.Array.Resize( ref this.rand     , n+1 );
 	    System.Array.Resize( ref this.walkable , n+1 );
+	    System.Array.Resize( ref this.pitfall  , n+1 );
 	    this.chip[n]       = inchip;
 	    this.rand[n]       = inrand;
 	    this.walkable[n]   = inwalkable;

@@ -107,7 +107,7 @@ public class raft : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		if( GC.pause == false && GC.nowPlaying && active )
+		if( active && GC.pause == false && GC.nowPlaying )
 		{
 			transform.localPosition = new Vector3( posX,  0, posY);
 

@@ -98,7 +98,7 @@ public class raftMachine : MonoBehaviour
 	{
 		if( speedB != 0 )
 		{
-			speed = UnityEngine.Random.Range( speedA, speedB );
+			speed = UnityEngine.Random.Range( speedA, speedB + 1 );
 		}
 		else
 		{
@@ -108,7 +108,7 @@ public class raftMachine : MonoBehaviour
 
 		if( intervalB != 0 )
 		{
-			interval = UnityEngine.Random.Range( intervalA, intervalB + 1) / 10f;
+			interval = UnityEngine.Random.Range( (int)intervalA, (int)intervalB + 1) / 10f;
 		}
 		else
 		{

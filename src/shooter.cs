@@ -26,7 +26,7 @@ public class shooter : MonoBehaviour
 		GCo  = GameObject.Find("gameController");
 		GC = GCo.GetComponent<gameController>();
 		
-		interval = ea.option[4] / 10;
+		interval = ea.option[4] / 10f;
 
 
 		if( ea.option[0] != 0 )

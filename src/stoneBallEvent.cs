@@ -103,6 +103,7 @@ public class stoneBallEvent : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
+		if( !active ) return;
 		if( other.gameObject.CompareTag("monster") )
 		{
 			if( isMonsters == false )

@@ -331,6 +331,17 @@ public class DungeonFloorTests
 			g.Do ("key Fire1");
 			Assert.True (g.RunUntil (() => g.GC.clearPanel.activeSelf && GM.resultData != null));
 			Assert.Equal ((5, 2, g.GC.score), (GM.resultData.floor_num, GM.resultData.result_type, GM.resultData.result_score));
+			using (GameServer again = GameServer.Start (g.Server.Port, Game.DataFolder, null)) {	// the server is back
+				again.State.Users = g.Server.State.Users;
+				g.Do ("call gameController clickReturnTown");
+				Assert.True (g.RunUntil (() => g.GC.dungeonStates == 0 && Floor.DialogOpen ()));	// cleared B5
+				g.Do ("key Fire1");
+				Floor.EnterDepths (g, 10);	// the goal now
+				Assert.True (Floor.WalkTo (g, Floor.Cells (g, 16).Single (), Floor.DialogOpen));
+				g.Do ("key Fire1");
+				Assert.True (g.RunUntil (() => again.State.Results.Count == 2 && GM.resultData == null));
+				Assert.Equal (new[] { 5, 10 }, again.State.Results.Select (r => r.Floor));	// the kept result, then the new one
+			}
 		}
 	}
 

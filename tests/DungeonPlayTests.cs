@@ -489,7 +489,10 @@ public class DungeonPlayTests
 			g.Do ("frames 60");
 			Assert.Equal (1, g.GC.level);
 			g.GC.addBloodEXP (1, g.Player.transform);
-			g.Do ("frames 60");
+			Assert.True (g.RunUntil (() => g.GC.damagePanel.transform.Find ("levelUp(Clone)") != null, 60));
+			g.Do ("frames 15");	// "LEVEL UP" rises 100 from the bottom of the screen
+			Assert.InRange (g.GC.damagePanel.transform.Find ("levelUp(Clone)").localPosition.y, -GM.ScreenHeight / 2f, -GM.ScreenHeight / 2f + 100);
+			g.Do ("frames 45");
 			Assert.Equal (2, g.GC.level);
 			Assert.Equal ("2", Hud ("bloodBar/level"));
 			Assert.Equal (0.5f, g.GC.exp);
