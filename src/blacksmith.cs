@@ -4,7 +4,7 @@
  * three slots, arm1 to arm3, from GM.MyData. upgrade spends gold and jem items after a confirm
  * dialog to raise one item's level, then calls setNext again so the shown costs follow the new
  * level. Costs come from three parallel tables indexed by the item's current level, and close
- * resumes play.
+ * restores the play state that show found.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -151,6 +151,7 @@ public class blacksmith : MonoBehaviour {
 						// and reduced otherwise; for example, holding 3 and paying 2 leaves 1.
 						if(GM.MyData.items[id].num-jemn[GM.MyData.items[itemid].level]==0) {
 							GM.MyData.items.Remove(GM.MyData.items[id]);
+							if(id<itemid) itemid--;
 						} else {
 							GM.MyData.items[id].num-=jemn[GM.MyData.items[itemid].level];
 						}
@@ -170,15 +171,15 @@ public class blacksmith : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Restores play, drops the cached references and hides the screen, then unloads unused assets
-	/// and forces a garbage collection.
+	/// Restores the play state that show found, drops the cached references and hides the screen,
+	/// then unloads unused assets and forces a garbage collection.
 	/// </summary>
 	public void close() {
 		mainRef.setStatus();
 		GC.pauseGame(false);
 		GC.stopMonster = false;
 		GC.playSE(1);
-		GC.nowPlaying = true;
+		GC.nowPlaying = nowPlaingTmp;
 		mainRef = null;
 		GC = null;
 		this.gameObject.SetActive(false);

@@ -135,6 +135,7 @@ public class ending : MonoBehaviour
 	}
 
 	public void clickSkip(){
+		skip = true;
 		LeanTween.cancelAll (false);
 		GC.stopBGM ();
 		last ();

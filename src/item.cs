@@ -271,7 +271,7 @@ public class item  {
 
     this.option   = 99;
     if (UnityEngine.Random.Range(0, 10) == 0 && UnityEngine.Random.Range(0, 10) == 1) {
-      this.option = UnityEngine.Random.Range(0, 4);
+      this.option = UnityEngine.Random.Range(1, 5);
       this.rare++;
     }
 
@@ -478,7 +478,7 @@ public class item  {
 
       int param = (this.param[this.kind] - paramBase[this.kind, this.rank*2]);
       int paramrange = (paramBase[this.kind, this.rank*2+1]+1) - paramBase[this.kind, this.rank*2];
-      returnval = (int)(((float)param / (float)paramrange) * ( levelPrice[this.rank] / 2 ) ) - ( levelPrice[this.rank] / 4) + levelPrice[this.rank] + (this.rare*100);
+      returnval += (int)(((float)param / (float)paramrange) * ( levelPrice[this.rank] / 2 ) ) - ( levelPrice[this.rank] / 4) + levelPrice[this.rank] + (this.rare*100);
 			
 			return returnval < 100 ? 100 : returnval;
     }

@@ -705,7 +705,7 @@ public class itemShop : MonoBehaviour
 		GC.pauseGame (false);
 		GC.stopMonster = false;
 		GC.playSE (1);
-		GC.nowPlaying = true;
+		GC.nowPlaying = nowPlaingTmp;
 		mainRef = null;
 		GC = null;
 		deleteList ();

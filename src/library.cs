@@ -47,7 +47,7 @@ public class library : MonoBehaviour {
 	
 	public void questCleaner() {
 		int i = 0;
-		foreach (questSave qd in GM.MyData.myQuest) {
+		foreach (questSave qd in GM.MyData.myQuest.ToArray()) {
 			
 			quest tempQuest = getQuestByID(qd.id);
             if (tempQuest != null)
@@ -77,6 +77,7 @@ public class library : MonoBehaviour {
 			transform.FindChild("tab" + i).GetComponent<Button>().interactable = true;
 		}
 		transform.FindChild("tab" + nowSelectedTab).GetComponent<Button>().interactable = false;
+		StopAllCoroutines();
 		deleteList();
 		transform.FindChild("Mask/GridGroup").GetComponent<RectTransform>().anchoredPosition = new Vector2(25f,0);
 		

@@ -13,7 +13,7 @@ public class retryReward : MonoBehaviour {
 	long tmdiff;
 	// Use this for initialization
 	void Start () {
-	AdActive = false;
+	AdActive = true;
 		GC = GameObject.Find ("gameController").GetComponent<gameController> ();
 	}
 	/// <summary>

@@ -221,6 +221,8 @@ public class savedata : MonoBehaviour
             if (clearedDungeonID[i].id == id)
             {
                 clearedDungeonID[i].floor = floor;
+                clearedDungeonID[i].score = score;
+                return;
             }
         }
         clearedDungeonID.Add(new clearedDungeon(id, floor, score));

@@ -231,12 +231,13 @@ public class wwwWrapper:MonoBehaviour{
 				webRequest.ContentType = "multipart/form-data; boundary=" + boundary;
 				webRequest.ContentLength = boundaryHeaderByte.Length + boundaryFooterByte.Length + objByte.Length;
 
-				Stream requestStream = webRequest.GetRequestStream();
-				requestStream.Write(boundaryHeaderByte, 0, boundaryHeaderByte.Length);
-				requestStream.Write(objByte, 0, objByte.Length);
-				requestStream.Write(boundaryFooterByte, 0, boundaryFooterByte.Length);
+				using (Stream requestStream = webRequest.GetRequestStream()) {
+					requestStream.Write(boundaryHeaderByte, 0, boundaryHeaderByte.Length);
+					requestStream.Write(objByte, 0, objByte.Length);
+					requestStream.Write(boundaryFooterByte, 0, boundaryFooterByte.Length);
 
-				requestStream.Close();
+					requestStream.Close();
+				}
 
 			}catch(WebException e){
 				Debug.Log (e.Message);
@@ -262,6 +263,7 @@ public class wwwWrapper:MonoBehaviour{
 				numRead = stream.Read (numBytes, 0, numBytes.Length);
 				resMemory.Write (numBytes, 0, numRead);
 			} while (numRead != 0);
+			res.Close();
 			
 			// レスポンスバイナリに格納
 			responceByteData = resMemory.ToArray ();
@@ -283,6 +285,7 @@ public class wwwWrapper:MonoBehaviour{
 				Debug.Log(res.ResponseUri);
 				Debug.Log( (int) res.StatusCode);
 				Debug.Log(res.StatusDescription);
+				res.Close();
 				
 			}else{
 				Debug.Log (e.Message);
@@ -355,10 +358,11 @@ public class wwwWrapper:MonoBehaviour{
 		}
 		WWW www = new WWW(checkPath);
 		yield return www;
-		if ( !GM.DEBUG && !GM.MyData.hasDownloadedData(dataPath) ) {
+		if ( !GM.DEBUG && !GM.MyData.hasDownloadedData(dataPath) && string.IsNullOrEmpty(www.error) ) {
 			GM.MyData.saveFile(dataPath, www.bytes);
 		}
 		yield return www.texture;
+		www.Dispose();
 	}
 	
 	public IEnumerator getShareImageTexture(int imageNo){
@@ -370,7 +374,7 @@ public class wwwWrapper:MonoBehaviour{
 		}
 		WWW www = new WWW(checkPath);
 		yield return www;
-		if ( !GM.DEBUG && !GM.MyData.hasDownloadedData(dataPath) ) {
+		if ( !GM.DEBUG && !GM.MyData.hasDownloadedData(dataPath) && string.IsNullOrEmpty(www.error) ) {
 			GM.MyData.saveFile(dataPath, www.bytes);
 		}
 		yield return www.texture; 

@@ -91,6 +91,22 @@ public class DungeonEndTests
 	}
 
 	[Fact]
+	public void AVideoRetryWatchedBeforeTheStartStillWaitsOutItsHour ()
+	{
+		using (var g = new Game ()) {
+			Assert.True (g.InTown ());
+			GM.MyData.AdTime [2] = timeUtil.getUnixTime (DateTime.Now) - 60;
+			Floor.EnterDepths (g);
+			BleedOut (g);
+			g.Do ("frames 1");
+			Assert.False (Over (g, "retryReward").GetComponent<Button> ().interactable);
+			Assert.Equal (0.7f, Over (g, "retryReward/fade").GetComponent<Image> ().color.a);
+			Assert.Matches ("^(59:00|58:59)$", Text (g.GC.gameOverPanel, "retryReward/time"));
+			Assert.Empty (Engine.Errors);
+		}
+	}
+
+	[Fact]
 	public void QuittingSendsTheDyingMessageAndGoesBackToTown ()
 	{
 		using (var g = new Game ()) {

@@ -263,6 +263,34 @@ public class DungeonFloorTests
 		}
 	}
 
+	[Fact]
+	public void SkippingTheEndingLeavesOnlyItsLastDialog ()
+	{
+		using (var g = new Game ()) {
+			Assert.True (g.InTown ());
+			GM.MyData.setConfig (11, 1);	// the ending was seen before, so it offers skip
+			Floor.EnterDepths (g, 100, 99);
+			bossController boss = Floor.D (g).bosstemp.GetComponent<bossController> ();
+			KillBoss (g);
+			TakeBossPortal (g, boss.x + boss.y * Floor.D (g).map.xsize);
+			Assert.True (g.RunUntil (() => Floor.Front ("ending").activeSelf));
+			Assert.True (Floor.Front ("ending/skip").activeSelf);
+			// skip a moment before the hero's jump is due: the last dialog fades in meanwhile
+			Assert.True (g.RunUntil (() => Floor.Front ("ending/black").GetComponent<Image> ().color.a == 1f));
+			g.Do ("frames 27");
+			RectTransform hero = Floor.Front ("ending/hero").GetComponent<RectTransform> ();
+			Vector2 before = hero.anchoredPosition;
+			g.Do ("call frontCanvas/ending clickSkip");
+			Assert.True (g.RunUntil (() => Floor.DialogOpen ()));
+			g.Do ("frames 200");
+			Assert.Equal (before, hero.anchoredPosition);
+			Assert.Equal (GM.message [227], Floor.Text ("frontCanvas/dialog/waku/comment"));
+			g.Do ("key Fire1");
+			Assert.True (g.RunUntil (() => !Floor.Front ("ending").activeSelf && g.GC.clearPanel.activeSelf));
+			Assert.Empty (Engine.Errors);
+		}
+	}
+
 	// ---- the rules they rest on ----
 
 	[Fact]

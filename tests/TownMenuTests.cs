@@ -82,6 +82,7 @@ public class TownMenuTests
 			item gear = new item (2, 3), gems = new item (21, 1) { num = 3 }, jelly = new item (100, 4, 5, true);
 			GM.MyData.items.AddRange (new[] { gear, gems, jelly });
 			Assert.Equal (gear.getPrice () / 8, gear.getSellPrice ());
+			Assert.Equal ((gear.getPrice () + 400) / 8, new item (gear) { level = 4 }.getSellPrice ());
 			Assert.Equal (600, gems.getSellPrice ());
 			Assert.Equal (20, jelly.getSellPrice ());
 			g.Do ("call frontCanvas/inventory showInventory_box");
@@ -282,6 +283,7 @@ public class TownMenuTests
 		using (var g = new Game ()) {
 			Assert.True (g.InTown ());
 			GM.MyData.myQuest.Add (new questSave (1, 0, 5) { count = 2 });
+			GM.MyData.myQuest.Add (new questSave (99, 0, 5));	// no longer in the quest data
 			GM.MyData.myQuest.Add (new questSave (2, -1, 3) { complete = true });
 			GM.MyData.defeatedMonterCount [0] = 3;
 			item magic = new item (11, 0);
@@ -290,6 +292,7 @@ public class TownMenuTests
 			g.Do ("call frontCanvas/library showLibrary");
 			Assert.Equal ("2/5", Row ("library", 1, "count"));
 			Assert.Equal ("1/2(12) <color=yellow>8%</color>", Text ("frontCanvas/library/info"));
+			Assert.Null (GM.MyData.getMyQuestById (99));
 			g.Do ("click frontCanvas/library/Mask/GridGroup/quest1");
 			Assert.Equal (GM.message [199], Text ("frontCanvas/dialog/waku/comment"));
 			g.Do ("call frontCanvas/dialog clickOK");

@@ -321,4 +321,21 @@ public class TownShopTests
 			Assert.False (Program.Find ("frontCanvas/blackSmith/Mask/Grid/arm1/hituyou").activeSelf);
 		}
 	}
+
+	[Fact]
+	public void AGemStackUsedUpAheadOfTheGearStillUpgradesThatGear ()
+	{
+		using (var g = new Game ()) {
+			Assert.True (g.InTown ());
+			GM.MyData.gold = 100;
+			item sword = new item (2, 0) { equip = 1 };
+			GM.MyData.items.AddRange (new[] { new item (20, 0), sword });
+			g.Do ("call frontCanvas/blackSmith show");
+			g.Do ("call frontCanvas/blackSmith upgrade 0");
+			g.Do ("call frontCanvas/dialog clickOK");
+			Assert.Equal (1, sword.level);
+			Assert.Same (sword, GM.MyData.items.Single ());
+			Assert.Empty (Engine.Errors);
+		}
+	}
 }
