@@ -323,6 +323,8 @@ public class boss4Controller : bossController {
 				if(nagiharai  < 2){
 					nagiharai++;
 					attackDmg = UnityEngine.Random.Range((int)(monsterLib.minAttack ),(int)(monsterLib.maxAttack ));
+				}else{
+					return;
 				}
 				break;
 			}

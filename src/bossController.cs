@@ -88,8 +88,8 @@ public class bossController : MonoBehaviour {
 		attackKind = 0;
 
 	
-		startDirection(0);
 		this.parentObj=transform.root.gameObject;
+		startDirection(0);
 		this.monsterLib=monsterLib;
 		hp=monsterLib.maxhp;
 		nextInterval = monsterLib.interval;
@@ -161,10 +161,10 @@ public class bossController : MonoBehaviour {
 		while(!(hitsw)){
 			tempX+=inc_x;
 			tempY+=inc_y;
-			if(tempX < 0){tempX = 0;break;}
-			if(tempY < 0){tempY = 0;break;}
-			if(tempX >= GC.newdungeon.map.xsize){tempX--;break;}
-			if(tempY >= GC.newdungeon.map.ysize){tempY--;break;}
+			if(tempX < 0){break;}
+			if(tempY < 0){break;}
+			if(tempX >= GC.newdungeon.map.xsize){break;}
+			if(tempY >= GC.newdungeon.map.ysize){break;}
 			//有効チェック
 			if(!(GC.newdungeon.map.walkable[tempX + GC.newdungeon.map.xsize * tempY] && GC.newdungeon.map.monserWalkable[tempX + GC.newdungeon.map.xsize * tempY])){
 				break;
@@ -763,9 +763,9 @@ public class bossController : MonoBehaviour {
 				if(Ap < 0 ){Ap = 0;}
 
 				//この辺HPを表す数値を減らしたり、ボスHPゲージを削ってる
-				GC.bosshpBar.GetComponent<bossHpBar>().scaleTo(this.getHpPer());
-
 				hp = hp - Ap;
+
+				GC.bosshpBar.GetComponent<bossHpBar>().scaleTo(this.getHpPer());
 
 				attackedFrom(Ap);
 				iTween.ShakePosition(gameObject, iTween.Hash("x", 0.20, "y", 0.20,"time", 0.2f,"islocal",true));
@@ -816,7 +816,7 @@ public class bossController : MonoBehaviour {
 					blood.transform.parent = gameObject.transform;
 					GC.playSE(54);
 					GC.fadeOutBGM (0.15f);
-					for (int i = 0; i < 10; i++) {
+					for (int i = 0; i < coroutines.Length; i++) {
 						if(coroutines[i] !=null){
 							StopCoroutine(coroutines[i]);
 						}
@@ -872,7 +872,7 @@ public class bossController : MonoBehaviour {
 							if (monsterLib.droprand [1] != 99) {
 								if (Random.Range (0, 100) < monsterLib.droprand [1]) {
 									itemID = monsterLib.item [1];
-									defaultDropRand = monsterLib.droprand [0];
+									defaultDropRand = monsterLib.droprand [1];
 									itemKind = 2;
 								}
 							}
@@ -894,9 +894,10 @@ public class bossController : MonoBehaviour {
 	}
 
 	public IEnumerator townportalApper(){
+		gameController gc = GC;
 		yield return new WaitForSeconds(2.0f);
 		Instantiate(Resources.Load("event/townportal"), new Vector3(x * 1.6f  , 0 , y * -1.6f), Quaternion.Euler(0, 0, 0));
-		GC.newdungeon.map.events [x + y * GC.newdungeon.map.xsize] = 15;
+		gc.newdungeon.map.events [x + y * gc.newdungeon.map.xsize] = 15;
 
 	}
 
@@ -947,7 +948,7 @@ public class bossController : MonoBehaviour {
 		for (int i = upY ; i <= dYY; i++) {
 			for (int j = upX; j <= dXX; j++) {
 				int tempXY = j + i * GC.newdungeon.map.xsize;
-				if(GC.newdungeon.map.events[tempXY] == 0 && GC.newdungeon.map.walkable[tempXY] && !GC.newdungeon.map.pitfall[tempXY] && j != x && i !=y){
+				if(GC.newdungeon.map.events[tempXY] == 0 && GC.newdungeon.map.walkable[tempXY] && !GC.newdungeon.map.pitfall[tempXY] && (j != x || i !=y)){
 					dropCheck.Add (tempXY);
 				}
 			}

@@ -84,7 +84,7 @@ public class monsterController : MonoBehaviour {
 		bloodobj = Instantiate (bloodResource,new Vector3(-100,0,100), Quaternion.identity) as GameObject;
 		bloodobj.GetComponent<Renderer>().material.SetTextureOffset("_MainTex",new Vector2(Random.Range(0,6) * 0.0625f,0));
 		bloodobj.transform.Rotate(new Vector3(0,Random.Range(0,11) * 90 ,0));
-		originalColor = new Color(1,0,0);
+		originalColor = new Color(1,1,1);
 
 		bloodParticle = (GameObject)Resources.Load ("effects/blood");
 		bloodAttackedParticle = (GameObject)Resources.Load ("effects/bloodAttacked");
@@ -533,14 +533,14 @@ public class monsterController : MonoBehaviour {
 		int deltaY = player.y - y;
 		int moveTo;
 		if (monsterLib.attackRange != 0) {
-				if(deltaX <= monsterLib.attackRange ){
+				if(Mathf.Abs (deltaX) <= monsterLib.attackRange ){
 						if (deltaY >= 0) {
 								moveTo = 0;
 						} else {
 								moveTo = 2;	
 						}
 				}
-				else if(deltaY <= monsterLib.attackRange){
+				else if(Mathf.Abs (deltaY) <= monsterLib.attackRange){
 						if (deltaX >= 0) {
 								moveTo = 3;
 						} else {
@@ -945,7 +945,7 @@ public class monsterController : MonoBehaviour {
 	private IEnumerator beforAttack(){
 		yield return new WaitForSeconds(monsterLib.attackWaitBefore);
 		
-		if(hp >= 0){
+		if(hp > 0){
 						atok = true;
 						if (animatorBody != null) {
 								animatorBody.SetBool ("isAttack", true);	
@@ -974,6 +974,7 @@ public class monsterController : MonoBehaviour {
 							break;
 						}
 					
+			bool onPoint = player.x == attackPointX && player.y == attackPointY;
 			switch(monsterLib.objectID){
 				case 15:
 				case 2:
@@ -982,26 +983,26 @@ public class monsterController : MonoBehaviour {
 					smoke.GetComponent<smokeAttack>().initialize(Random.Range((int)(monsterLib.minAttack  * GC.erank),(int)(monsterLib.maxAttack * GC.erank)));
 					break;
 				case 13:
-					if(Random.Range(0,4)==0){
+					if(onPoint && Random.Range(0,4)==0){
 						player.poisonAttacked(12.0f);
 					}
 					break;
 				case 21:
-					player.poisonAttacked(12.0f);
+					if(onPoint) player.poisonAttacked(12.0f);
 					break;
 				case 19:
-					if (Random.Range (0, 12) == 0) {
+					if (onPoint && Random.Range (0, 12) == 0) {
 						player.poisonAttacked(8.0f);
 
 					}
 					break;
 				case 20:
-					if (Random.Range (0, 3) == 0) {
+					if (onPoint && Random.Range (0, 3) == 0) {
 						player.poisonAttacked(20.0f);
 					}
 					break;
 				case 29:
-					if (Random.Range (0, 3) == 0) {
+					if (onPoint && Random.Range (0, 3) == 0) {
 						player.poisonAttacked(40.0f);
 					}
 					break;
@@ -1009,8 +1010,8 @@ public class monsterController : MonoBehaviour {
 				break;
 				}
 				if (player.x == attackPointX && player.y == attackPointY && atok == true){
-					if(bloodAtk) player.bloodAttackedFromMonster(Random.Range((int)(monsterLib.minAttack * GC.erank),(int)(monsterLib.maxAttack * GC.erank)),direction*90,this.gameObject.transform);
-					if(normalAtk) player.attackedFromMonster(Random.Range((int)(monsterLib.minAttack * GC.erank),(int)(monsterLib.maxAttack * GC.erank)),direction * 90);
+					if(bloodAtk) player.bloodAttackedFromMonster(Random.Range((int)(monsterLib.minAttack * GC.erank),(int)(monsterLib.maxAttack * GC.erank) + 1),direction*90,this.gameObject.transform);
+					if(normalAtk) player.attackedFromMonster(Random.Range((int)(monsterLib.minAttack * GC.erank),(int)(monsterLib.maxAttack * GC.erank) + 1),direction * 90);
 				}
 			StartCoroutine (endAttack ());
 		}
@@ -1336,7 +1337,7 @@ public class monsterController : MonoBehaviour {
 
 						if (monsterLib.droprand [1] != 0 && Random.Range (0, 100) < monsterLib.droprand [1]) {
 								dropID = monsterLib.item [1];
-								dropRand = monsterLib.droprand [0];
+								dropRand = monsterLib.droprand [1];
 								dropRandType = 2;
 				
 						}

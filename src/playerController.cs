@@ -491,7 +491,7 @@ public class playerController : MonoBehaviour {
 	}
 	
 	public void changeChara(){
-		// Swaps the model for the current hero while keeping its facing; only animatorBody is read
+		// Swaps the model for the current hero while keeping its facing; BODY and animatorBody are read
 		// again from the new model.
 		Quaternion rot = this.player.transform.localRotation;
 		
@@ -504,6 +504,7 @@ public class playerController : MonoBehaviour {
 		this.player.transform.localPosition = new Vector3 (0, 0, 0);
 		this.player.transform.localRotation = rot;
 		
+		this.BODY = this.player.transform.FindChild ("body").gameObject;
 		this.animatorBody = this.player.transform.FindChild ("body").GetComponent<Animator>();
 	}
 
@@ -963,6 +964,7 @@ public class playerController : MonoBehaviour {
 			switch ((int)direction) {
 			case 180:
 				virtualPadMove = true;
+				nowMoving = true;
 				cir_down.GetComponent<Button> ().interactable = true;
 				rotateCharactor(60);
 				moveCharactor (direction);
@@ -1199,7 +1201,7 @@ public class playerController : MonoBehaviour {
 				case 6939:
 				case 27756:
 				case 45489:
-				case 814180:
+				case 50886:
 					magicMeteo ();
 					clearCoomand ();
 					return true;
@@ -1991,8 +1993,8 @@ public class playerController : MonoBehaviour {
 						this.GC.playerStatus.hp -= ap;
 					}
 
-					this.BODY.GetComponent<Renderer> ().material.color = new Color (1, 0, 0);		
 					changeColor();
+					this.BODY.GetComponent<Renderer> ().material.color = new Color (1, 0, 0);		
 					LeanTween.color (this.BODY, baseCol, 0.1f);
 					iTween.ShakePosition (this.playerGroup, iTween.Hash ("x", 0.15f, "y", 0.15f, "time", 0.2f));
 					this.GC.makeNumber (this.transform, ap.ToString (), new Color (1f, 0.25f, 0f));
@@ -2072,6 +2074,7 @@ public class playerController : MonoBehaviour {
 			GC.playSE(60);
 			if(GC.dungeonTime < 0){
 				GC.dungeonTime = 0;
+				this.nowMoving = false;
 				dead();
 				this.GC.setStatus ();					
 			}
