@@ -252,10 +252,12 @@ public class DungeonPlayTests
 			for (int i = 0; i < 9; i++) GM.MyData.items.Add (new item (10 + i, 0));	// the nine magic books
 			EnterDepths (g);
 			List<monsterController> slimes = Slimes (g);
-			string[] names = { "fire", "cure", "fireframe", "iron", "float", "icewall", "invisible", "meteo", "warp" };
+			// the meteor drawn again, turned the fourth way round
+			string[] names = { "fire", "cure", "fireframe", "iron", "float", "icewall", "invisible", "meteo", "meteo turned", "warp" };
 			int[][] strokes = { new[] { 2, 0 }, new[] { 0, 1, 0, 3 }, new[] { 0, 1, 2 }, new[] { 2, 1, 2, 3 }, new[] { 2, 3, 0, 3, 2 },
-				new[] { 0, 1, 2, 3 }, new[] { 0, 3, 2, 1 }, new[] { 0, 1, 2, 3, 0, 1, 2, 3 }, new[] { 0, 3, 2, 1, 0, 3, 2, 1 } };
-			int[] costs = { 5, 50, 20, 50, 50, 30, 50, 100, 150 };
+				new[] { 0, 1, 2, 3 }, new[] { 0, 3, 2, 1 }, new[] { 0, 1, 2, 3, 0, 1, 2, 3 }, new[] { 3, 0, 1, 2, 3, 0, 1, 2 },
+				new[] { 0, 3, 2, 1, 0, 3, 2, 1 } };
+			int[] costs = { 5, 50, 20, 50, 50, 30, 50, 100, 100, 150 };
 			for (int s = 0; s < names.Length; s++) {
 				// the fireball flies and the fire frame burns the way of the last stroke (down, up): from above and below
 				// a slime; the meteors fall around the hero
