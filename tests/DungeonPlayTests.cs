@@ -201,6 +201,79 @@ public class DungeonPlayTests
 	}
 
 	[Fact]
+	public void ARangedMonsterComesAlongItsRowToTheHeroFarOnItsLeft ()
+	{
+		using (var g = new Game ()) {
+			Assert.True (g.InTown ());
+			g.GC.monsterLibraryData [0].attackRange = 2;	// slimes that shoot from two cells off
+			g.GC.monsterLibraryData [0].objectID = 6;	// and see all round
+			EnterDepths (g);
+			mapData m = g.GC.newdungeon.map;
+			System.Func<int, int, bool> free = (x, y) => m.walkable [x + y * m.xsize] && m.monsterXY [x + y * m.xsize] == -1;
+			// the hero three cells to its left and up to two above or below it; free cells on its left (the way to go)
+			// and above or below it toward the hero (the wrong way)
+			var spot = (from s in Slimes (g) from dy in Enumerable.Range (-2, 5)
+				where free (s.x - 1, s.y) && free (s.x, s.y + (dy < 0 ? -1 : 1)) && free (s.x - 3, s.y + dy) select (s, dy)).First ();
+			monsterController mon = spot.s;
+			(int x, int y) = (mon.x, mon.y);
+			g.GC.stopMonster = true;
+			Assert.True (WalkTo (g, x - 3, y + spot.dy));
+			g.GC.stopMonster = false;
+			Assert.True (g.RunUntil (() => (mon.x, mon.y) != (x, y), 300));
+			Assert.Equal ((x - 1, y), (mon.x, mon.y));
+			Assert.Empty (Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void APoisonousBiteMissesTheHeroWhoStepsBackAsItWindsUp ()
+	{
+		using (var g = new Game ()) {
+			Assert.True (g.InTown ());
+			g.GC.monsterLibraryData [0].objectID = 21;	// slimes whose every bite poisons
+			EnterDepths (g);
+			monsterController mon = Slimes (g).First (s => Toward (g, s.x, s.y, true) != -1);
+			int d = Face (g, mon);
+			Animator body = mon.transform.Find ("body").GetComponent<Animator> ();
+			g.GC.stopMonster = false;
+			Assert.True (g.RunUntil (() => body.GetBool ("isPrepare"), 60));
+			g.Do ("key " + Keys [d]);	// a step back before the bite lands
+			Assert.True (body.GetBool ("isAttack"));
+			Assert.False (g.Player.poisonView.GetComponent<poisonView> ().nowPoison);
+			Assert.Empty (Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void ADrainingBiteThatTakesTheLastBloodMidHopKillsTheHero ()
+	{
+		using (var g = new Game ()) {
+			Assert.True (g.InTown ());
+			monsterLibrary lib = g.GC.monsterLibraryData [0];
+			lib.objectID = 14;	// slimes whose bite drains 2 s of blood
+			lib.minAttack = lib.maxAttack = 20;
+			EnterDepths (g);
+			mapData m = g.GC.newdungeon.map;
+			// a free cell beside a slime, with a wall to bump on one side
+			var spot = (from s in Slimes (g) from d in Enumerable.Range (0, 4) from k in Enumerable.Range (0, 4)
+				let c = s.x + DX [d] + (s.y + DY [d]) * m.xsize
+				where m.walkable [c] && m.monsterXY [c] == -1 && m.events [c] == 0 && !m.walkable [c + DX [k] + DY [k] * m.xsize]
+				select (s, d, k)).First ();
+			Beside (g, spot.s, spot.d);
+			g.GC.playerStatus.moveSpeed = 2;	// a slow hop: a second in the air
+			Animator body = spot.s.transform.Find ("body").GetComponent<Animator> ();
+			g.GC.stopMonster = false;
+			Assert.True (g.RunUntil (() => body.GetBool ("isPrepare"), 60));
+			g.GC.dungeonTime = 1;
+			g.Do ("key " + Keys [spot.k]);	// a hop against the wall as the bite lands
+			Assert.Equal (0, g.GC.dungeonTime);
+			Assert.Equal (0, g.GC.playerStatus.hp);
+			Assert.False (g.GC.nowPlaying);
+			Assert.Empty (Engine.Errors);
+		}
+	}
+
+	[Fact]
 	public void TapFlickAndHoldStepTurnSlideAndRaiseTheShield ()
 	{
 		using (var g = new Game ()) {
