@@ -51,7 +51,7 @@ public class DungeonFloorTests
 		Assert.True (Floor.WalkTo (g, bossCell, () => g.GC.clearPanel.activeSelf || Floor.Front ("ending").activeSelf));
 	}
 
-	// ---- job 5: stairs, the goal's exit, the clear panel and the ranking ----
+	// ---- stairs, the goal's exit, the clear panel and the ranking ----
 
 	[Fact]
 	public void StairsDownToTheGoalWhoseExitClearsTheRunAndRanksIt ()
@@ -91,7 +91,7 @@ public class DungeonFloorTests
 		}
 	}
 
-	// ---- job 6: the boss floor, the side dungeon, the tutorial and the ending ----
+	// ---- the boss floor, the side dungeon, the tutorial and the ending ----
 
 	[Fact]
 	public void TheBossWakesFallsToArrowsLeavesAPortalAndOpensTheWayDown ()

@@ -138,7 +138,7 @@ public class DungeonPlayTests
 		g.Do ("frames 3");
 	}
 
-	// ---- job 1: moving, fighting, the touches and the shield ----
+	// ---- moving, fighting, the touches and the shield ----
 
 	[Fact]
 	public void BumpingSlimesToDeathGivesExpScoreGoldAndALevelUp ()
@@ -315,7 +315,7 @@ public class DungeonPlayTests
 		}
 	}
 
-	// ---- job 2: gesture magic ----
+	// ---- gesture magic ----
 
 	[Fact]
 	public void EachSpellOfTheMagicBooksIsDrawnAndPaidInBlood ()
@@ -378,7 +378,7 @@ public class DungeonPlayTests
 		}
 	}
 
-	// ---- job 3: the consumables on the HUD's item buttons ----
+	// ---- the consumables on the HUD's item buttons ----
 
 	static string Count (GameObject button) { return button.transform.Find ("Text").GetComponent<Text> ().text; }
 
@@ -438,7 +438,7 @@ public class DungeonPlayTests
 		}
 	}
 
-	// ---- job 4: treasure and pickups, level up (in the first test), the blood timer ----
+	// ---- treasure and pickups, level up (in the first test), the blood timer ----
 
 	[Fact]
 	public void TheKeyOpensTheKeyDoorToAChestOfGoldAndABookThatTheWayOutHandsOver ()

@@ -162,7 +162,7 @@ static class Floor
 	}
 }
 
-// issue 5: the generated floors of the endless dungeon, through the town gate and dungeonController
+// the generated floors of the endless dungeon, through the town gate and dungeonController
 public class GenerateMapTests
 {
 	[Fact]

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The map gimmicks (J33, J34) of the town and the cellar (dungeon 1001, its water wing below row 10): door and floor
+// The map gimmicks of the town and the cellar (dungeon 1001, its water wing below row 10): door and floor
 // switch, lever and bridge, the cracked floor, the needle trap, the raft, the warp pad, the NPC and the boards.
 public class GimmickTests
 {

@@ -6,7 +6,7 @@ using MsgPack;
 using UnityEngine;
 using Xunit;
 
-// The stand-in game server (issue 3) through the game's own request code: wwwWrapper and savedata.
+// The stand-in game server through the game's own request code: wwwWrapper and savedata.
 public class ServerTests
 {
 	/// Another device (or the same one restarted) on the same server: the new server keeps what the old one kept.

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The town's services and menus (issue 8, jobs 7-11): the bar, the settings, the data transfer, the dungeon
+// The town's services and menus: the bar, the settings, the data transfer, the dungeon
 // dialog with its rankings and a floor's dying messages, the review, connection-error, share and notification.
 public class TownServicesTests
 {
