@@ -130,8 +130,8 @@ public class playerController : MonoBehaviour {
 	/// spells instantiate from these, so it must run first.
 	/// </summary>
 	void Start(){
-		GameObject GC = GameObject.Find ("gameController");
-		this.GC = GC.GetComponent<gameController> ();
+		GameObject gcObj = GameObject.Find ("gameController");
+		this.GC = gcObj.GetComponent<gameController> ();
 		bloodParticle = (GameObject)Resources.Load ("effects/blood"); 
 		bloodAttackedParticle = (GameObject)Resources.Load ("effects/bloodAttacked"); 
 		bloodplane = (GameObject)Resources.Load ("effects/plane"); 
@@ -1509,9 +1509,9 @@ public class playerController : MonoBehaviour {
 
 		if (this.GC.playerStatus.hp > 0) {
 
-			int test = x + y * this.GC.newdungeon.map.xsize;
+			int nowxy = x + y * this.GC.newdungeon.map.xsize;
 			
-			if (lastxy != test) {
+			if (lastxy != nowxy) {
 				this.eventPitfall = false;
 			}
 			
@@ -1526,13 +1526,13 @@ public class playerController : MonoBehaviour {
 			
 			GC.playSE (6);
 
-			if (lastxy != test) {
+			if (lastxy != nowxy) {
 				if (this.GC.newdungeon.map.events [lastxy] != 0) {
 					this.GC.checkAfterEvents (this.GC.newdungeon.eventTableData [this.GC.newdungeon.map.events [lastxy] - 1].getEventNum ());
 				}
-				checkEvent (test);
+				checkEvent (nowxy);
 			}
-			lastxy = test;
+			lastxy = nowxy;
 			moving = false;
 
 		} else {
@@ -1646,8 +1646,7 @@ public class playerController : MonoBehaviour {
 		y = gy;
 		this.onRaft = false;
 		pitfall = false;
-		int xytemp = x + y * this.GC.newdungeon.map.xsize;
-		lastxy = xytemp;
+		lastxy = x + y * this.GC.newdungeon.map.xsize;
 		moving = false;
 		virtualPadMove = false;
 	}
@@ -2069,7 +2068,7 @@ public class playerController : MonoBehaviour {
 			GC.dungeonTime -= ap/10f;
 			iTween.ShakePosition(this.playerGroup,iTween.Hash("x",0.15f,"y",0.15f,"time",0.2f));
 			
-			GameObject bbb = Instantiate (bloodAttackedParticle,new Vector3(base.transform.position.x,2,base.transform.position.z),Quaternion.Euler(0,dir+180,0)) as GameObject;
+			Instantiate (bloodAttackedParticle,new Vector3(base.transform.position.x,2,base.transform.position.z),Quaternion.Euler(0,dir+180,0));
 			
 			GC.playSE(60);
 			if(GC.dungeonTime < 0){
@@ -2141,26 +2140,26 @@ public class playerController : MonoBehaviour {
 				this.GC.playSE (20);
 				this.GC.nowPlaying = false;
 				this.GC.playerStatus.hp = 0;
-				float xy = 1.5f;
+				float bloodY = 1.5f;
 				if (this.GC.dungeonStates == 2 && this.GC.dungeonTime > 0) {
 					this.StartCoroutine (endSD ());
 				} else if (this.GC.dungeonStates == 3 || this.GC.dungeonStates == 5) {
 					this.GC.returnSuperDimension ();
 				} else {				
 					if (!pitfall) {
-						xy = 1.5f;
+						bloodY = 1.5f;
 						if (!this.GC.newdungeon.dungeonClear) {
 							this.GC.gameOver (1.3f);
 						}
 					} else {
-						xy = 0.1f;
+						bloodY = 0.1f;
 						if (!this.GC.newdungeon.dungeonClear) {
 							this.GC.gameOver (0.5f);
 						}
 					}
 						
 					LeanTween.scale (this.player, new Vector3 (1.3f, 0.1f, 1.3f), 0.3f).setEase (LeanTweenType.linear);
-					this.blood.transform.position = new Vector3 (this.transform.position.x, xy, this.transform.position.z);
+					this.blood.transform.position = new Vector3 (this.transform.position.x, bloodY, this.transform.position.z);
 					this.blood.SetActive (true);
 					this.blood.GetComponent<ParticleSystem> ().Play ();
 				}
