@@ -317,12 +317,12 @@ public class boss4Controller : bossController {
 				attackDmg = UnityEngine.Random.Range((int)(monsterLib.minAttack * GC.erank),(int)(monsterLib.maxAttack * GC.erank));
 				break;
 			case 1:
-				attackDmg = UnityEngine.Random.Range((int)(monsterLib.minAttack * 2),(int)(monsterLib.maxAttack * 2));
+				attackDmg = UnityEngine.Random.Range(monsterLib.minAttack * 2,monsterLib.maxAttack * 2);
 				break;
 			case 2:
 				if(nagiharai  < 2){
 					nagiharai++;
-					attackDmg = UnityEngine.Random.Range((int)(monsterLib.minAttack ),(int)(monsterLib.maxAttack ));
+					attackDmg = UnityEngine.Random.Range(monsterLib.minAttack,monsterLib.maxAttack);
 				}else{
 					return;
 				}

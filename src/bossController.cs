@@ -134,7 +134,7 @@ public class bossController : MonoBehaviour {
 	}
 		
 	public float getHpPer(){
-		return (float)hp / (float)monsterLib.maxhp;
+		return (float)hp / monsterLib.maxhp;
 	}
 	public Vector2 checkWallDirection(){
 		int inc_x = 0;
@@ -174,8 +174,8 @@ public class bossController : MonoBehaviour {
 	}
 	//プレイヤーとの距離を計測する
 	public int checkPlayrDistance(float range,bool changeDir){
-		Vector2 monsterV = new Vector2((float)x,(float)y);
-		Vector2 playerV = new Vector2((float)player.x,(float)player.y);
+		Vector2 monsterV = new Vector2(x,y);
+		Vector2 playerV = new Vector2(player.x,player.y);
 		float playerDistance = (monsterV-playerV).magnitude;
 
 		if(range>=playerDistance){
@@ -534,9 +534,9 @@ public class bossController : MonoBehaviour {
 			break;
 		case 1:
 			path [0] = parentObj.transform.position;
-			path [1] = new Vector3 (((float)x + ((float)diffX / 2.0f)) * 1.6f, 0.8f, ((float)y + ((float)diffY / 2.0f)) * 1.6f * -1);
+			path [1] = new Vector3 ((x + (diffX / 2.0f)) * 1.6f, 0.8f, (y + (diffY / 2.0f)) * 1.6f * -1);
 			path [2] = path [1];
-			path [3] = new Vector3 (((float)x) * 1.6f, 0, ((float)y) * 1.6f * -1);
+			path [3] = new Vector3 (x * 1.6f, 0, y * 1.6f * -1);
 			LeanTween.moveLocal (parentObj, path, monSpeed).setEase (LeanTweenType.easeInOutQuad).setOnComplete (moveFinish);
 			break;
 		}
@@ -573,9 +573,9 @@ public class bossController : MonoBehaviour {
 		diffX = (this.x - x);
 		diffY = (this.y - y);
 		path [0] = parentObj.transform.position;
-		path [1] = new Vector3 (((float)x + ((float)diffX / 2.0f)) * 1.6f, high, ((float)y + ((float)diffY / 2.0f)) * 1.6f * -1);
+		path [1] = new Vector3 ((x + (diffX / 2.0f)) * 1.6f, high, (y + (diffY / 2.0f)) * 1.6f * -1);
 		path [2] = path [1];
-		path [3] = new Vector3 (((float)x) * 1.6f, 0, ((float)y) * 1.6f * -1);
+		path [3] = new Vector3 (x * 1.6f, 0, y * 1.6f * -1);
 		LeanTween.moveLocal (parentObj, path, time).setEase (LeanTweenType.easeInQuad).setOnComplete (jumpFinish);
 	}
 
@@ -690,7 +690,7 @@ public class bossController : MonoBehaviour {
 
 	virtual public void collisionPlayer(){
 		if (nowAttack) {
-			player.attackedFromMonster (Random.Range((int)((float)monsterLib.minAttack * GC.erank),(int)((float)monsterLib.maxAttack *GC.erank)),direction * 90);
+			player.attackedFromMonster (Random.Range((int)(monsterLib.minAttack * GC.erank),(int)(monsterLib.maxAttack *GC.erank)),direction * 90);
 		}
 	}
 
@@ -758,7 +758,7 @@ public class bossController : MonoBehaviour {
 				GC.playSE(17);
 				changeDamegeColor();
 
-					Ap = Ap -	Random.Range((int)((float)monsterLib.minDefence * GC.erank), (int)((float)monsterLib.maxDefence * GC.erank));
+					Ap = Ap -	Random.Range((int)(monsterLib.minDefence * GC.erank), (int)(monsterLib.maxDefence * GC.erank));
 		
 				if(Ap < 0 ){Ap = 0;}
 

@@ -17,7 +17,7 @@ public class levelUP : MonoBehaviour {
 		void Update(){
 			// Random.Range(0,2) on ints returns 0 or 1, so each channel is fully off or on, giving
 			// eight possible colours.
-			this.GetComponent<Text> ().color = new Color( (float) Random.Range(0,2),  (float) Random.Range(0,2),  (float) Random.Range(0,2));
+			this.GetComponent<Text> ().color = new Color( Random.Range(0,2),  Random.Range(0,2),  Random.Range(0,2));
 		}
 		public void setPosition(Vector3 tgt,string tx,float upto)
 		{

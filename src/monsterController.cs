@@ -508,8 +508,8 @@ public class monsterController : MonoBehaviour {
 			bmax = Mathf.Abs (y1 - y2);	
 		}
 		
-		xdelta = (float)(x2 - x1) / (float)bmax;
-		ydelta = (float)(y2 - y1) / (float)bmax;
+		xdelta = (float)(x2 - x1) / bmax;
+		ydelta = (float)(y2 - y1) / bmax;
 		bsx = x1;
 		bsy = y1;
 		

@@ -182,8 +182,8 @@ public class playerController : MonoBehaviour {
 
 			this.virtualPadPos = new Vector2 (245f * screenRacio, rtrans.anchoredPosition.y * screenRacio);
 			this.virtualPadWidth = (520f * screenRacio) / 2f;
-			touchAreaTop = ((float)GM.ScreenHeight * 0.83f) * screenRacio - 0;
-			this.backPackPosition = new Vector2 ((float)GM.ScreenWidth * 0.83f * screenRacio, ((float)GM.ScreenHeight - 400f) * screenRacio);
+			touchAreaTop = (GM.ScreenHeight * 0.83f) * screenRacio - 0;
+			this.backPackPosition = new Vector2 (GM.ScreenWidth * 0.83f * screenRacio, (GM.ScreenHeight - 400f) * screenRacio);
 			// plscr is taken as the hero's screen point (the screen centre), which short taps
 			// outside tap mode aim from.
 			this.plscr = new Vector2 ((float)GM.screenLong / 2, (float)GM.screenShort / 2);
@@ -194,8 +194,8 @@ public class playerController : MonoBehaviour {
 			RectTransform rtrans = this.VirtualPad.GetComponent<RectTransform> ();
 			this.virtualPadPos = new Vector2 (GM.screenShort / 2, rtrans.anchoredPosition.y * screenRacio);
 			this.virtualPadWidth = (0.5208333f * GM.screenShort) / 2f;
-			touchAreaTop = ((float)GM.ScreenHeight * 0.83f) * screenRacio - 0;
-			this.backPackPosition = new Vector2 (((float)GM.ScreenWidth - 156) * screenRacio, ((float)GM.ScreenHeight - 400f) * screenRacio);
+			touchAreaTop = (GM.ScreenHeight * 0.83f) * screenRacio - 0;
+			this.backPackPosition = new Vector2 ((GM.ScreenWidth - 156) * screenRacio, (GM.ScreenHeight - 400f) * screenRacio);
 			this.plscr = new Vector2 ((float)GM.screenShort / 2, (float)GM.screenLong / 2);
 		}
 
@@ -410,7 +410,7 @@ public class playerController : MonoBehaviour {
 		}
 		
 		this.armObj = Instantiate ((GameObject)Resources.Load ("players/arm" + rank), new Vector3 (0, 0, 0), Quaternion.identity) as GameObject;
-		armObj.transform.parent = this.player.transform.transform;
+		armObj.transform.parent = this.player.transform;
 		this.armObj.name = "arm";
 		armObj.transform.localPosition = new Vector3 (0.33f, 0.66f, 0);
 		armObj.transform.localRotation = Quaternion.Euler (270, 180, 180);
@@ -1419,7 +1419,7 @@ public class playerController : MonoBehaviour {
 				
 				this.GC.playSE (11);
 				GameObject parteObj = Instantiate (meteoMagic, new Vector3 (0f, 0f, 0f), Quaternion.identity) as GameObject;
-				parteObj.GetComponent<meteoMagic>().initialize((int)x,(int)y);
+				parteObj.GetComponent<meteoMagic>().initialize(x,y);
 			}
 		}
 	}
@@ -1673,7 +1673,7 @@ public class playerController : MonoBehaviour {
 		lastMagicFloat = false;
 		bool canmove = false;
 		this.nowDeffece = false;
-		if (x >= 0 && x < this.GC.newdungeon.map.xsize && y >= 0 && y < this.GC.newdungeon.map.ysize && true) {
+		if (x >= 0 && x < this.GC.newdungeon.map.xsize && y >= 0 && y < this.GC.newdungeon.map.ysize) {
 			canmove = this.GC.newdungeon.map.walkable[x + y * this.GC.newdungeon.map.xsize];
 			tempmonID = this.GC.newdungeon.map.monsterXY [this.GC.newdungeon.map.xsize * y + x];
 			
