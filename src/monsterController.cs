@@ -424,7 +424,7 @@ public class monsterController : MonoBehaviour {
 		if(searchDistance >= distance){
 			ir = true;
 		}else{avoidCount++;}
-		bool noWall = false;
+		bool blocked = false;
 		bool direc = false;
 		if(monsterLib.objectID == 6 || monsterLib.movetype == 6){
 			direc = true;
@@ -432,33 +432,33 @@ public class monsterController : MonoBehaviour {
 		else{
 		if (bresenhamCheck (x, player.x, y, player.y) == false) {
 			avoidCount++;
-			noWall = true;
+			blocked = true;
 		}
 		// direction check
-		float asin= 0;
+		float angle= 0;
 		switch (direction) {
 		case 0:
-			asin = Mathf.Atan2 (player.x - x, player.y - y);
+			angle = Mathf.Atan2 (player.x - x, player.y - y);
 			break;
 		case 1:
-			asin = Mathf.Atan2 (y -player.y ,x - player.x);
+			angle = Mathf.Atan2 (y -player.y ,x - player.x);
 			break;
 		case 2:
-			asin = Mathf.Atan2 (x - player.x , y- player.y);
+			angle = Mathf.Atan2 (x - player.x , y- player.y);
 			break;
 		default:
-			asin = Mathf.Atan2 (player.y - y,player.x - x);
+			angle = Mathf.Atan2 (player.y - y,player.x - x);
 			break;
 				
 		}
 		
 		if(distance <=3){
-			if(asin<=1.5f && asin>=-1.5f){
+			if(angle<=1.5f && angle>=-1.5f){
 				direc = true;
 			}
 		}
 		else{
-			if(asin<=1.1f && asin>=-1.1f){
+			if(angle<=1.1f && angle>=-1.1f){
 				direc = true;
 			}
 		}
@@ -471,7 +471,7 @@ public class monsterController : MonoBehaviour {
 		if (avoidCount < 5 && found == true)
 						return true;
 		
-		if (direc == true && noWall == false && ir == true) 
+		if (direc == true && blocked == false && ir == true) 
 		{
 			if(monsterLib.movetype == 6){
 				if (vanishing == true) {
