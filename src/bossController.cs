@@ -50,8 +50,8 @@ public class bossController : MonoBehaviour {
 	public int jy;
 
 	void Start () {
-		GameObject hoge = GameObject.Find("gameController");
-		GC=hoge.GetComponent<gameController>();
+		GameObject gcObj = GameObject.Find("gameController");
+		GC=gcObj.GetComponent<gameController>();
 		player = GameObject.Find ("playerController").GetComponent<playerController>();
 
 		if ( name !="libmon") {
@@ -96,8 +96,8 @@ public class bossController : MonoBehaviour {
 		MyArryaID = 10000 + monsterLib.id;
 		colorObject = new List<GameObject>();
 		bodyArea = new List<Vector2>();
-		GameObject hoge = GameObject.Find("gameController");
-		GC=hoge.GetComponent<gameController>();
+		GameObject gcObj = GameObject.Find("gameController");
+		GC=gcObj.GetComponent<gameController>();
 		GC.newdungeon.map.monsterXY[x + y * GC.newdungeon.map.xsize] = MyArryaID;
 
 		if(GC.bossTempHp != -1){
@@ -857,8 +857,8 @@ public class bossController : MonoBehaviour {
 					}
 					//ボスのドロップやお金処理はここ
 					for (int i = 0; i < 10; i++) {//アイテムを10個マップにばら撒く
-						int templeXY = checkDropXY (2);
-						if (templeXY != -1) {
+						int dropXY = checkDropXY (2);
+						if (dropXY != -1) {
 							int itemID = -1;
 							int defaultDropRand = 99;
 							int itemKind = 1;
@@ -877,9 +877,9 @@ public class bossController : MonoBehaviour {
 								}
 							}
 							if (itemID != -1) {
-								GC.newdungeon.addEventTableQuestItem (templeXY, itemID, defaultDropRand, 1, itemKind);
+								GC.newdungeon.addEventTableQuestItem (dropXY, itemID, defaultDropRand, 1, itemKind);
 							} else if (Random.Range (0, 100) < monsterLib.goldRand) {
-								GC.newdungeon.addEventTable (999, templeXY, Random.Range (monsterLib.minGold, monsterLib.maxGold + 1));
+								GC.newdungeon.addEventTable (999, dropXY, Random.Range (monsterLib.minGold, monsterLib.maxGold + 1));
 							}
 						}
 					}
