@@ -130,8 +130,8 @@ public class playerController : MonoBehaviour {
 	/// spells instantiate from these, so it must run first.
 	/// </summary>
 	void Start(){
-		GameObject GC = GameObject.Find ("gameController");
-		this.GC = GC.GetComponent<gameController> ();
+		GameObject gcObj = GameObject.Find ("gameController");
+		this.GC = gcObj.GetComponent<gameController> ();
 		bloodParticle = (GameObject)Resources.Load ("effects/blood"); 
 		bloodAttackedParticle = (GameObject)Resources.Load ("effects/bloodAttacked"); 
 		bloodplane = (GameObject)Resources.Load ("effects/plane"); 
@@ -182,8 +182,8 @@ public class playerController : MonoBehaviour {
 
 			this.virtualPadPos = new Vector2 (245f * screenRacio, rtrans.anchoredPosition.y * screenRacio);
 			this.virtualPadWidth = (520f * screenRacio) / 2f;
-			touchAreaTop = ((float)GM.ScreenHeight * 0.83f) * screenRacio - 0;
-			this.backPackPosition = new Vector2 ((float)GM.ScreenWidth * 0.83f * screenRacio, ((float)GM.ScreenHeight - 400f) * screenRacio);
+			touchAreaTop = (GM.ScreenHeight * 0.83f) * screenRacio - 0;
+			this.backPackPosition = new Vector2 (GM.ScreenWidth * 0.83f * screenRacio, (GM.ScreenHeight - 400f) * screenRacio);
 			// plscr is taken as the hero's screen point (the screen centre), which short taps
 			// outside tap mode aim from.
 			this.plscr = new Vector2 ((float)GM.screenLong / 2, (float)GM.screenShort / 2);
@@ -194,8 +194,8 @@ public class playerController : MonoBehaviour {
 			RectTransform rtrans = this.VirtualPad.GetComponent<RectTransform> ();
 			this.virtualPadPos = new Vector2 (GM.screenShort / 2, rtrans.anchoredPosition.y * screenRacio);
 			this.virtualPadWidth = (0.5208333f * GM.screenShort) / 2f;
-			touchAreaTop = ((float)GM.ScreenHeight * 0.83f) * screenRacio - 0;
-			this.backPackPosition = new Vector2 (((float)GM.ScreenWidth - 156) * screenRacio, ((float)GM.ScreenHeight - 400f) * screenRacio);
+			touchAreaTop = (GM.ScreenHeight * 0.83f) * screenRacio - 0;
+			this.backPackPosition = new Vector2 ((GM.ScreenWidth - 156) * screenRacio, (GM.ScreenHeight - 400f) * screenRacio);
 			this.plscr = new Vector2 ((float)GM.screenShort / 2, (float)GM.screenLong / 2);
 		}
 
@@ -410,7 +410,7 @@ public class playerController : MonoBehaviour {
 		}
 		
 		this.armObj = Instantiate ((GameObject)Resources.Load ("players/arm" + rank), new Vector3 (0, 0, 0), Quaternion.identity) as GameObject;
-		armObj.transform.parent = this.player.transform.transform;
+		armObj.transform.parent = this.player.transform;
 		this.armObj.name = "arm";
 		armObj.transform.localPosition = new Vector3 (0.33f, 0.66f, 0);
 		armObj.transform.localRotation = Quaternion.Euler (270, 180, 180);
@@ -1419,7 +1419,7 @@ public class playerController : MonoBehaviour {
 				
 				this.GC.playSE (11);
 				GameObject parteObj = Instantiate (meteoMagic, new Vector3 (0f, 0f, 0f), Quaternion.identity) as GameObject;
-				parteObj.GetComponent<meteoMagic>().initialize((int)x,(int)y);
+				parteObj.GetComponent<meteoMagic>().initialize(x,y);
 			}
 		}
 	}
@@ -1509,9 +1509,9 @@ public class playerController : MonoBehaviour {
 
 		if (this.GC.playerStatus.hp > 0) {
 
-			int test = x + y * this.GC.newdungeon.map.xsize;
+			int nowxy = x + y * this.GC.newdungeon.map.xsize;
 			
-			if (lastxy != test) {
+			if (lastxy != nowxy) {
 				this.eventPitfall = false;
 			}
 			
@@ -1526,13 +1526,13 @@ public class playerController : MonoBehaviour {
 			
 			GC.playSE (6);
 
-			if (lastxy != test) {
+			if (lastxy != nowxy) {
 				if (this.GC.newdungeon.map.events [lastxy] != 0) {
 					this.GC.checkAfterEvents (this.GC.newdungeon.eventTableData [this.GC.newdungeon.map.events [lastxy] - 1].getEventNum ());
 				}
-				checkEvent (test);
+				checkEvent (nowxy);
 			}
-			lastxy = test;
+			lastxy = nowxy;
 			moving = false;
 
 		} else {
@@ -1646,8 +1646,7 @@ public class playerController : MonoBehaviour {
 		y = gy;
 		this.onRaft = false;
 		pitfall = false;
-		int xytemp = x + y * this.GC.newdungeon.map.xsize;
-		lastxy = xytemp;
+		lastxy = x + y * this.GC.newdungeon.map.xsize;
 		moving = false;
 		virtualPadMove = false;
 	}
@@ -1674,7 +1673,7 @@ public class playerController : MonoBehaviour {
 		lastMagicFloat = false;
 		bool canmove = false;
 		this.nowDeffece = false;
-		if (x >= 0 && x < this.GC.newdungeon.map.xsize && y >= 0 && y < this.GC.newdungeon.map.ysize && true) {
+		if (x >= 0 && x < this.GC.newdungeon.map.xsize && y >= 0 && y < this.GC.newdungeon.map.ysize) {
 			canmove = this.GC.newdungeon.map.walkable[x + y * this.GC.newdungeon.map.xsize];
 			tempmonID = this.GC.newdungeon.map.monsterXY [this.GC.newdungeon.map.xsize * y + x];
 			
@@ -2069,7 +2068,7 @@ public class playerController : MonoBehaviour {
 			GC.dungeonTime -= ap/10f;
 			iTween.ShakePosition(this.playerGroup,iTween.Hash("x",0.15f,"y",0.15f,"time",0.2f));
 			
-			GameObject bbb = Instantiate (bloodAttackedParticle,new Vector3(base.transform.position.x,2,base.transform.position.z),Quaternion.Euler(0,dir+180,0)) as GameObject;
+			Instantiate (bloodAttackedParticle,new Vector3(base.transform.position.x,2,base.transform.position.z),Quaternion.Euler(0,dir+180,0));
 			
 			GC.playSE(60);
 			if(GC.dungeonTime < 0){
@@ -2141,26 +2140,26 @@ public class playerController : MonoBehaviour {
 				this.GC.playSE (20);
 				this.GC.nowPlaying = false;
 				this.GC.playerStatus.hp = 0;
-				float xy = 1.5f;
+				float bloodY = 1.5f;
 				if (this.GC.dungeonStates == 2 && this.GC.dungeonTime > 0) {
 					this.StartCoroutine (endSD ());
 				} else if (this.GC.dungeonStates == 3 || this.GC.dungeonStates == 5) {
 					this.GC.returnSuperDimension ();
 				} else {				
 					if (!pitfall) {
-						xy = 1.5f;
+						bloodY = 1.5f;
 						if (!this.GC.newdungeon.dungeonClear) {
 							this.GC.gameOver (1.3f);
 						}
 					} else {
-						xy = 0.1f;
+						bloodY = 0.1f;
 						if (!this.GC.newdungeon.dungeonClear) {
 							this.GC.gameOver (0.5f);
 						}
 					}
 						
 					LeanTween.scale (this.player, new Vector3 (1.3f, 0.1f, 1.3f), 0.3f).setEase (LeanTweenType.linear);
-					this.blood.transform.position = new Vector3 (this.transform.position.x, xy, this.transform.position.z);
+					this.blood.transform.position = new Vector3 (this.transform.position.x, bloodY, this.transform.position.z);
 					this.blood.SetActive (true);
 					this.blood.GetComponent<ParticleSystem> ().Play ();
 				}
