@@ -80,7 +80,7 @@ public class gameController : MonoBehaviour
     #region　アイテム
     public GameObject itemArrow;
     private GameObject itemBomball;
-    private																	GameObject bloodChip;
+    private GameObject bloodChip;
     private GameObject goldChip;
     public GameObject itemShell;
     private GameObject itemGetText;
@@ -260,7 +260,7 @@ public class gameController : MonoBehaviour
         floorTx = (GameObject)Resources.Load("UIparts/floorText");
 
         for (int i = 0; i < comboText.Length; i++) {
-            float ratio = (float)i / (float)comboText.Length;
+            float ratio = (float)i / comboText.Length;
             comboColor[i] = new Color(1 - 0.063f * ratio, 0.41f + 0.59f * ratio, 0.57f - 0.57f * ratio);
         }
         
@@ -587,7 +587,7 @@ public class gameController : MonoBehaviour
         dungeonID = did;
         genID = id;
 		genGoal = getGoal();
-        this.erank = (float)erank / 10f;
+        this.erank = erank / 10f;
 		Debug.Log("---------------------------   " + this.erank);
 
 		clearEffect();
@@ -1183,7 +1183,7 @@ public class gameController : MonoBehaviour
         }
         if (newdungeon.startDamage != 0)
         {
-            playerStatus.hp = Mathf.CeilToInt(playerStatus.maxhp * ((float)newdungeon.startDamage / 100f));
+            playerStatus.hp = Mathf.CeilToInt(playerStatus.maxhp * (newdungeon.startDamage / 100f));
             shakeCamera(new Vector3(0.15f, 0.15f, 0.25f));
             playSE(17);
 
@@ -2429,8 +2429,7 @@ public class gameController : MonoBehaviour
         stopGameCouroutines();
         quitShortMessage();
         clearPanel.SetActive(true);
-        string mes = GM.message[61];
-        mes = GM.message[61].Replace("#",(floorLevel + 1).ToString());
+        string mes = GM.message[61].Replace("#",(floorLevel + 1).ToString());
         clearPanel.transform.FindChild("backblack/clearMessageSub").gameObject.GetComponent<Text>().text = mes;
 
         playBGM(7, false);
@@ -3048,8 +3047,7 @@ public class gameController : MonoBehaviour
     public void potalStoneCancel()
     {
         nowPotalStone = false;
-        GameObject old = GameObject.Find("portalParticle");
-        Destroy(old);
+        Destroy(GameObject.Find("portalParticle"));
         itemPanel_potalStone.transform.FindChild("potalTimer").gameObject.SetActive(false);
     }
 	
@@ -3598,7 +3596,7 @@ public class gameController : MonoBehaviour
 				if (ea.option[5] != 0)
                     {
 						
-						GameObject oo = (GameObject)Instantiate(
+						GameObject oo = Instantiate(
 								(GameObject)Resources.Load("UIparts/exclamation"),
 								new Vector3(0, 0.1f, 0f), Quaternion.identity) as GameObject;
 						oo.transform.parent = UI3DCanvas.transform;
@@ -5353,8 +5351,7 @@ IEnumerator saveResultAction()
 	public void sendUnityAnalytics(string place)
 	{
 		Debug.Log("---------------------SEND  " + place + " " + playerScript.x.ToString());
-		string kkk=place;
-		Analytics.CustomEvent(kkk, new Dictionary<string, object>
+		Analytics.CustomEvent(place, new Dictionary<string, object>
 			                    {
 			                        {"x", playerScript.x},
 			                        {"y", playerScript.y}
