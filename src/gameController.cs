@@ -668,15 +668,15 @@ public class gameController : MonoBehaviour
 
     public int bossListID()
     {
-        int itsOK = -1;
+        int bossID = -1;
         for (int i = 0; i < GM.bossFloor.Length; i++)
         {
             if (GM.bossFloor[i] == floorLevel + 1)
             {
-                itsOK = i;
+                bossID = i;
             }
         }
-        return itsOK;
+        return bossID;
     }
 
     public void genarateDungeon() {
@@ -3213,11 +3213,11 @@ public class gameController : MonoBehaviour
 								if (nowStartDungeon){
 									GM.MyData.gold += ea.option[1];
 									playSE(24);
-									GameObject taf = (GameObject)Resources.Load("UIparts/buyGolds");
-		                                GameObject tafa = Instantiate(taf, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
-		                                tafa.transform.localScale = new Vector3(1, 1, 1);
-		                                tafa.transform.parent = gameCanvas.transform;
-		                                tafa.GetComponent<buyGolds>().setPositionTownmap("+" + ea.option[1] + "G");
+									GameObject goldsPrefab = (GameObject)Resources.Load("UIparts/buyGolds");
+		                                GameObject goldsText = Instantiate(goldsPrefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+		                                goldsText.transform.localScale = new Vector3(1, 1, 1);
+		                                goldsText.transform.parent = gameCanvas.transform;
+		                                goldsText.GetComponent<buyGolds>().setPositionTownmap("+" + ea.option[1] + "G");
 		                                mainConttoller.setStatus();
 
 									
@@ -3596,11 +3596,11 @@ public class gameController : MonoBehaviour
 				if (ea.option[5] != 0)
                     {
 						
-						GameObject oo = Instantiate(
+						GameObject exclamation = Instantiate(
 								(GameObject)Resources.Load("UIparts/exclamation"),
 								new Vector3(0, 0.1f, 0f), Quaternion.identity) as GameObject;
-						oo.transform.parent = UI3DCanvas.transform;
-						oo.SendMessage("initializePlayer",player);
+						exclamation.transform.parent = UI3DCanvas.transform;
+						exclamation.SendMessage("initializePlayer",player);
 
                     }
 				#endregion
@@ -3765,10 +3765,10 @@ public class gameController : MonoBehaviour
 				#region デコレーションアイテム取得
 				Destroy(ea.eventObj);
                     newdungeon.map.events[ea.xy] = 0;
-					int tempS = (int)((100 + Random.Range(0, 3) * 100) * (playerStatus.correctionScore/100f));
-					addScore(tempS);
+					int decoScore = (int)((100 + Random.Range(0, 3) * 100) * (playerStatus.correctionScore/100f));
+					addScore(decoScore);
                     playSE(12);
-                    makeNumberPos(new Vector3(0, -10, 0), tempS.ToString(), 
+                    makeNumberPos(new Vector3(0, -10, 0), decoScore.ToString(), 
                         new Color(1f, 1f, 1f), false);
 					
 					if (ea.option[1] != 0)
@@ -3938,9 +3938,9 @@ public class gameController : MonoBehaviour
 							makeGetDropItem(newdungeon.map.dropItem.Count - 1);
 						}else{
 							GameObject levelup = (GameObject)Resources.Load("UIparts/levelUp");
-							GameObject ooo = Instantiate(levelup, new Vector3(0, 0.1f, 0f), Quaternion.identity) as GameObject;
-							ooo.transform.parent = damagePanel.transform;
-							ooo.GetComponent<levelUP>().setPosition(new Vector3(0, GM.ScreenHeight / 2f * -1, 0f), GM.message[246], 100);
+							GameObject levelupText = Instantiate(levelup, new Vector3(0, 0.1f, 0f), Quaternion.identity) as GameObject;
+							levelupText.transform.parent = damagePanel.transform;
+							levelupText.GetComponent<levelUP>().setPosition(new Vector3(0, GM.ScreenHeight / 2f * -1, 0f), GM.message[246], 100);
 						}
 						clearSD = true;
                         if (ea.option[0] != 0)//jumpevent
@@ -3999,19 +3999,19 @@ public class gameController : MonoBehaviour
                 break;
 
 			case 94:
-				string[] tempbool = ea.message[0].Split(',');
-				List<int> tempFlag = new List<int>();
-				foreach (var item in tempbool)
+				string[] jumpTexts = ea.message[0].Split(',');
+				List<int> jumpIDs = new List<int>();
+				foreach (var item in jumpTexts)
 				{
-					tempFlag.Add(int.Parse(item));
+					jumpIDs.Add(int.Parse(item));
 				}
 
-				if (tempFlag.Count > GM.MyData.getConfig(ea.option[0], 0))
+				if (jumpIDs.Count > GM.MyData.getConfig(ea.option[0], 0))
 				{
-					actionEvent(newdungeon.eventTableData[tempFlag[GM.MyData.getConfig(ea.option[0], 0)] - 1].getEventNum());
+					actionEvent(newdungeon.eventTableData[jumpIDs[GM.MyData.getConfig(ea.option[0], 0)] - 1].getEventNum());
 				}
-				tempbool = null;
-				tempFlag = null;
+				jumpTexts = null;
+				jumpIDs = null;
 				break;
 			case 95://getItemType
 				addScore(150);
@@ -4095,74 +4095,74 @@ public class gameController : MonoBehaviour
                 break;
 			case 108:
 				#region 説明用アイテムにハイライトする矢印
-				GameObject tut_ie = new GameObject();
-				Vector2 tut_ii;tut_ii = new Vector2();
+				GameObject arrowParent = new GameObject();
+				Vector2 arrowPos = new Vector2();
 				switch (ea.option[0])
 				{
 				    case 0:
 					if (mainConttoller.frontCanvas.transform.FindChild("itemPanel/potion/al") == null)
 					{
-						tut_ie = HUD.transform.FindChild("itemPanel/potion").gameObject;
-						tut_ii = new Vector2(0f,100f);
+						arrowParent = HUD.transform.FindChild("itemPanel/potion").gameObject;
+						arrowPos = new Vector2(0f,100f);
 					}
 					break;
 				    case 1:
 					if (mainConttoller.frontCanvas.transform.FindChild("itemPanel/bloodpotion/al") == null)
 					{
-						tut_ie = HUD.transform.FindChild("itemPanel/bloodpotion").gameObject;
-						tut_ii = new Vector2(0f,100f);
+						arrowParent = HUD.transform.FindChild("itemPanel/bloodpotion").gameObject;
+						arrowPos = new Vector2(0f,100f);
 					}
 					break;
 				    case 2:
 					if (mainConttoller.frontCanvas.transform.FindChild("itemPanel/bom/al") == null)
 					{
-						tut_ie = HUD.transform.FindChild("itemPanel/bom").gameObject;
-						tut_ii = new Vector2(0f,100f);
+						arrowParent = HUD.transform.FindChild("itemPanel/bom").gameObject;
+						arrowPos = new Vector2(0f,100f);
 					}
 					break;
 				    case 3:
 					if (mainConttoller.frontCanvas.transform.FindChild("itemPanel/arrow/al") == null)
 					{
-						tut_ie = HUD.transform.FindChild("itemPanel/arrow").gameObject;
-						tut_ii = new Vector2(0f,100f);
+						arrowParent = HUD.transform.FindChild("itemPanel/arrow").gameObject;
+						arrowPos = new Vector2(0f,100f);
 					}
 					break;
 				    case 4:
 					if (mainConttoller.frontCanvas.transform.FindChild("itemPanel/box/al") == null)
 					{
-						tut_ie = HUD.transform.FindChild("itemPanel/box").gameObject;
-						tut_ii = new Vector2(0f,100f);
+						arrowParent = HUD.transform.FindChild("itemPanel/box").gameObject;
+						arrowPos = new Vector2(0f,100f);
 					}
 					break;
 						case 5:
 					if (mainConttoller.frontCanvas.transform.FindChild("viewButton/al") == null)
 					{
-						tut_ie = mainConttoller.frontCanvas.transform.FindChild("viewButton").gameObject;
-						tut_ii = new Vector2(-3f,106f);
+						arrowParent = mainConttoller.frontCanvas.transform.FindChild("viewButton").gameObject;
+						arrowPos = new Vector2(-3f,106f);
 					}
 					break;
 					case 6:
 					if (mainConttoller.frontCanvas.transform.FindChild("viewButton/viewRotButton/al") == null)
 					{
-						tut_ie = mainConttoller.frontCanvas.transform.FindChild("viewButton/viewRotButton").gameObject;
-						tut_ii = new Vector2(-110f,-8f);
+						arrowParent = mainConttoller.frontCanvas.transform.FindChild("viewButton/viewRotButton").gameObject;
+						arrowPos = new Vector2(-110f,-8f);
 					}
 					break;
 					case 7:
 					if (mainConttoller.frontCanvas.transform.FindChild("itemPanel/potal/al") == null)
 					{
-						tut_ie = HUD.transform.FindChild("itemPanel/potal").gameObject;
-						tut_ii = new Vector2(0f,100f);
+						arrowParent = HUD.transform.FindChild("itemPanel/potal").gameObject;
+						arrowPos = new Vector2(0f,100f);
 					}
 					break;
 				}
 					
-					GameObject tut_i = (GameObject)Instantiate(
+					GameObject arrow = (GameObject)Instantiate(
 								(GameObject)Resources.Load("tutrials/tutrialArrow"),
 								new Vector3(0, 0, 0), Quaternion.identity);
-            		tut_i.transform.SetParent(tut_ie.transform);
-					tut_i.name = "al";
-					tut_i.GetComponent<RectTransform>().anchoredPosition = tut_ii;
+            		arrow.transform.SetParent(arrowParent.transform);
+					arrow.name = "al";
+					arrow.GetComponent<RectTransform>().anchoredPosition = arrowPos;
                     if (ea.option[1] != 0)
                     {
 					actionEvent(newdungeon.eventTableData[ea.option[1] - 1].getEventNum());
@@ -4753,10 +4753,10 @@ public class gameController : MonoBehaviour
             score.transform.localScale = new Vector3(rnsize, rnsize, rnsize);
             score.transform.localPosition = new Vector3(Random.Range(-0.5f, 0.5f), Random.Range(1.2f, 1.4f), Random.Range(-0.5f, 0.5f));
             //転がるアニメーション
-            Vector3[] ss = new Vector3[2];
-            ss[0] = new Vector3(score.transform.position.x, Random.Range(2.2f, 2.5f), score.transform.position.z);
-            ss[1] = new Vector3(score.transform.position.x, 0, score.transform.position.z);
-            iTween.MoveTo(score, iTween.Hash("delay", (Random.Range(0f, 0.2f) - 0.1f), "path", ss, "easeType", "easeOutBounce", "time", Random.Range(0.55f, 0.7f), "islocal", false));
+            Vector3[] path = new Vector3[2];
+            path[0] = new Vector3(score.transform.position.x, Random.Range(2.2f, 2.5f), score.transform.position.z);
+            path[1] = new Vector3(score.transform.position.x, 0, score.transform.position.z);
+            iTween.MoveTo(score, iTween.Hash("delay", (Random.Range(0f, 0.2f) - 0.1f), "path", path, "easeType", "easeOutBounce", "time", Random.Range(0.55f, 0.7f), "islocal", false));
         }
     }
     
@@ -4836,10 +4836,10 @@ public class gameController : MonoBehaviour
     {
         hex = hex.Replace ("0x", "");//in case the string is formatted 0xFFFFFF
         hex = hex.Replace ("#", "");//in case the string is formatted #FFFFFF
-        byte a = byte.Parse(hex.Substring(0,2), System.Globalization.NumberStyles.HexNumber);
-        byte b = byte.Parse(hex.Substring(2,2), System.Globalization.NumberStyles.HexNumber);
-        byte c = byte.Parse(hex.Substring(4,2), System.Globalization.NumberStyles.HexNumber);
-         return new Color(a / 255f,b / 255f,c / 255f,1.0f);
+        byte r = byte.Parse(hex.Substring(0,2), System.Globalization.NumberStyles.HexNumber);
+        byte g = byte.Parse(hex.Substring(2,2), System.Globalization.NumberStyles.HexNumber);
+        byte b = byte.Parse(hex.Substring(4,2), System.Globalization.NumberStyles.HexNumber);
+         return new Color(r / 255f,g / 255f,b / 255f,1.0f);
     }
 
     public bool checkIF(int a, int condition, int b)
@@ -5243,11 +5243,11 @@ IEnumerator saveResultAction()
 			st.floorRecored = floorRecored;
 			
 			ObjectPacker obp = new ObjectPacker();
-			AES md5s = new AES();
+			AES aes = new AES();
 			
-			byte[] files = md5s.EncryptAESLocal( obp.Pack(st));
+			byte[] encrypted = aes.EncryptAESLocal( obp.Pack(st));
 
-			string text = System.Convert.ToBase64String(files);
+			string text = System.Convert.ToBase64String(encrypted);
 			PlayerPrefs.SetString("TEMPGAME", text);
 			}
 		}
@@ -5256,12 +5256,12 @@ IEnumerator saveResultAction()
 	public void loadTempData(){
 		Debug.Log("LOAD");
 	ObjectPacker obp = new ObjectPacker();
-	AES md5c = new AES();
+	AES aes = new AES();
         bool success = false;
         try{
-            byte[] filesd = System.Convert.FromBase64String(PlayerPrefs.GetString("TEMPGAME"));
-            byte[] filese = md5c.DecryptAESLocal(filesd);
-            saveTemp save = obp.Unpack<saveTemp>(filese);
+            byte[] encrypted = System.Convert.FromBase64String(PlayerPrefs.GetString("TEMPGAME"));
+            byte[] packed = aes.DecryptAESLocal(encrypted);
+            saveTemp save = obp.Unpack<saveTemp>(packed);
             dungeonID = save.dungeonID;
             genID = save.genID;
             genGoal = save.genGoal;
