@@ -226,7 +226,7 @@ public class gameController : MonoBehaviour
 	int retryGold = 0;
 	int admonXY;
 	public int admonAward;
-	bool movetemp = false;
+	bool leverMoving = false;
 	int initTime;
 	float gametimeFromStart;
 	float rnsize;
@@ -1040,7 +1040,7 @@ public class gameController : MonoBehaviour
 		
         if (!nowStartDungeon)
         {
-			movetemp = false;
+			leverMoving = false;
             bloodScreenCanvas.alpha = 0;
             bloodSCSW = false;
             HUD.SetActive(true);
@@ -1547,14 +1547,14 @@ public class gameController : MonoBehaviour
             panel_blood.GetComponent<RectTransform>().sizeDelta = new Vector2(dungeonTime / dungeonTimeMax * 820, 10);
             bloodtext.text = Mathf.CeilToInt(dungeonTime * 10).ToString();
 
-			tmtemp = (int)Mathf.Ceil(dungeonTime);
-            if (lastDungeonTime != tmtemp)
+			nowDungeonTime = (int)Mathf.Ceil(dungeonTime);
+            if (lastDungeonTime != nowDungeonTime)
             {
-                if (tmtemp <= 10)
+                if (nowDungeonTime <= 10)
                 {
                     playSE(28);
                     setBloodScreen(true);
-                    timeleft.GetComponent<Text>().text = tmtemp.ToString();
+                    timeleft.GetComponent<Text>().text = nowDungeonTime.ToString();
                     timeleft.SetActive(true);
                     timeleftAnimator.SetBool("start", true);
                     StartCoroutine(counte10());
@@ -1564,7 +1564,7 @@ public class gameController : MonoBehaviour
                     setBloodScreen(false);
                 }
             }
-            lastDungeonTime = tmtemp;
+            lastDungeonTime = nowDungeonTime;
         }
 
     }
@@ -1576,7 +1576,7 @@ public class gameController : MonoBehaviour
     }
 
 	int lastDungeonTime;
-	int tmtemp;
+	int nowDungeonTime;
         public void setBloodScreen(bool sw) {
 			if (sw && !bloodSCSW)
 			{
@@ -1816,29 +1816,29 @@ public class gameController : MonoBehaviour
 		}
 		
 		if ((exp + addExpTemp) >= setMaxEXP()){
-			levelTweenID = LeanTween.value(gameObject, updateValueExampleCallback,expCircle.fillAmount, 1, 0.6f)
+			levelTweenID = LeanTween.value(gameObject, updateExpCircle,expCircle.fillAmount, 1, 0.6f)
 				.setEase(LeanTweenType.easeInQuad).setOnComplete(levelup);
 		}else{
-			levelTweenID = LeanTween.value(gameObject, updateValueExampleCallback,expCircle.fillAmount, (exp + addExpTemp) / setMaxEXP(), 0.6f).setEase(LeanTweenType.easeInQuad).setOnComplete(expend);
+			levelTweenID = LeanTween.value(gameObject, updateExpCircle,expCircle.fillAmount, (exp + addExpTemp) / setMaxEXP(), 0.6f).setEase(LeanTweenType.easeInQuad).setOnComplete(expEnd);
 		}
 		
 	}
 	public void initExpBar(){
 			expCircle.fillAmount = 0;
 	}
-	void expend(){
+	void expEnd(){
 		levelTweenID = null;
 		exp += addExpTemp;
 		addExpTemp = 0;
 	}
 	
-    void updateValueExampleCallback(float val){
+    void updateExpCircle(float val){
 		expCircle.fillAmount = val;
 	}
     
     void levelup()
     {
-        expend();
+        expEnd();
         exp -= setMaxEXP();
         level++;
 
@@ -3355,7 +3355,7 @@ public class gameController : MonoBehaviour
                 break;
             case 35:
                 #region レバースイッチ
-				if (!movetemp)
+				if (!leverMoving)
 				{
 					Animator anim;
 					bool nowJump = false;
@@ -3368,8 +3368,8 @@ public class gameController : MonoBehaviour
 								transform.FindChild("lever").GetComponent<Animator>();
 							if (!newdungeon.leverSwitch[i].active)
 							{
-								movetemp = true;
-								coroutines[coroutinesCounter()] = StartCoroutine(movetempEnd());
+								leverMoving = true;
+								coroutines[coroutinesCounter()] = StartCoroutine(leverMovingEnd());
 								anim.SetBool("onswitch", true);
 								newdungeon.leverSwitch[i].active = true;
 								newdungeon.dungeonFlag[newdungeon.leverSwitch[i].option[0]] = newdungeon.leverSwitch[i].option[1];
@@ -3382,8 +3382,8 @@ public class gameController : MonoBehaviour
 							}
 							else
 							{
-								movetemp = true;
-								coroutines[coroutinesCounter()] = StartCoroutine(movetempEnd());
+								leverMoving = true;
+								coroutines[coroutinesCounter()] = StartCoroutine(leverMovingEnd());
 								newdungeon.leverSwitch[i].active = false;
 								anim.SetBool("onswitch", false);
 								newdungeon.dungeonFlag[newdungeon.leverSwitch[i].option[0]] = newdungeon.leverSwitch[i].option[2];
@@ -4291,10 +4291,10 @@ public class gameController : MonoBehaviour
         checkActiveEvents();
     }
 
-    IEnumerator movetempEnd()
+    IEnumerator leverMovingEnd()
 	{
 		yield return new WaitForSeconds(0.5f);
-		movetemp = false;
+		leverMoving = false;
 	}
 
     IEnumerator lateEvent(float time, eventAction ea)
