@@ -80,7 +80,7 @@ public class gameController : MonoBehaviour
     #region　アイテム
     public GameObject itemArrow;
     private GameObject itemBomball;
-    private																	GameObject bloodChip;
+    private GameObject bloodChip;
     private GameObject goldChip;
     public GameObject itemShell;
     private GameObject itemGetText;
@@ -226,7 +226,7 @@ public class gameController : MonoBehaviour
 	int retryGold = 0;
 	int admonXY;
 	public int admonAward;
-	bool movetemp = false;
+	bool leverMoving = false;
 	int initTime;
 	float gametimeFromStart;
 	float rnsize;
@@ -260,7 +260,7 @@ public class gameController : MonoBehaviour
         floorTx = (GameObject)Resources.Load("UIparts/floorText");
 
         for (int i = 0; i < comboText.Length; i++) {
-            float ratio = (float)i / (float)comboText.Length;
+            float ratio = (float)i / comboText.Length;
             comboColor[i] = new Color(1 - 0.063f * ratio, 0.41f + 0.59f * ratio, 0.57f - 0.57f * ratio);
         }
         
@@ -587,7 +587,7 @@ public class gameController : MonoBehaviour
         dungeonID = did;
         genID = id;
 		genGoal = getGoal();
-        this.erank = (float)erank / 10f;
+        this.erank = erank / 10f;
 		Debug.Log("---------------------------   " + this.erank);
 
 		clearEffect();
@@ -668,15 +668,15 @@ public class gameController : MonoBehaviour
 
     public int bossListID()
     {
-        int itsOK = -1;
+        int bossID = -1;
         for (int i = 0; i < GM.bossFloor.Length; i++)
         {
             if (GM.bossFloor[i] == floorLevel + 1)
             {
-                itsOK = i;
+                bossID = i;
             }
         }
-        return itsOK;
+        return bossID;
     }
 
     public void genarateDungeon() {
@@ -1040,7 +1040,7 @@ public class gameController : MonoBehaviour
 		
         if (!nowStartDungeon)
         {
-			movetemp = false;
+			leverMoving = false;
             bloodScreenCanvas.alpha = 0;
             bloodSCSW = false;
             HUD.SetActive(true);
@@ -1183,7 +1183,7 @@ public class gameController : MonoBehaviour
         }
         if (newdungeon.startDamage != 0)
         {
-            playerStatus.hp = Mathf.CeilToInt(playerStatus.maxhp * ((float)newdungeon.startDamage / 100f));
+            playerStatus.hp = Mathf.CeilToInt(playerStatus.maxhp * (newdungeon.startDamage / 100f));
             shakeCamera(new Vector3(0.15f, 0.15f, 0.25f));
             playSE(17);
 
@@ -1547,14 +1547,14 @@ public class gameController : MonoBehaviour
             panel_blood.GetComponent<RectTransform>().sizeDelta = new Vector2(dungeonTime / dungeonTimeMax * 820, 10);
             bloodtext.text = Mathf.CeilToInt(dungeonTime * 10).ToString();
 
-			tmtemp = (int)Mathf.Ceil(dungeonTime);
-            if (lastDungeonTime != tmtemp)
+			nowDungeonTime = (int)Mathf.Ceil(dungeonTime);
+            if (lastDungeonTime != nowDungeonTime)
             {
-                if (tmtemp <= 10)
+                if (nowDungeonTime <= 10)
                 {
                     playSE(28);
                     setBloodScreen(true);
-                    timeleft.GetComponent<Text>().text = tmtemp.ToString();
+                    timeleft.GetComponent<Text>().text = nowDungeonTime.ToString();
                     timeleft.SetActive(true);
                     timeleftAnimator.SetBool("start", true);
                     StartCoroutine(counte10());
@@ -1564,7 +1564,7 @@ public class gameController : MonoBehaviour
                     setBloodScreen(false);
                 }
             }
-            lastDungeonTime = tmtemp;
+            lastDungeonTime = nowDungeonTime;
         }
 
     }
@@ -1576,7 +1576,7 @@ public class gameController : MonoBehaviour
     }
 
 	int lastDungeonTime;
-	int tmtemp;
+	int nowDungeonTime;
         public void setBloodScreen(bool sw) {
 			if (sw && !bloodSCSW)
 			{
@@ -1816,29 +1816,29 @@ public class gameController : MonoBehaviour
 		}
 		
 		if ((exp + addExpTemp) >= setMaxEXP()){
-			levelTweenID = LeanTween.value(gameObject, updateValueExampleCallback,expCircle.fillAmount, 1, 0.6f)
+			levelTweenID = LeanTween.value(gameObject, updateExpCircle,expCircle.fillAmount, 1, 0.6f)
 				.setEase(LeanTweenType.easeInQuad).setOnComplete(levelup);
 		}else{
-			levelTweenID = LeanTween.value(gameObject, updateValueExampleCallback,expCircle.fillAmount, (exp + addExpTemp) / setMaxEXP(), 0.6f).setEase(LeanTweenType.easeInQuad).setOnComplete(expend);
+			levelTweenID = LeanTween.value(gameObject, updateExpCircle,expCircle.fillAmount, (exp + addExpTemp) / setMaxEXP(), 0.6f).setEase(LeanTweenType.easeInQuad).setOnComplete(expEnd);
 		}
 		
 	}
 	public void initExpBar(){
 			expCircle.fillAmount = 0;
 	}
-	void expend(){
+	void expEnd(){
 		levelTweenID = null;
 		exp += addExpTemp;
 		addExpTemp = 0;
 	}
 	
-    void updateValueExampleCallback(float val){
+    void updateExpCircle(float val){
 		expCircle.fillAmount = val;
 	}
     
     void levelup()
     {
-        expend();
+        expEnd();
         exp -= setMaxEXP();
         level++;
 
@@ -2429,8 +2429,7 @@ public class gameController : MonoBehaviour
         stopGameCouroutines();
         quitShortMessage();
         clearPanel.SetActive(true);
-        string mes = GM.message[61];
-        mes = GM.message[61].Replace("#",(floorLevel + 1).ToString());
+        string mes = GM.message[61].Replace("#",(floorLevel + 1).ToString());
         clearPanel.transform.FindChild("backblack/clearMessageSub").gameObject.GetComponent<Text>().text = mes;
 
         playBGM(7, false);
@@ -3048,8 +3047,7 @@ public class gameController : MonoBehaviour
     public void potalStoneCancel()
     {
         nowPotalStone = false;
-        GameObject old = GameObject.Find("portalParticle");
-        Destroy(old);
+        Destroy(GameObject.Find("portalParticle"));
         itemPanel_potalStone.transform.FindChild("potalTimer").gameObject.SetActive(false);
     }
 	
@@ -3215,11 +3213,11 @@ public class gameController : MonoBehaviour
 								if (nowStartDungeon){
 									GM.MyData.gold += ea.option[1];
 									playSE(24);
-									GameObject taf = (GameObject)Resources.Load("UIparts/buyGolds");
-		                                GameObject tafa = Instantiate(taf, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
-		                                tafa.transform.localScale = new Vector3(1, 1, 1);
-		                                tafa.transform.parent = gameCanvas.transform;
-		                                tafa.GetComponent<buyGolds>().setPositionTownmap("+" + ea.option[1] + "G");
+									GameObject goldsPrefab = (GameObject)Resources.Load("UIparts/buyGolds");
+		                                GameObject goldsText = Instantiate(goldsPrefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+		                                goldsText.transform.localScale = new Vector3(1, 1, 1);
+		                                goldsText.transform.parent = gameCanvas.transform;
+		                                goldsText.GetComponent<buyGolds>().setPositionTownmap("+" + ea.option[1] + "G");
 		                                mainConttoller.setStatus();
 
 									
@@ -3357,7 +3355,7 @@ public class gameController : MonoBehaviour
                 break;
             case 35:
                 #region レバースイッチ
-				if (!movetemp)
+				if (!leverMoving)
 				{
 					Animator anim;
 					bool nowJump = false;
@@ -3370,8 +3368,8 @@ public class gameController : MonoBehaviour
 								transform.FindChild("lever").GetComponent<Animator>();
 							if (!newdungeon.leverSwitch[i].active)
 							{
-								movetemp = true;
-								coroutines[coroutinesCounter()] = StartCoroutine(movetempEnd());
+								leverMoving = true;
+								coroutines[coroutinesCounter()] = StartCoroutine(leverMovingEnd());
 								anim.SetBool("onswitch", true);
 								newdungeon.leverSwitch[i].active = true;
 								newdungeon.dungeonFlag[newdungeon.leverSwitch[i].option[0]] = newdungeon.leverSwitch[i].option[1];
@@ -3384,8 +3382,8 @@ public class gameController : MonoBehaviour
 							}
 							else
 							{
-								movetemp = true;
-								coroutines[coroutinesCounter()] = StartCoroutine(movetempEnd());
+								leverMoving = true;
+								coroutines[coroutinesCounter()] = StartCoroutine(leverMovingEnd());
 								newdungeon.leverSwitch[i].active = false;
 								anim.SetBool("onswitch", false);
 								newdungeon.dungeonFlag[newdungeon.leverSwitch[i].option[0]] = newdungeon.leverSwitch[i].option[2];
@@ -3598,11 +3596,11 @@ public class gameController : MonoBehaviour
 				if (ea.option[5] != 0)
                     {
 						
-						GameObject oo = (GameObject)Instantiate(
+						GameObject exclamation = Instantiate(
 								(GameObject)Resources.Load("UIparts/exclamation"),
 								new Vector3(0, 0.1f, 0f), Quaternion.identity) as GameObject;
-						oo.transform.parent = UI3DCanvas.transform;
-						oo.SendMessage("initializePlayer",player);
+						exclamation.transform.parent = UI3DCanvas.transform;
+						exclamation.SendMessage("initializePlayer",player);
 
                     }
 				#endregion
@@ -3767,10 +3765,10 @@ public class gameController : MonoBehaviour
 				#region デコレーションアイテム取得
 				Destroy(ea.eventObj);
                     newdungeon.map.events[ea.xy] = 0;
-					int tempS = (int)((100 + Random.Range(0, 3) * 100) * (playerStatus.correctionScore/100f));
-					addScore(tempS);
+					int decoScore = (int)((100 + Random.Range(0, 3) * 100) * (playerStatus.correctionScore/100f));
+					addScore(decoScore);
                     playSE(12);
-                    makeNumberPos(new Vector3(0, -10, 0), tempS.ToString(), 
+                    makeNumberPos(new Vector3(0, -10, 0), decoScore.ToString(), 
                         new Color(1f, 1f, 1f), false);
 					
 					if (ea.option[1] != 0)
@@ -3940,9 +3938,9 @@ public class gameController : MonoBehaviour
 							makeGetDropItem(newdungeon.map.dropItem.Count - 1);
 						}else{
 							GameObject levelup = (GameObject)Resources.Load("UIparts/levelUp");
-							GameObject ooo = Instantiate(levelup, new Vector3(0, 0.1f, 0f), Quaternion.identity) as GameObject;
-							ooo.transform.parent = damagePanel.transform;
-							ooo.GetComponent<levelUP>().setPosition(new Vector3(0, GM.ScreenHeight / 2f * -1, 0f), GM.message[246], 100);
+							GameObject levelupText = Instantiate(levelup, new Vector3(0, 0.1f, 0f), Quaternion.identity) as GameObject;
+							levelupText.transform.parent = damagePanel.transform;
+							levelupText.GetComponent<levelUP>().setPosition(new Vector3(0, GM.ScreenHeight / 2f * -1, 0f), GM.message[246], 100);
 						}
 						clearSD = true;
                         if (ea.option[0] != 0)//jumpevent
@@ -4001,19 +3999,19 @@ public class gameController : MonoBehaviour
                 break;
 
 			case 94:
-				string[] tempbool = ea.message[0].Split(',');
-				List<int> tempFlag = new List<int>();
-				foreach (var item in tempbool)
+				string[] jumpTexts = ea.message[0].Split(',');
+				List<int> jumpIDs = new List<int>();
+				foreach (var item in jumpTexts)
 				{
-					tempFlag.Add(int.Parse(item));
+					jumpIDs.Add(int.Parse(item));
 				}
 
-				if (tempFlag.Count > GM.MyData.getConfig(ea.option[0], 0))
+				if (jumpIDs.Count > GM.MyData.getConfig(ea.option[0], 0))
 				{
-					actionEvent(newdungeon.eventTableData[tempFlag[GM.MyData.getConfig(ea.option[0], 0)] - 1].getEventNum());
+					actionEvent(newdungeon.eventTableData[jumpIDs[GM.MyData.getConfig(ea.option[0], 0)] - 1].getEventNum());
 				}
-				tempbool = null;
-				tempFlag = null;
+				jumpTexts = null;
+				jumpIDs = null;
 				break;
 			case 95://getItemType
 				addScore(150);
@@ -4097,74 +4095,74 @@ public class gameController : MonoBehaviour
                 break;
 			case 108:
 				#region 説明用アイテムにハイライトする矢印
-				GameObject tut_ie = new GameObject();
-				Vector2 tut_ii;tut_ii = new Vector2();
+				GameObject arrowParent = new GameObject();
+				Vector2 arrowPos = new Vector2();
 				switch (ea.option[0])
 				{
 				    case 0:
 					if (mainConttoller.frontCanvas.transform.FindChild("itemPanel/potion/al") == null)
 					{
-						tut_ie = HUD.transform.FindChild("itemPanel/potion").gameObject;
-						tut_ii = new Vector2(0f,100f);
+						arrowParent = HUD.transform.FindChild("itemPanel/potion").gameObject;
+						arrowPos = new Vector2(0f,100f);
 					}
 					break;
 				    case 1:
 					if (mainConttoller.frontCanvas.transform.FindChild("itemPanel/bloodpotion/al") == null)
 					{
-						tut_ie = HUD.transform.FindChild("itemPanel/bloodpotion").gameObject;
-						tut_ii = new Vector2(0f,100f);
+						arrowParent = HUD.transform.FindChild("itemPanel/bloodpotion").gameObject;
+						arrowPos = new Vector2(0f,100f);
 					}
 					break;
 				    case 2:
 					if (mainConttoller.frontCanvas.transform.FindChild("itemPanel/bom/al") == null)
 					{
-						tut_ie = HUD.transform.FindChild("itemPanel/bom").gameObject;
-						tut_ii = new Vector2(0f,100f);
+						arrowParent = HUD.transform.FindChild("itemPanel/bom").gameObject;
+						arrowPos = new Vector2(0f,100f);
 					}
 					break;
 				    case 3:
 					if (mainConttoller.frontCanvas.transform.FindChild("itemPanel/arrow/al") == null)
 					{
-						tut_ie = HUD.transform.FindChild("itemPanel/arrow").gameObject;
-						tut_ii = new Vector2(0f,100f);
+						arrowParent = HUD.transform.FindChild("itemPanel/arrow").gameObject;
+						arrowPos = new Vector2(0f,100f);
 					}
 					break;
 				    case 4:
 					if (mainConttoller.frontCanvas.transform.FindChild("itemPanel/box/al") == null)
 					{
-						tut_ie = HUD.transform.FindChild("itemPanel/box").gameObject;
-						tut_ii = new Vector2(0f,100f);
+						arrowParent = HUD.transform.FindChild("itemPanel/box").gameObject;
+						arrowPos = new Vector2(0f,100f);
 					}
 					break;
 						case 5:
 					if (mainConttoller.frontCanvas.transform.FindChild("viewButton/al") == null)
 					{
-						tut_ie = mainConttoller.frontCanvas.transform.FindChild("viewButton").gameObject;
-						tut_ii = new Vector2(-3f,106f);
+						arrowParent = mainConttoller.frontCanvas.transform.FindChild("viewButton").gameObject;
+						arrowPos = new Vector2(-3f,106f);
 					}
 					break;
 					case 6:
 					if (mainConttoller.frontCanvas.transform.FindChild("viewButton/viewRotButton/al") == null)
 					{
-						tut_ie = mainConttoller.frontCanvas.transform.FindChild("viewButton/viewRotButton").gameObject;
-						tut_ii = new Vector2(-110f,-8f);
+						arrowParent = mainConttoller.frontCanvas.transform.FindChild("viewButton/viewRotButton").gameObject;
+						arrowPos = new Vector2(-110f,-8f);
 					}
 					break;
 					case 7:
 					if (mainConttoller.frontCanvas.transform.FindChild("itemPanel/potal/al") == null)
 					{
-						tut_ie = HUD.transform.FindChild("itemPanel/potal").gameObject;
-						tut_ii = new Vector2(0f,100f);
+						arrowParent = HUD.transform.FindChild("itemPanel/potal").gameObject;
+						arrowPos = new Vector2(0f,100f);
 					}
 					break;
 				}
 					
-					GameObject tut_i = (GameObject)Instantiate(
+					GameObject arrow = (GameObject)Instantiate(
 								(GameObject)Resources.Load("tutrials/tutrialArrow"),
 								new Vector3(0, 0, 0), Quaternion.identity);
-            		tut_i.transform.SetParent(tut_ie.transform);
-					tut_i.name = "al";
-					tut_i.GetComponent<RectTransform>().anchoredPosition = tut_ii;
+            		arrow.transform.SetParent(arrowParent.transform);
+					arrow.name = "al";
+					arrow.GetComponent<RectTransform>().anchoredPosition = arrowPos;
                     if (ea.option[1] != 0)
                     {
 					actionEvent(newdungeon.eventTableData[ea.option[1] - 1].getEventNum());
@@ -4293,10 +4291,10 @@ public class gameController : MonoBehaviour
         checkActiveEvents();
     }
 
-    IEnumerator movetempEnd()
+    IEnumerator leverMovingEnd()
 	{
 		yield return new WaitForSeconds(0.5f);
-		movetemp = false;
+		leverMoving = false;
 	}
 
     IEnumerator lateEvent(float time, eventAction ea)
@@ -4755,10 +4753,10 @@ public class gameController : MonoBehaviour
             score.transform.localScale = new Vector3(rnsize, rnsize, rnsize);
             score.transform.localPosition = new Vector3(Random.Range(-0.5f, 0.5f), Random.Range(1.2f, 1.4f), Random.Range(-0.5f, 0.5f));
             //転がるアニメーション
-            Vector3[] ss = new Vector3[2];
-            ss[0] = new Vector3(score.transform.position.x, Random.Range(2.2f, 2.5f), score.transform.position.z);
-            ss[1] = new Vector3(score.transform.position.x, 0, score.transform.position.z);
-            iTween.MoveTo(score, iTween.Hash("delay", (Random.Range(0f, 0.2f) - 0.1f), "path", ss, "easeType", "easeOutBounce", "time", Random.Range(0.55f, 0.7f), "islocal", false));
+            Vector3[] path = new Vector3[2];
+            path[0] = new Vector3(score.transform.position.x, Random.Range(2.2f, 2.5f), score.transform.position.z);
+            path[1] = new Vector3(score.transform.position.x, 0, score.transform.position.z);
+            iTween.MoveTo(score, iTween.Hash("delay", (Random.Range(0f, 0.2f) - 0.1f), "path", path, "easeType", "easeOutBounce", "time", Random.Range(0.55f, 0.7f), "islocal", false));
         }
     }
     
@@ -4838,10 +4836,10 @@ public class gameController : MonoBehaviour
     {
         hex = hex.Replace ("0x", "");//in case the string is formatted 0xFFFFFF
         hex = hex.Replace ("#", "");//in case the string is formatted #FFFFFF
-        byte a = byte.Parse(hex.Substring(0,2), System.Globalization.NumberStyles.HexNumber);
-        byte b = byte.Parse(hex.Substring(2,2), System.Globalization.NumberStyles.HexNumber);
-        byte c = byte.Parse(hex.Substring(4,2), System.Globalization.NumberStyles.HexNumber);
-         return new Color(a / 255f,b / 255f,c / 255f,1.0f);
+        byte r = byte.Parse(hex.Substring(0,2), System.Globalization.NumberStyles.HexNumber);
+        byte g = byte.Parse(hex.Substring(2,2), System.Globalization.NumberStyles.HexNumber);
+        byte b = byte.Parse(hex.Substring(4,2), System.Globalization.NumberStyles.HexNumber);
+         return new Color(r / 255f,g / 255f,b / 255f,1.0f);
     }
 
     public bool checkIF(int a, int condition, int b)
@@ -5245,11 +5243,11 @@ IEnumerator saveResultAction()
 			st.floorRecored = floorRecored;
 			
 			ObjectPacker obp = new ObjectPacker();
-			AES md5s = new AES();
+			AES aes = new AES();
 			
-			byte[] files = md5s.EncryptAESLocal( obp.Pack(st));
+			byte[] encrypted = aes.EncryptAESLocal( obp.Pack(st));
 
-			string text = System.Convert.ToBase64String(files);
+			string text = System.Convert.ToBase64String(encrypted);
 			PlayerPrefs.SetString("TEMPGAME", text);
 			}
 		}
@@ -5258,12 +5256,12 @@ IEnumerator saveResultAction()
 	public void loadTempData(){
 		Debug.Log("LOAD");
 	ObjectPacker obp = new ObjectPacker();
-	AES md5c = new AES();
+	AES aes = new AES();
         bool success = false;
         try{
-            byte[] filesd = System.Convert.FromBase64String(PlayerPrefs.GetString("TEMPGAME"));
-            byte[] filese = md5c.DecryptAESLocal(filesd);
-            saveTemp save = obp.Unpack<saveTemp>(filese);
+            byte[] encrypted = System.Convert.FromBase64String(PlayerPrefs.GetString("TEMPGAME"));
+            byte[] packed = aes.DecryptAESLocal(encrypted);
+            saveTemp save = obp.Unpack<saveTemp>(packed);
             dungeonID = save.dungeonID;
             genID = save.genID;
             genGoal = save.genGoal;
@@ -5353,8 +5351,7 @@ IEnumerator saveResultAction()
 	public void sendUnityAnalytics(string place)
 	{
 		Debug.Log("---------------------SEND  " + place + " " + playerScript.x.ToString());
-		string kkk=place;
-		Analytics.CustomEvent(kkk, new Dictionary<string, object>
+		Analytics.CustomEvent(place, new Dictionary<string, object>
 			                    {
 			                        {"x", playerScript.x},
 			                        {"y", playerScript.y}
