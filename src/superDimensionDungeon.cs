@@ -6,6 +6,6 @@ public class superDimensionDungeon  {
 
   public superDimensionDungeon( int id ) {
     this.id      = id;
-    this.cleared = false;; 
+    this.cleared = false; 
   }
 }

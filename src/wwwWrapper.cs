@@ -102,8 +102,8 @@ public class wwwWrapper:MonoBehaviour{
 	}
 
 	public void connectingProgressText(int n, int max) {
-		this.per.GetComponent<Text>().text = ((int)((float)n/(float)max*100)).ToString() + "%"; 
-		bar.transform.localScale = new Vector2((float)n/(float)max*1f,1f);
+		this.per.GetComponent<Text>().text = ((int)((float)n/max*100)).ToString() + "%"; 
+		bar.transform.localScale = new Vector2((float)n/max,1f);
 		
 	}
 
@@ -255,7 +255,7 @@ public class wwwWrapper:MonoBehaviour{
 			var res = (HttpWebResponse)webRequest.GetResponse ();
 			var stream = res.GetResponseStream ();
 			// メモリストリーム準備(responceBufferの代用)
-			var resMemory = new MemoryStream ();;
+			var resMemory = new MemoryStream ();
 			int numRead = 0;
 			
 			// チャンクデータとして送信されてくるので、繰り返して受信
