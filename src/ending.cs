@@ -24,7 +24,7 @@ public class ending : MonoBehaviour
 		TEXTHEIGHT=12000;
 		CHANGEBLACK=45;
 
-		Screen.sleepTimeout = -1; //スリープやめ
+		Screen.sleepTimeout = SleepTimeout.NeverSleep; //スリープやめ
 
 		GC = GameObject.Find("gameController").GetComponent<gameController>();
 		mainRef = GameObject.Find("main").GetComponent<main>();
@@ -144,7 +144,7 @@ public class ending : MonoBehaviour
 	//閉じる
 	public void close(){
 		LeanTween.cancelAll (false);
-		Screen.sleepTimeout = -2; //スリープふっかあつ
+		Screen.sleepTimeout = SleepTimeout.SystemSetting; //スリープふっかあつ
 
 		GM.MyData.setConfig (11, 1);
 		mainRef=null;
