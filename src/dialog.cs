@@ -11,8 +11,8 @@ using UnityEngine.UI;
 
 public class dialog : MonoBehaviour {
 
-	public delegate void dialogCallback(bool a);
-	public delegate void dialogCallbackNumber(int a);
+	public delegate void dialogCallback(bool success);
+	public delegate void dialogCallbackNumber(int count);
 	private dialogCallback savedCallback;
 	private dialogCallbackNumber savedCallbackNumber;
 	private gameController GC;
@@ -26,9 +26,9 @@ public class dialog : MonoBehaviour {
 	public bool btnClick = false;
 	public bool result = false;
 	/// <summary>
-	/// tmp holds GC.nowPlaying from before the dialog opened so it can be restored on close.
+	/// nowPlayingTmp holds GC.nowPlaying from before the dialog opened so it can be restored on close.
 	/// </summary>
-	bool tmp = false;
+	bool nowPlayingTmp = false;
 	int mode = 0;
 
 	private bool callbackSW = false;
@@ -124,7 +124,7 @@ public class dialog : MonoBehaviour {
 		GC = gameControllerObj.GetComponent<gameController>();
 		endOpen = false;
 		this.btnClick = false;
-		tmp = GC.nowPlaying;
+		nowPlayingTmp = GC.nowPlaying;
 		GC.nowPlaying = false;
 		GC.dialogueON = true;
 		this.mainConttoller = GameObject.Find("main").GetComponent<main>();
@@ -215,7 +215,7 @@ public class dialog : MonoBehaviour {
 	public void closeDialogueOpenFinish() {
 		this.gameObject.SetActive(false);
 		GC.dialogueEndDelay();
-		GC.nowPlaying = this.tmp;
+		GC.nowPlaying = this.nowPlayingTmp;
 		if(GC.playerScript!=null) {
 			GC.playerScript.attack = false;
 			GC.playerScript.nowMoving = false;

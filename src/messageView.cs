@@ -9,7 +9,7 @@ public class messageView : MonoBehaviour {
 	
 	bool btnClick;
 	
-	bool tmp;
+	bool nowPlayingTmp;
 	
 	void Start() {
 		GameObject gc = GameObject.Find("gameController");
@@ -21,7 +21,7 @@ public class messageView : MonoBehaviour {
 		GameObject gc = GameObject.Find("gameController");
 		GC = gc.GetComponent<gameController>();
 		
-		tmp = GC.nowPlaying;
+		nowPlayingTmp = GC.nowPlaying;
 		GC.nowPlaying = false;
 		mainConttoller = GameObject.Find("main").GetComponent<main>();
 		
@@ -79,7 +79,7 @@ public class messageView : MonoBehaviour {
 	private void closeDialogueOpenFinish() {
 		
 		gameObject.SetActive(false);
-		GC.nowPlaying = tmp;
+		GC.nowPlaying = nowPlayingTmp;
 		GC.playerScript.attack = false;
 		GC.playerScript.nowMoving = false;
 	}

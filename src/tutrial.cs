@@ -9,12 +9,12 @@ using UnityEngine.UI;
 public class tutrial : MonoBehaviour {
 
 	private gameController GC;
-	private bool tmp;
+	private bool nowPlayingTmp;
 	private bool closed;
 
 	public void view (int id, string message) {
 		GC = GameObject.Find("gameController").GetComponent<gameController>();
-		tmp = GC.nowPlaying;
+		nowPlayingTmp = GC.nowPlaying;
 		GC.nowPlaying = false;
 		closed = false;
 		transform.FindChild("waku/comment").GetComponent<Text>().text = message;
@@ -33,7 +33,7 @@ public class tutrial : MonoBehaviour {
 		}
 		closed = true;
 		GC.playSE(1);
-		GC.nowPlaying = tmp;
+		GC.nowPlaying = nowPlayingTmp;
 		Destroy(gameObject);
 	}
 }
