@@ -208,8 +208,7 @@ public class config : MonoBehaviour
       AudioListener.volume = 0;
     }
 
-    GameObject gameController = GameObject.Find("gameController");
-    GC = gameController.GetComponent<global::gameController>();
+    GC = GameObject.Find("gameController").GetComponent<gameController>();
     GC.audioSourceBGM.volume = GM.bgmVolume;
     GC.audioSource.volume = GM.seVolume;
   }

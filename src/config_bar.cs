@@ -28,10 +28,9 @@ public class config_bar :
 	private float x;
 	void Awake()
 	{
-		GameObject gameController=GameObject.Find ("gameController");
 		// Needs an object named gameController in the scene; GC supplies the audio sources the
 		// volumes are written to.
-		GC=gameController.GetComponent<gameController> ();
+		GC=GameObject.Find ("gameController").GetComponent<gameController> ();
 	}
 
 	public void OnBeginDrag(PointerEventData ped)

@@ -119,9 +119,8 @@ public class dialog : MonoBehaviour {
 	}
 
 	public void viewStart(string s) {
-		GameObject gameControllerObj = GameObject.Find("gameController");
 		// GC must be fetched here, because the rest of this method and the click handlers use it.
-		GC = gameControllerObj.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 		endOpen = false;
 		this.btnClick = false;
 		nowPlayingTmp = GC.nowPlaying;

@@ -21,10 +21,9 @@ public class dialog_review : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		GameObject gameControllerObj = GameObject.Find("gameController");
 		// GC is cached here, which runs once the object is first active and so before any button
 		// click uses it.
-		GC = gameControllerObj.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 	}
 
 	public void clickOK() {

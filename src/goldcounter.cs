@@ -9,8 +9,7 @@ public class goldcounter : MonoBehaviour {
 	gameController GC;
 	// Use this for initialization
 	void Start () {
-		GameObject gameController = GameObject.Find ("gameController");
-		GC=gameController.GetComponent<gameController> ();
+		GC=GameObject.Find ("gameController").GetComponent<gameController> ();
 		changeView ();
 		gameObject.SetActive (true);
 	}

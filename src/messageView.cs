@@ -12,14 +12,12 @@ public class messageView : MonoBehaviour {
 	bool nowPlayingTmp;
 	
 	void Start() {
-		GameObject gc = GameObject.Find("gameController");
-		GC = gc.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 	}
 	
 	public void view (string s) {
 		btnClick = false;
-		GameObject gc = GameObject.Find("gameController");
-		GC = gc.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 		
 		nowPlayingTmp = GC.nowPlaying;
 		GC.nowPlaying = false;

@@ -312,9 +312,7 @@ public class wwwWrapper:MonoBehaviour{
 	}
 
 	public void clickConnectionErrQuit() {
-		var gc = GameObject.Find("gameController");
-		gameController gc1 = gc.GetComponent<gameController>();
-		gc1.saveTempData();
+		GameObject.Find("gameController").GetComponent<gameController>().saveTempData();
 		Application.Quit();
 	}
 
