@@ -8,18 +8,18 @@ using UnityEngine.UI;
 public class loading : MonoBehaviour {
 	int now;
 	float tm;
-	GameObject[] l = new GameObject[3];
+	GameObject[] images = new GameObject[3];
 	// Use this for initialization
 	void Start () {
 		now = 0;
 		tm = 0.0f;
-		l[0] = this.transform.FindChild ("0").gameObject;
-		l[1] = this.transform.FindChild ("1").gameObject;
-		l[2] = this.transform.FindChild ("2").gameObject;
+		images[0] = this.transform.FindChild ("0").gameObject;
+		images[1] = this.transform.FindChild ("1").gameObject;
+		images[2] = this.transform.FindChild ("2").gameObject;
 		for(int i=0;i<3;i++){
-			l[i].GetComponent<Image> ().color = new Color (1.0f, 1.0f, 1.0f, 0.5f);
+			images[i].GetComponent<Image> ().color = new Color (1.0f, 1.0f, 1.0f, 0.5f);
 		}
-		l [now].GetComponent<Image> ().color = new Color (1.0f, 1.0f, 1.0f, 1.0f);
+		images [now].GetComponent<Image> ().color = new Color (1.0f, 1.0f, 1.0f, 1.0f);
 
 
 	}
@@ -30,9 +30,9 @@ public class loading : MonoBehaviour {
 		// dropped.
 		tm+= Time.deltaTime;
 		if(tm>0.5f){
-			l [now].GetComponent<Image> ().color = new Color (1.0f, 1.0f, 1.0f, 0.5f);
+			images [now].GetComponent<Image> ().color = new Color (1.0f, 1.0f, 1.0f, 0.5f);
 			now = now < 2 ?now + 1:0;
-			l [now].GetComponent<Image> ().color = new Color (1.0f, 1.0f, 1.0f, 1.0f);
+			images [now].GetComponent<Image> ().color = new Color (1.0f, 1.0f, 1.0f, 1.0f);
 			tm = 0.0f;
 		}
 	}
