@@ -9,19 +9,17 @@ public class messageView : MonoBehaviour {
 	
 	bool btnClick;
 	
-	bool tmp;
+	bool nowPlayingTmp;
 	
 	void Start() {
-		GameObject gc = GameObject.Find("gameController");
-		GC = gc.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 	}
 	
 	public void view (string s) {
 		btnClick = false;
-		GameObject gc = GameObject.Find("gameController");
-		GC = gc.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 		
-		tmp = GC.nowPlaying;
+		nowPlayingTmp = GC.nowPlaying;
 		GC.nowPlaying = false;
 		mainConttoller = GameObject.Find("main").GetComponent<main>();
 		
@@ -79,7 +77,7 @@ public class messageView : MonoBehaviour {
 	private void closeDialogueOpenFinish() {
 		
 		gameObject.SetActive(false);
-		GC.nowPlaying = tmp;
+		GC.nowPlaying = nowPlayingTmp;
 		GC.playerScript.attack = false;
 		GC.playerScript.nowMoving = false;
 	}
