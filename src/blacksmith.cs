@@ -81,37 +81,37 @@ public class blacksmith : MonoBehaviour {
 			// 3), and that value minus 1 is the jem kind.
 			if(GM.MyData.items[i].equip>0) {
 				k++;
-				int lv = GM.MyData.items[i].getInventoryKind();
-				transform.FindChild("Mask/Grid/arm"+lv+"/soldout").gameObject.SetActive(false);
-				transform.FindChild("Mask/Grid/arm"+lv+"/hituyou").GetComponent<Text>().text      =  GM.message[228];
-				transform.FindChild("Mask/Grid/arm"+lv+"/hituyou").gameObject.SetActive(true);
-				transform.FindChild("Mask/Grid/arm"+lv+"/item").gameObject.SetActive(true);
+				int slot = GM.MyData.items[i].getInventoryKind();
+				transform.FindChild("Mask/Grid/arm"+slot+"/soldout").gameObject.SetActive(false);
+				transform.FindChild("Mask/Grid/arm"+slot+"/hituyou").GetComponent<Text>().text      =  GM.message[228];
+				transform.FindChild("Mask/Grid/arm"+slot+"/hituyou").gameObject.SetActive(true);
+				transform.FindChild("Mask/Grid/arm"+slot+"/item").gameObject.SetActive(true);
 				// At level 15 or higher, the end label replaces the cost panel.
 				if(GM.MyData.items[i].level >= 15) {
-					transform.FindChild("Mask/Grid/arm"+lv+"/hituyou").gameObject.SetActive(false);
-					transform.FindChild("Mask/Grid/arm"+lv+"/end").gameObject.SetActive(true);
+					transform.FindChild("Mask/Grid/arm"+slot+"/hituyou").gameObject.SetActive(false);
+					transform.FindChild("Mask/Grid/arm"+slot+"/end").gameObject.SetActive(true);
 				} else {
-					transform.FindChild("Mask/Grid/arm"+lv+"/hituyou").gameObject.SetActive(true);
-					transform.FindChild("Mask/Grid/arm"+lv+"/end").gameObject.SetActive(false);
+					transform.FindChild("Mask/Grid/arm"+slot+"/hituyou").gameObject.SetActive(true);
+					transform.FindChild("Mask/Grid/arm"+slot+"/end").gameObject.SetActive(false);
 				}
-				transform.FindChild("Mask/Grid/arm"+lv+"/hituyou/price").GetComponent<Text>().text = price[GM.MyData.items[i].level].ToString()+"G";
-				transform.FindChild("Mask/Grid/arm"+lv+"/hituyou/image").GetComponent<Image>().sprite = (Sprite)Resources.Load("Items/gem"+(lv-1)+"_"+jem[GM.MyData.items[i].level].ToString(),typeof(Sprite));
+				transform.FindChild("Mask/Grid/arm"+slot+"/hituyou/price").GetComponent<Text>().text = price[GM.MyData.items[i].level].ToString()+"G";
+				transform.FindChild("Mask/Grid/arm"+slot+"/hituyou/image").GetComponent<Image>().sprite = (Sprite)Resources.Load("Items/gem"+(slot-1)+"_"+jem[GM.MyData.items[i].level].ToString(),typeof(Sprite));
 				// DONE is enabled only when enough jems of the needed grade are held; gold is
 				// checked later, in upgrade. The count reads need(have), with have in red when
 				// short, for example 3(1).
-				if(jemn[GM.MyData.items[i].level]<=GM.MyData.checkJemNum(lv-1,jem[GM.MyData.items[i].level])) {
-					transform.FindChild("Mask/Grid/arm"+lv+"/hituyou/num").GetComponent<Text>().text = jemn[GM.MyData.items[i].level].ToString()+"("+GM.MyData.checkJemNum(lv-1,jem[GM.MyData.items[i].level]).ToString()+")";
-					transform.FindChild("Mask/Grid/arm"+lv+"/hituyou/DONE").GetComponent<Button>().interactable = true;
-					transform.FindChild("Mask/Grid/arm"+lv+"/hituyou/DONE/Text").GetComponent<Text>().color = new Color(1.0f,1.0f,1.0f);
+				if(jemn[GM.MyData.items[i].level]<=GM.MyData.checkJemNum(slot-1,jem[GM.MyData.items[i].level])) {
+					transform.FindChild("Mask/Grid/arm"+slot+"/hituyou/num").GetComponent<Text>().text = jemn[GM.MyData.items[i].level].ToString()+"("+GM.MyData.checkJemNum(slot-1,jem[GM.MyData.items[i].level]).ToString()+")";
+					transform.FindChild("Mask/Grid/arm"+slot+"/hituyou/DONE").GetComponent<Button>().interactable = true;
+					transform.FindChild("Mask/Grid/arm"+slot+"/hituyou/DONE/Text").GetComponent<Text>().color = new Color(1.0f,1.0f,1.0f);
 				} else {
-					transform.FindChild("Mask/Grid/arm"+lv+"/hituyou/num").GetComponent<Text>().text =  jemn[GM.MyData.items[i].level].ToString()+"(<color=RED>"+GM.MyData.checkJemNum(lv-1,jem[GM.MyData.items[i].level]).ToString()+"</color>)";
-					transform.FindChild("Mask/Grid/arm"+lv+"/hituyou/DONE").GetComponent<Button>().interactable = false;
-					transform.FindChild("Mask/Grid/arm"+lv+"/hituyou/DONE/Text").GetComponent<Text>().color = new Color(0.2f,0.2f,0.2f);
+					transform.FindChild("Mask/Grid/arm"+slot+"/hituyou/num").GetComponent<Text>().text =  jemn[GM.MyData.items[i].level].ToString()+"(<color=RED>"+GM.MyData.checkJemNum(slot-1,jem[GM.MyData.items[i].level]).ToString()+"</color>)";
+					transform.FindChild("Mask/Grid/arm"+slot+"/hituyou/DONE").GetComponent<Button>().interactable = false;
+					transform.FindChild("Mask/Grid/arm"+slot+"/hituyou/DONE/Text").GetComponent<Text>().color = new Color(0.2f,0.2f,0.2f);
 				}
-				GM.MyData.items[i].setItemImage(transform.FindChild("Mask/Grid/arm"+lv+"/item/").transform);
-				transform.FindChild("Mask/Grid/arm"+lv+"/item/Tx").GetComponent<Text>().text = GM.MyData.items[i].getParam();
-				transform.FindChild("Mask/Grid/arm"+lv+"/hituyou/Tx2").GetComponent<Text>().text = GM.MyData.items[i].getParamNext();
-				transform.FindChild("Mask/Grid/arm"+lv+"/item/name").GetComponent<Text>().text  = GM.MyData.items[i].getName();
+				GM.MyData.items[i].setItemImage(transform.FindChild("Mask/Grid/arm"+slot+"/item/").transform);
+				transform.FindChild("Mask/Grid/arm"+slot+"/item/Tx").GetComponent<Text>().text = GM.MyData.items[i].getParam();
+				transform.FindChild("Mask/Grid/arm"+slot+"/hituyou/Tx2").GetComponent<Text>().text = GM.MyData.items[i].getParamNext();
+				transform.FindChild("Mask/Grid/arm"+slot+"/item/name").GetComponent<Text>().text  = GM.MyData.items[i].getName();
 				// For equip 3, arm3 shows only the st child named by the item's kind, 0 or 1.
 				if(GM.MyData.items[i].equip==3) {
 					transform.FindChild("Mask/Grid/arm3/item/st1").gameObject.SetActive(false);

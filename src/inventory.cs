@@ -153,12 +153,12 @@ public class inventory : MonoBehaviour {
 		if (heroCam.transform.FindChild ("hero/body/arm"))
 			Destroy(heroCam.transform.FindChild ("hero/body/arm").gameObject);
 		
-		GameObject bullet = Instantiate((Resources.Load("players/arm" + type)),new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
-		bullet.transform.parent = heroCam.transform.FindChild ("hero/body/").transform;
-		bullet.name = "arm";
-		bullet.transform.localPosition = new Vector3(0.13f, 0.25f, 0);
-		bullet.transform.localRotation = Quaternion.Euler(270, 180, 180);
-		animatorArm = bullet.GetComponent<Animator>();
+		GameObject arm = Instantiate((Resources.Load("players/arm" + type)),new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+		arm.transform.parent = heroCam.transform.FindChild ("hero/body/").transform;
+		arm.name = "arm";
+		arm.transform.localPosition = new Vector3(0.13f, 0.25f, 0);
+		arm.transform.localRotation = Quaternion.Euler(270, 180, 180);
+		animatorArm = arm.GetComponent<Animator>();
 	}
 	public void setShield(){
 

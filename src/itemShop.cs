@@ -358,14 +358,14 @@ public class itemShop : MonoBehaviour
 		mainRef.mainDialog.view (delegate(bool success) {
 			if (success) {
 
-				int capaPrice = 0;
+				int price = 0;
 
 				if (id == 5) {
-					capaPrice = this.capaPrice [GM.MyData.maxConsumeItemBuy [id]];
+					price = capaPrice [GM.MyData.maxConsumeItemBuy [id]];
 				} else {
-					capaPrice = capaItemPrice [GM.MyData.maxConsumeItemBuy [id]];
+					price = capaItemPrice [GM.MyData.maxConsumeItemBuy [id]];
 				}
-				if (capaPrice <= GM.MyData.gold) {
+				if (price <= GM.MyData.gold) {
 					GC.playSE (2);
 					if (id == 5) {
 						

@@ -32,7 +32,7 @@ public class questItem : MonoBehaviour {
 	
 	public void clickMylist()
 	{
-		GameObject questboard=GameObject.Find("library");
-		questboard.SendMessage("clickQuest",myid);
+		GameObject library=GameObject.Find("library");
+		library.SendMessage("clickQuest",myid);
 	}
 }
