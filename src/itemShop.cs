@@ -637,7 +637,7 @@ public class itemShop : MonoBehaviour
 
 		int clearedID = GM.MyData.getClearedDungeonID (1);
 		Debug.Log ("a" + clearedID + "  " + GM.MyData.getClearedDungeonID (1));
-		int[] dule = new int[] {
+		int[] rankFloor = new int[] {
 			-1,
 			-1,
 			5,
@@ -651,8 +651,8 @@ public class itemShop : MonoBehaviour
 			80,
 			90
 		};
-		for (int i = 0; i < dule.Length; i++) {
-			if (clearedID >= dule [i]) {
+		for (int i = 0; i < rankFloor.Length; i++) {
+			if (clearedID >= rankFloor [i]) {
 				goods.Add (new item (0, i));
 				goods.Add (new item (1, i));
 				goods.Add (new item (2, i));
@@ -669,15 +669,15 @@ public class itemShop : MonoBehaviour
 		goods.Sort (new System.Comparison<item> (compareItem));
 	}
 
-	int a, b;
+	int orderX, orderY;
 
 	private int compareItem (item x, item y)
 	{
-		a = x.kind < 4 ? (x.kind + 2) & 3 : x.kind;
-		b = y.kind < 4 ? (y.kind + 2) & 3 : y.kind;
-		if (a > b) {
+		orderX = x.kind < 4 ? (x.kind + 2) & 3 : x.kind;
+		orderY = y.kind < 4 ? (y.kind + 2) & 3 : y.kind;
+		if (orderX > orderY) {
 			return 1;
-		} else if (a < b) {
+		} else if (orderX < orderY) {
 			return -1;
 		}
 		if (x.rank > y.rank) {

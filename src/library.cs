@@ -163,13 +163,13 @@ public class library : MonoBehaviour {
 					
 					tempBox.transform.FindChild("star").gameObject.SetActive(false);
 					
-					string ntmp = string.Empty;
+					string questTx = string.Empty;
 					tempBox.transform.FindChild("count").gameObject.SetActive(true);
 					switch (tmpQuest.achieveKind) {
 						case 0:	//モンスター討伐
-							ntmp = GM.message[184];
-							ntmp = ntmp.Replace("*", GC.monsterLibraryData[tmpQuest.achieveParam].name) ;
-							ntmp = ntmp.Replace("#", tmpQuest.achieveNumber.ToString());
+							questTx = GM.message[184];
+							questTx = questTx.Replace("*", GC.monsterLibraryData[tmpQuest.achieveParam].name) ;
+							questTx = questTx.Replace("#", tmpQuest.achieveNumber.ToString());
 							tempBox.transform.FindChild("count").GetComponent<Text>().text = qu.count + "/" +  tmpQuest.achieveNumber;
 							if (qu.count >= tmpQuest.achieveNumber) {
 								tempBox.transform.FindChild("star").gameObject.SetActive(true);
@@ -177,9 +177,9 @@ public class library : MonoBehaviour {
 							}
 							break;
 						case 1:	//アイテム自力獲得
-							ntmp = GM.message[185];
-							ntmp = ntmp.Replace("*", GM.questItem[tmpQuest.achieveParam - 100].name) ;
-							ntmp = ntmp.Replace("#", tmpQuest.achieveNumber.ToString());
+							questTx = GM.message[185];
+							questTx = questTx.Replace("*", GM.questItem[tmpQuest.achieveParam - 100].name) ;
+							questTx = questTx.Replace("#", tmpQuest.achieveNumber.ToString());
 							int tempNum = GM.MyData.checkItemNum(tmpQuest.achieveParam);
 							int backPackNum = checkBackPackItem(tmpQuest.achieveParam);
 							tempBox.transform.FindChild("count").GetComponent<Text>().text = tempNum + "/" + tmpQuest.achieveNumber + "<color=red>(" + backPackNum + ")</color>";
@@ -189,7 +189,7 @@ public class library : MonoBehaviour {
 							}
 							break;
 					}
-					tempBox.transform.FindChild("name").GetComponent<Text>().text = ntmp;
+					tempBox.transform.FindChild("name").GetComponent<Text>().text = questTx;
 					tempBox.transform.FindChild("tx").GetComponent<Text>().text = GC.questBoard.GetComponent<questBoard>().awardText(tmpQuest);
 					tempBox.transform.FindChild("award").GetComponent<Text>().text = GM.message[186];
 					
