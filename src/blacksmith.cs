@@ -75,12 +75,10 @@ public class blacksmith : MonoBehaviour {
 			transform.FindChild("Mask/Grid/arm"+i+"/hituyou").gameObject.SetActive(false);
 			transform.FindChild("Mask/Grid/arm"+i+"/item").gameObject.SetActive(false);
 		}
-		int k = 0;
 		for(int i=0;i<GM.MyData.items.Count;i++) {
 			// Any equip value above 0 counts as equipped. getInventoryKind picks the slot (1 to
 			// 3), and that value minus 1 is the jem kind.
 			if(GM.MyData.items[i].equip>0) {
-				k++;
 				int slot = GM.MyData.items[i].getInventoryKind();
 				transform.FindChild("Mask/Grid/arm"+slot+"/soldout").gameObject.SetActive(false);
 				transform.FindChild("Mask/Grid/arm"+slot+"/hituyou").GetComponent<Text>().text      =  GM.message[228];

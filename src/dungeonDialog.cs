@@ -172,7 +172,7 @@ public class dungeonDialog : MonoBehaviour
 			int n = 0;
 			GameObject rankingPanel = (GameObject)Resources.Load ("UIparts/rankingList");
 			foreach (rankingData data in ranking) {
-				GameObject rPanel = (GameObject)Instantiate ((GameObject)rankingPanel, new Vector3 (0, 0, 0), Quaternion.identity);
+				GameObject rPanel = (GameObject)Instantiate (rankingPanel, new Vector3 (0, 0, 0), Quaternion.identity);
 				rPanel.transform.parent = transform.FindChild ("box/ranking/GridGroup").gameObject.transform;
 				rPanel.transform.localScale = new Vector3 (1, 1, 1);
 				rPanel.GetComponent<RectTransform> ().anchoredPosition = new Vector2(360,(n*-82)-110);

@@ -262,7 +262,7 @@ public class inventory : MonoBehaviour {
 			}
 		}
 		//行数をカウントする
-		base.transform.FindChild ("lists/Mask/GridGroup").GetComponent<RectTransform> ().sizeDelta =  new Vector2(900,Mathf.Ceil((float)count/(float)4) * 220 + 50);
+		base.transform.FindChild ("lists/Mask/GridGroup").GetComponent<RectTransform> ().sizeDelta =  new Vector2(900,Mathf.Ceil((float)count/4) * 220 + 50);
 
 	}
 	public void clickItem(int id){

@@ -285,9 +285,7 @@ public class item  {
   public string makeID() {
     DateTime baseDateTime = new DateTime(1970, 1, 1, 0, 0, 0, 0);
     TimeSpan currentTimeSpan = DateTime.Now.ToUniversalTime() - baseDateTime;
-    string unixTime = Math.Floor(currentTimeSpan.TotalSeconds).ToString() + DateTime.Now.Millisecond + this.mkcount();
-
-    return  unixTime;
+    return Math.Floor(currentTimeSpan.TotalSeconds).ToString() + DateTime.Now.Millisecond + this.mkcount();
   }
 
   public string mkcount() {
@@ -478,7 +476,7 @@ public class item  {
 
       int param = (this.param[this.kind] - paramBase[this.kind, this.rank*2]);
       int paramrange = (paramBase[this.kind, this.rank*2+1]+1) - paramBase[this.kind, this.rank*2];
-      returnval += (int)(((float)param / (float)paramrange) * ( levelPrice[this.rank] / 2 ) ) - ( levelPrice[this.rank] / 4) + levelPrice[this.rank] + (this.rare*100);
+      returnval += (int)(((float)param / paramrange) * ( levelPrice[this.rank] / 2 ) ) - ( levelPrice[this.rank] / 4) + levelPrice[this.rank] + (this.rare*100);
 			
 			return returnval < 100 ? 100 : returnval;
     }

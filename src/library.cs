@@ -46,7 +46,6 @@ public class library : MonoBehaviour {
 	}
 	
 	public void questCleaner() {
-		int i = 0;
 		foreach (questSave qd in GM.MyData.myQuest.ToArray()) {
 			
 			quest tempQuest = getQuestByID(qd.id);
@@ -204,8 +203,7 @@ public class library : MonoBehaviour {
 			}
 			
 		}
-		Text tempText = transform.FindChild("info").GetComponent<Text>();
-		tempText.text = i + "/" + GM.MyData.myQuest.Count + "(" + questData.Count + ") <color=yellow>" + ((int) ((float) i / (float) questData.Count * 100)).ToString() + "%</color>";
+		transform.FindChild("info").GetComponent<Text>().text = i + "/" + GM.MyData.myQuest.Count + "(" + questData.Count + ") <color=yellow>" + ((int) ((float) i / questData.Count * 100)).ToString() + "%</color>";
 		transform.FindChild("Mask/GridGroup").GetComponent<RectTransform>().sizeDelta = new Vector2(900, (GM.MyData.myQuest.Count - i) * 220);
 		
 	}
@@ -328,7 +326,7 @@ public class library : MonoBehaviour {
 			n ++;
 		}
 		
-		transform.FindChild("info").GetComponent<Text>().text = rec + "/" + n +" <color=yellow>" + ((int) ((float) rec / (float) n * 100)).ToString() + "%</color>";
+		transform.FindChild("info").GetComponent<Text>().text = rec + "/" + n +" <color=yellow>" + ((int) ((float) rec / n * 100)).ToString() + "%</color>";
 		transform.FindChild("Mask/GridGroup").GetComponent<RectTransform>().sizeDelta = new Vector2(900, n * 140 + 120);
 
 

@@ -64,7 +64,6 @@ public class questBoard : MonoBehaviour {
 		}
 	}
 	public  void  questCleaner (){
-		int i = 0;
 		foreach(questSave checkingQ in 	GM.MyData.myQuest){
 			quest masterQ = getQuestByID( checkingQ.id );
 			if(masterQ != null){
