@@ -248,7 +248,7 @@ public class dungeonController : MonoBehaviour {
 			}
 
 			if (i % ((map.xsize*map.ysize) / 12) == 0) {
-				int persent=(int)( (float)i/(float)(map.xsize*map.ysize) *100);
+				int persent=(int)( (float)i/(map.xsize*map.ysize) *100);
 				GC.loadingPanel.transform.FindChild ("percent").gameObject.GetComponent <UnityEngine.UI.Text> ().text = persent.ToString()+"%";
 				yield return null;
 			}
@@ -1177,7 +1177,7 @@ case 88:
 	private void setTownPortal(int x, int y){
 
 		Instantiate ((GameObject)Resources.Load ("event/townportal"), new Vector3 (x * 1.6f, 0, y * 1.6f * -1), Quaternion.identity);
-		map.events [x + (y) * map.xsize] = (ushort)15;
+		map.events [x + (y) * map.xsize] = 15;
 	}
 
 	eventAction DoINeedCopy (int evnum, int x, int y) {

@@ -122,7 +122,7 @@ public class raftMachine : MonoBehaviour
 	{
 
 		GameObject raft = ( GameObject )Instantiate( (GameObject)Resources.Load("event/raft" + num3dObj.ToString()),  new Vector3( x * 1.6f, 0, y * 1.6f * -1f ) , Quaternion.Euler( 0f, rotate * 90, 0f ) );
-		raft raftS = raft.GetComponent<raft>() as raft;
+		raft raftS = raft.GetComponent<raft>();
 		raftS.initialize( x, y, speed, 0, rotate, true );
 	}
 

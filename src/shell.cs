@@ -17,7 +17,7 @@ public class shell : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		itemBom = (GameObject)Resources.Load("effects/bom") as GameObject;
+		itemBom = (GameObject)Resources.Load("effects/bom");
 	}
 
 	public void initializeDamage( int damage )
