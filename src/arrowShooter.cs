@@ -29,8 +29,7 @@ public class arrowShooter : MonoBehaviour
 	/// 初期化
 	/// </summary>
 	public void initialize(Vector3 param){
-		var gameC = GameObject.Find("gameController");
-		GC = gameC.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 		xy = (int)param.x; 
 		interval = param.y/10.0f;
 		damege = (int)param.z;

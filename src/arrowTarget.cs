@@ -6,8 +6,7 @@ public class arrowTarget : MonoBehaviour {
 	private eventAction ea;
 	// Use this for initialization
 	void Start () {
-		var gameC = GameObject.Find("gameController");
-		GC = gameC.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 	}
 	
 	public void initialize(eventAction ea){

@@ -36,8 +36,7 @@ public class ballB : MonoBehaviour {
 	public void initialize (Vector3 param) {
 		
 		//本当はStartに書きたいが生成タイミング的に怪しいので…
-		var gameC = GameObject.Find("gameController");
-		GC = gameC.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 		
 		destroyed = false;
 		x = (int)param.x;

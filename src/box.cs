@@ -18,8 +18,7 @@ public class box : MonoBehaviour {
 	/// 生成時処理 (boxtypeはモデルの種類、idは"boxID"+idの名前で置く側が使う)
 	/// </summary>
 	public void initialize (int x, int y, int boxtype, int id, int option) {
-		GameObject gc = GameObject.Find ("gameController");
-		GC = gc.GetComponent<gameController> ();
+		GC = GameObject.Find ("gameController").GetComponent<gameController> ();
 
 		this.x = startX = x;
 		this.y = startY = y;

@@ -16,8 +16,7 @@ public class brokable : MonoBehaviour
 
     void Start()
     {
-        GameObject gcObj = GameObject.Find("gameController");
-        GC = gcObj.GetComponent<gameController>();
+        GC = GameObject.Find("gameController").GetComponent<gameController>();
 
         if (item == 0 && GC.dungeonStates != 5)
         {

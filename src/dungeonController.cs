@@ -53,8 +53,7 @@ public class dungeonController : MonoBehaviour {
 
 		/*	初期化	*/
 		makeMapStop			= false;
-		GameObject gc		= GameObject.Find ("gameController");
-		GC 					= gc.GetComponent<gameController>();
+		GC 					= GameObject.Find ("gameController").GetComponent<gameController>();
 
 		for (int i = 0; i < 40; i++) {
 			GameObject temp=Resources.Load("mapchips/m"+(i+1)) as GameObject;
@@ -123,8 +122,7 @@ public class dungeonController : MonoBehaviour {
 	public void initialize (dungeonList dl) {
 		makeMapStop			=false;
 		defeatedMonterCountTemp=new int[60] ;for(int i=0;i<60;i++){ defeatedMonterCountTemp[i]=0; }
-		GameObject gc		= GameObject.Find ("gameController");
-		GC 					= gc.GetComponent<gameController>();
+		GC 					= GameObject.Find ("gameController").GetComponent<gameController>();
 		for (int i = 0; i < 40; i++) {
 			GameObject temp=Resources.Load("mapchips/m"+(i+1)) as GameObject;
 			if(!temp){break;}
@@ -838,8 +836,7 @@ case 88:
 					//shop
 				break;
 				case 1:	//campaign
-					int ttmp=Random.Range(0,8);
-					monparam.eventObj = Instantiate ((GameObject)Resources.Load ("campaign/campaign"+ttmp), new Vector3 (x * 1.6f, 0, y * 1.6f * -1), Quaternion.Euler (0, rotate * 90, 0)) as GameObject;
+					monparam.eventObj = Instantiate ((GameObject)Resources.Load ("campaign/campaign"+Random.Range(0,8)), new Vector3 (x * 1.6f, 0, y * 1.6f * -1), Quaternion.Euler (0, rotate * 90, 0)) as GameObject;
 				break;
 			}
 			monparam.xy=x+y*map.xsize;

@@ -21,8 +21,7 @@ public class fallFloor : MonoBehaviour
 
     public void initialize(Vector3 param)
     {
-        GameObject gcObj = GameObject.Find("gameController");
-        GC = gcObj.GetComponent<gameController>();
+        GC = GameObject.Find("gameController").GetComponent<gameController>();
         xy = (int)param.x;
         interval = param.y / 10f;
         regentime = param.z / 10f;
@@ -45,8 +44,7 @@ public class fallFloor : MonoBehaviour
 
     public void initialize_down(Vector3 param)
     {
-        GameObject gcObj = GameObject.Find("gameController");
-        GC = gcObj.GetComponent<gameController>();
+        GC = GameObject.Find("gameController").GetComponent<gameController>();
         xy = (int)param.x;
         interval = param.y / 10f;
         regentime = param.z / 10f;

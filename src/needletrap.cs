@@ -19,8 +19,7 @@ public class needletrap : MonoBehaviour {
 
     public void initialize(Vector3 param)
     {
-        GameObject gcObj = GameObject.Find("gameController");
-        GC = gcObj.GetComponent<gameController>();
+        GC = GameObject.Find("gameController").GetComponent<gameController>();
         xy = (int)param.x;
         interval = param.y / 10f;
         damege = (int)param.z;

@@ -38,9 +38,7 @@ public class raft : MonoBehaviour
 
 	public void initialize( int x, int y, int speedA, int speedB, int dir, bool sw  )
 	{
-		GameObject GCo;
-		GCo  = GameObject.Find("gameController");
-		GC = GCo.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 
 		this.dir = dir;
 

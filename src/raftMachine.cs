@@ -37,9 +37,7 @@ public class raftMachine : MonoBehaviour
 
 	public void initialize(int x, int y, int intervalA, int speedA, int num3d, int intervalB, int speedB, int rotate, bool sw )
 	{
-		GameObject GCo;
-		GCo  = GameObject.Find("gameController");
-		GC = GCo.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 
 		this.x = x;
 		this.y = y;

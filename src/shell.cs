@@ -29,9 +29,7 @@ public class shell : MonoBehaviour
 	{
 		damage = 0;
 
-		GameObject GCo;
-		GCo  = GameObject.Find("gameController");
-		GC = GCo.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 
 
 		transform.eulerAngles = new Vector3( 0, direction, 0 );

@@ -22,9 +22,7 @@ public class shooter : MonoBehaviour
 	{
 		this.ea = ea;
 
-		GameObject GCo;
-		GCo  = GameObject.Find("gameController");
-		GC = GCo.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 		
 		interval = ea.option[4] / 10f;
 

@@ -28,9 +28,7 @@ public class stoneBallEvent : MonoBehaviour
 		active = true;
 		damage = 50;
 
-		GameObject GCo;
-		GCo  = GameObject.Find("gameController");
-		GC = GCo.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 
 		switch( direction )
 		{
