@@ -217,14 +217,14 @@ public class dungeonController : MonoBehaviour {
 					map.ice[i]=false;
 				}
 				if(map.mapchip[i]<=mapTableData.Count){
-					Vector3 gc=	mapTableData[map.mapchip[i]-1].getChip ();
+					Vector3 chip=	mapTableData[map.mapchip[i]-1].getChip ();
 
-					if (gc.y == 0) {map.walkable [i] = false;} else {map.walkable [i] = true;}
-					if (gc.z == 0) {map.pitfall [i] = false;} else {map.pitfall [i] = true;}
+					if (chip.y == 0) {map.walkable [i] = false;} else {map.walkable [i] = true;}
+					if (chip.z == 0) {map.pitfall [i] = false;} else {map.pitfall [i] = true;}
 
 					int rt=map.rotate [i];
 					rt=(rt==4)?Random.Range (0, 4):rt;
-					GameObject temp =Instantiate (mapchip [(int)gc.x - 1], new Vector3 (x * 1.6f, 0, y * 1.6f*-1), Quaternion.Euler(0, rt * 90, 0)) as GameObject;
+					GameObject temp =Instantiate (mapchip [(int)chip.x - 1], new Vector3 (x * 1.6f, 0, y * 1.6f*-1), Quaternion.Euler(0, rt * 90, 0)) as GameObject;
 					temp.name="mp"+i;
 					temp.transform.parent=mapMeshGroup.transform;
 
