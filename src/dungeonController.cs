@@ -53,8 +53,7 @@ public class dungeonController : MonoBehaviour {
 
 		/*	初期化	*/
 		makeMapStop			= false;
-		GameObject gc		= GameObject.Find ("gameController");
-		GC 					= gc.GetComponent<gameController>();
+		GC 					= GameObject.Find ("gameController").GetComponent<gameController>();
 
 		for (int i = 0; i < 40; i++) {
 			GameObject temp=Resources.Load("mapchips/m"+(i+1)) as GameObject;
@@ -123,8 +122,7 @@ public class dungeonController : MonoBehaviour {
 	public void initialize (dungeonList dl) {
 		makeMapStop			=false;
 		defeatedMonterCountTemp=new int[60] ;for(int i=0;i<60;i++){ defeatedMonterCountTemp[i]=0; }
-		GameObject gc		= GameObject.Find ("gameController");
-		GC 					= gc.GetComponent<gameController>();
+		GC 					= GameObject.Find ("gameController").GetComponent<gameController>();
 		for (int i = 0; i < 40; i++) {
 			GameObject temp=Resources.Load("mapchips/m"+(i+1)) as GameObject;
 			if(!temp){break;}
@@ -219,14 +217,14 @@ public class dungeonController : MonoBehaviour {
 					map.ice[i]=false;
 				}
 				if(map.mapchip[i]<=mapTableData.Count){
-					Vector3 gc=	mapTableData[map.mapchip[i]-1].getChip ();
+					Vector3 chip=	mapTableData[map.mapchip[i]-1].getChip ();
 
-					if (gc.y == 0) {map.walkable [i] = false;} else {map.walkable [i] = true;}
-					if (gc.z == 0) {map.pitfall [i] = false;} else {map.pitfall [i] = true;}
+					if (chip.y == 0) {map.walkable [i] = false;} else {map.walkable [i] = true;}
+					if (chip.z == 0) {map.pitfall [i] = false;} else {map.pitfall [i] = true;}
 
 					int rt=map.rotate [i];
 					rt=(rt==4)?Random.Range (0, 4):rt;
-					GameObject temp =Instantiate (mapchip [(int)gc.x - 1], new Vector3 (x * 1.6f, 0, y * 1.6f*-1), Quaternion.Euler(0, rt * 90, 0)) as GameObject;
+					GameObject temp =Instantiate (mapchip [(int)chip.x - 1], new Vector3 (x * 1.6f, 0, y * 1.6f*-1), Quaternion.Euler(0, rt * 90, 0)) as GameObject;
 					temp.name="mp"+i;
 					temp.transform.parent=mapMeshGroup.transform;
 
@@ -248,7 +246,7 @@ public class dungeonController : MonoBehaviour {
 			}
 
 			if (i % ((map.xsize*map.ysize) / 12) == 0) {
-				int persent=(int)( (float)i/(float)(map.xsize*map.ysize) *100);
+				int persent=(int)( (float)i/(map.xsize*map.ysize) *100);
 				GC.loadingPanel.transform.FindChild ("percent").gameObject.GetComponent <UnityEngine.UI.Text> ().text = persent.ToString()+"%";
 				yield return null;
 			}
@@ -838,8 +836,7 @@ case 88:
 					//shop
 				break;
 				case 1:	//campaign
-					int ttmp=Random.Range(0,8);
-					monparam.eventObj = Instantiate ((GameObject)Resources.Load ("campaign/campaign"+ttmp), new Vector3 (x * 1.6f, 0, y * 1.6f * -1), Quaternion.Euler (0, rotate * 90, 0)) as GameObject;
+					monparam.eventObj = Instantiate ((GameObject)Resources.Load ("campaign/campaign"+Random.Range(0,8)), new Vector3 (x * 1.6f, 0, y * 1.6f * -1), Quaternion.Euler (0, rotate * 90, 0)) as GameObject;
 				break;
 			}
 			monparam.xy=x+y*map.xsize;
@@ -1177,7 +1174,7 @@ case 88:
 	private void setTownPortal(int x, int y){
 
 		Instantiate ((GameObject)Resources.Load ("event/townportal"), new Vector3 (x * 1.6f, 0, y * 1.6f * -1), Quaternion.identity);
-		map.events [x + (y) * map.xsize] = (ushort)15;
+		map.events [x + (y) * map.xsize] = 15;
 	}
 
 	eventAction DoINeedCopy (int evnum, int x, int y) {

@@ -37,9 +37,7 @@ public class raftMachine : MonoBehaviour
 
 	public void initialize(int x, int y, int intervalA, int speedA, int num3d, int intervalB, int speedB, int rotate, bool sw )
 	{
-		GameObject GCo;
-		GCo  = GameObject.Find("gameController");
-		GC = GCo.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 
 		this.x = x;
 		this.y = y;
@@ -122,7 +120,7 @@ public class raftMachine : MonoBehaviour
 	{
 
 		GameObject raft = ( GameObject )Instantiate( (GameObject)Resources.Load("event/raft" + num3dObj.ToString()),  new Vector3( x * 1.6f, 0, y * 1.6f * -1f ) , Quaternion.Euler( 0f, rotate * 90, 0f ) );
-		raft raftS = raft.GetComponent<raft>() as raft;
+		raft raftS = raft.GetComponent<raft>();
 		raftS.initialize( x, y, speed, 0, rotate, true );
 	}
 

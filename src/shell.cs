@@ -17,7 +17,7 @@ public class shell : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		itemBom = (GameObject)Resources.Load("effects/bom") as GameObject;
+		itemBom = (GameObject)Resources.Load("effects/bom");
 	}
 
 	public void initializeDamage( int damage )
@@ -29,9 +29,7 @@ public class shell : MonoBehaviour
 	{
 		damage = 0;
 
-		GameObject GCo;
-		GCo  = GameObject.Find("gameController");
-		GC = GCo.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 
 
 		transform.eulerAngles = new Vector3( 0, direction, 0 );
