@@ -50,8 +50,7 @@ public class bossController : MonoBehaviour {
 	public int jy;
 
 	void Start () {
-		GameObject gcObj = GameObject.Find("gameController");
-		GC=gcObj.GetComponent<gameController>();
+		GC=GameObject.Find("gameController").GetComponent<gameController>();
 		player = GameObject.Find ("playerController").GetComponent<playerController>();
 
 		if ( name !="libmon") {
@@ -96,8 +95,7 @@ public class bossController : MonoBehaviour {
 		MyArryaID = 10000 + monsterLib.id;
 		colorObject = new List<GameObject>();
 		bodyArea = new List<Vector2>();
-		GameObject gcObj = GameObject.Find("gameController");
-		GC=gcObj.GetComponent<gameController>();
+		GC=GameObject.Find("gameController").GetComponent<gameController>();
 		GC.newdungeon.map.monsterXY[x + y * GC.newdungeon.map.xsize] = MyArryaID;
 
 		if(GC.bossTempHp != -1){

@@ -28,8 +28,7 @@ public class camera : MonoBehaviour
 	void  Start (){
 		target = GameObject.Find ("cameraTarget");
 		GM.viewMode = false;
-		GameObject g =GameObject.Find ("gameController");
-		GC = g.GetComponent<gameController> ();
+		GC = GameObject.Find ("gameController").GetComponent<gameController> ();
 	}
 	
     public void initialize()

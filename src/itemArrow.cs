@@ -18,8 +18,7 @@ public class itemArrow : MonoBehaviour {
 		isPlayers = true;    isMonsters = false;
 		active = true;
 		damage = 10;
-		GameObject gcObj = GameObject.Find("gameController");
-        GC = gcObj.GetComponent<gameController>();
+        GC = GameObject.Find("gameController").GetComponent<gameController>();
 		switch(direction){
             case 1000: 
 			case 180: 

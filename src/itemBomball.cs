@@ -10,8 +10,7 @@ public class itemBomball : MonoBehaviour {
     public void initialize(int xy)
     {
         itemBom = (GameObject)Resources.Load("effects/bom");
-        GameObject gcObj = GameObject.Find("gameController");
-        GC = gcObj.GetComponent<gameController>();
+        GC = GameObject.Find("gameController").GetComponent<gameController>();
         this.xy = xy;
         timer = 0;
         item = false;

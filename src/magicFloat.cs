@@ -24,8 +24,7 @@ public class magicFloat : MonoBehaviour {
 		bar = this.transform.FindChild ("Timer").GetComponent<Image> ();
 
 
-		GameObject gameController = GameObject.Find ("gameController");
-		GC=gameController.GetComponent<gameController> ();
+		GC=GameObject.Find ("gameController").GetComponent<gameController> ();
 
 	}
 	public void Init()

@@ -21,8 +21,7 @@ public class magicInvisible : MonoBehaviour {
 		bar = this.transform.FindChild ("Timer").GetComponent<Image> ();
 
 
-		GameObject gameController = GameObject.Find ("gameController");
-		GC=gameController.GetComponent<gameController> ();
+		GC=GameObject.Find ("gameController").GetComponent<gameController> ();
 
 	}
 	public void Init()

@@ -10,8 +10,7 @@ public class meteo : MonoBehaviour {
 	private int attackto;
 	// Use this for initialization
 	public void initialize (int x,int y,int damage,GameObject parentObj) {
-        GameObject gcObj = GameObject.Find("gameController");
-        GC = gcObj.GetComponent<gameController>();
+        GC = GameObject.Find("gameController").GetComponent<gameController>();
 
         iTween.MoveTo(gameObject, iTween.Hash("x", x * 1.6f, "z", y * -1.6, "y" , 0.2f, "easeType", "easeInQuad", "time", 1.5f, "islocal", true,
                       "oncomplete", "endFall", "oncompletetarget", gameObject));
@@ -20,8 +19,7 @@ public class meteo : MonoBehaviour {
 		attackto = 0;
     }
 	public void initialize (int x,int y,int damage,int atto) {
-		GameObject gcObj = GameObject.Find("gameController");
-		GC = gcObj.GetComponent<gameController>();
+		GC = GameObject.Find("gameController").GetComponent<gameController>();
 		
 		iTween.MoveTo(gameObject, iTween.Hash("x", x * 1.6f, "z", y * -1.6, "y" , 0.2f, "easeType", "easeInQuad", "time", 1.5f, "islocal", true,
 			                                      "oncomplete", "endFall", "oncompletetarget", gameObject));

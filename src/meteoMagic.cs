@@ -12,8 +12,7 @@ public class meteoMagic : MonoBehaviour {
     private int dmg;
     // Use this for initialization
     public void initialize (int x,int y) {
-        GameObject gcObj = GameObject.Find("gameController");
-        GC = gcObj.GetComponent<gameController>();
+        GC = GameObject.Find("gameController").GetComponent<gameController>();
         this.x = x;
         this.y = y;
 		nexttime = Random.Range (0.15f, 0.3f);
@@ -26,8 +25,7 @@ public class meteoMagic : MonoBehaviour {
 
     public void initializeFromBoss(int x,int y)
     {
-        GameObject gcObj = GameObject.Find("gameController");
-        GC = gcObj.GetComponent<gameController>();
+        GC = GameObject.Find("gameController").GetComponent<gameController>();
         this.x = x;
         this.y = y;
         nexttime = Random.Range(0.15f, 0.3f);

@@ -18,8 +18,7 @@ public class meteoPoint : MonoBehaviour {
         this.interB = interB / 10f;
         this.damage = damage;
         Obj = transform.FindChild("Obj").gameObject;
-        GameObject gcObj = GameObject.Find("gameController");
-        GC = gcObj.GetComponent<gameController>();
+        GC = GameObject.Find("gameController").GetComponent<gameController>();
         this.xy = xy;
         x = xy % GC.newdungeon.map.xsize;
         y = xy / GC.newdungeon.map.xsize;

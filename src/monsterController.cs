@@ -89,8 +89,7 @@ public class monsterController : MonoBehaviour {
 		bloodParticle = (GameObject)Resources.Load ("effects/blood");
 		bloodAttackedParticle = (GameObject)Resources.Load ("effects/bloodAttacked");
 		
-		GameObject c = GameObject.Find ("gameController");
-		GC = c.GetComponent<gameController> ();
+		GC = GameObject.Find ("gameController").GetComponent<gameController> ();
 		
 		player = GameObject.Find ("playerController").GetComponent<playerController> ();
 	}

@@ -130,8 +130,7 @@ public class playerController : MonoBehaviour {
 	/// spells instantiate from these, so it must run first.
 	/// </summary>
 	void Start(){
-		GameObject gcObj = GameObject.Find ("gameController");
-		this.GC = gcObj.GetComponent<gameController> ();
+		this.GC = GameObject.Find ("gameController").GetComponent<gameController> ();
 		bloodParticle = (GameObject)Resources.Load ("effects/blood"); 
 		bloodAttackedParticle = (GameObject)Resources.Load ("effects/bloodAttacked"); 
 		bloodplane = (GameObject)Resources.Load ("effects/plane"); 

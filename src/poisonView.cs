@@ -21,8 +21,7 @@ public class poisonView : MonoBehaviour {
 		pl = GameObject.Find ("playerController").GetComponent<playerController> ();
 		bar = this.transform.FindChild ("poisontime").gameObject;
 
-		GameObject gameController = GameObject.Find ("gameController");
-		GC=gameController.GetComponent<gameController> ();
+		GC=GameObject.Find ("gameController").GetComponent<gameController> ();
 
 	}
 	public void Init()
